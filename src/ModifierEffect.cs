@@ -1,0 +1,191 @@
+using System.Collections;
+using System.Collections.Generic;
+using Unity.VisualScripting;
+using UnityEngine;
+
+/// <summary>
+/// Adds stat offsets to the parent aircraft for a duration; RevertEffect subtracts the same amounts
+/// when the component is disabled.
+/// </summary>
+public class ModifierEffect : BaseEffect
+{
+    [HideInInspector] public ModifierEffectData Data;
+
+    private Aircraft aircraft;
+
+    private float time = 0;
+    /// <summary>
+    /// Every getter reads the current Level, so revert subtracts the values for the level at that
+    /// moment, not necessarily those added.
+    /// </summary>
+    public float Duration => Data?.Duration(Level) ?? 1f;
+    /// <summary>
+    /// Without Data the fallbacks are penalties: levels drop by 5 and multipliers by 3.
+    /// </summary>
+    public int BodyLevelModifier => Data?.BodyLevelModifier(Level) ?? -5;
+    public int WingsLevelModifier => Data?.WingsLevelModifier(Level) ?? -5;
+    public int PrimaryWeaponLevelModifier => Data?.PrimaryWeaponLevelModifier(Level) ?? -5;
+    public int SecondaryWeaponLevelModifier => Data?.SecondaryWeaponLevelModifier(Level) ?? -5;
+    public int ShieldLevelModifier => Data?.ShieldLevelModifier(Level) ?? -5;
+    public int SpecialActionLevelModifier => Data?.SpecialActionLevelModifier(Level) ?? -5;
+    public float DamageReductionMultiplier => Data?.DamageReductionMultiplier(Level) ?? -3f;
+    public float MovementSpeedMultiplier => Data?.MovementSpeedMultiplier(Level) ?? -3f;
+    public float EvasionInvincibilityTimeMultiplier => Data?.EvasionInvincibilityTimeMultiplier(Level) ?? -3f;
+    public float EvasionCooldownMultiplier => Data?.EvasionCooldownMultiplier(Level) ?? -3f;
+    public float EvasionSpeedMultiplierMultiplier => Data?.EvasionSpeedMultiplierMultiplier(Level) ?? -3f;
+    public float ShieldSizeMultiplier => Data?.ShieldSizeMultiplier(Level) ?? -3f;
+    public float ShieldChargeRateMultiplier => Data?.ShieldChargeRateMultiplier(Level) ?? -3f;
+    public float ShieldConsumeRateMultiplier => Data?.ShieldConsumeRateMultiplier(Level) ?? -3f;
+    public float ShieldCooldownMultiplier => Data?.ShieldCooldownMultiplier(Level) ?? -3f;
+    public float ShieldSpeedMultiplierMultiplier => Data?.ShieldSpeedMultiplierMultiplier(Level) ?? -3f;
+    public float WeaponsBulletsMultiplier => Data?.WeaponsBulletsMultiplier(Level) ?? -3f;
+    public float WeaponsCooldownMultiplier => Data?.WeaponsCooldownMultiplier(Level) ?? -3f;
+    public float WeaponsThresholdMultiplier => Data?.WeaponsThresholdMultiplier(Level) ?? -3f;
+    public float ProjectilesDamageMultiplier => Data?.ProjectilesDamageMultiplier(Level) ?? -3f;
+    public float ProjectilesScaleMultiplier => Data?.ProjectilesScaleMultiplier(Level) ?? -3f;
+    public float ProjectilesSpeedMultiplier => Data?.ProjectilesSpeedMultiplier(Level) ?? -3f;
+    public float ProjectilesDurationMultiplier => Data?.ProjectilesDurationMultiplier(Level) ?? -3f;
+    public float ProjectilesRangeMultiplier => Data?.ProjectilesRangeMultiplier(Level) ?? -3f;
+    public float ProjectilesExplosionScaleMultiplier => Data?.ProjectilesExplosionScaleMultiplier(Level) ?? -3f;
+    public float ProjectilesExplosionTimeMultiplier => Data?.ProjectilesExplosionTimeMultiplier(Level) ?? -3f;
+    public float ProjectilesFindRangeMultiplier => Data?.ProjectilesFindRangeMultiplier(Level) ?? -3f;
+    public float ProjectilesRotationSpeedMultiplier => Data?.ProjectilesRotationSpeedMultiplier(Level) ?? -3f;
+    public float ProjectilesSelfEffectChanceMultiplier => Data?.ProjectilesSelfEffectChanceMultiplier(Level) ?? -3f;
+    public float ProjectilesTargetEffectChanceMultiplier => Data?.ProjectilesTargetEffectChanceMultiplier(Level) ?? -3f;
+    public float SpecialChargeRateMultiplier => Data?.SpecialChargeRateMultiplier(Level) ?? -3f;
+
+    private void Awake()
+    {
+        aircraft = GetComponentInParent<Aircraft>();
+    }
+
+    protected override IEnumerator ExecuteEffect()
+    {
+        ParticleSystem particles = null;
+
+        if (aircraft == null)
+        {
+            enabled = false;
+            yield break;
+        }
+
+        //Instantiating Particles (if any)
+        if (Data.Particles != null)
+            particles = Instantiate(Data.Particles, transform).GetComponent<ParticleSystem>();
+
+        //Aplying all modifications
+        aircraft.BodyLevelModifier += BodyLevelModifier;
+        aircraft.WingsLevelModifier += WingsLevelModifier;
+        aircraft.PrimaryWeaponLevelModifier += PrimaryWeaponLevelModifier;
+        aircraft.SecondaryWeaponLevelModifier += SecondaryWeaponLevelModifier;
+        aircraft.ShieldLevelModifier += ShieldLevelModifier;
+        aircraft.SpecialActionLevelModifier += SpecialActionLevelModifier;
+
+        aircraft.DamageReductionModifier += DamageReductionMultiplier;
+        aircraft.MovementSpeedMultiplier += MovementSpeedMultiplier;
+        aircraft.EvasionInvincibilityTimeMultiplier += EvasionInvincibilityTimeMultiplier;
+        aircraft.EvasionCooldownMultiplier += EvasionCooldownMultiplier;
+        aircraft.EvasionSpeedMultiplierMultiplier += EvasionSpeedMultiplierMultiplier;
+        aircraft.ShieldSizeMultiplier += ShieldSizeMultiplier;
+        aircraft.ShieldChargeRateMultiplier += ShieldChargeRateMultiplier;
+        aircraft.ShieldConsumeRateMultiplier += ShieldConsumeRateMultiplier;
+        aircraft.ShieldCooldownMultiplier += ShieldCooldownMultiplier;
+        aircraft.ShieldSpeedMultiplierMultiplier += ShieldSpeedMultiplierMultiplier;
+        aircraft.WeaponsBulletsMultiplier += WeaponsBulletsMultiplier;
+        aircraft.WeaponsCooldownMultiplier += WeaponsCooldownMultiplier;
+        aircraft.WeaponsThresholdMultiplier += WeaponsThresholdMultiplier;
+
+        aircraft.ProjectilesModifiers.damageMultiplier += ProjectilesDamageMultiplier;
+        aircraft.ProjectilesModifiers.scaleMultiplier += ProjectilesScaleMultiplier;
+        aircraft.ProjectilesModifiers.speedMultiplier += ProjectilesSpeedMultiplier;
+        aircraft.ProjectilesModifiers.durationMultiplier += ProjectilesDurationMultiplier;
+        aircraft.ProjectilesModifiers.rangeMultiplier += ProjectilesRangeMultiplier;
+        aircraft.ProjectilesModifiers.explosionScaleMultiplier += ProjectilesExplosionScaleMultiplier;
+        aircraft.ProjectilesModifiers.explosionTimeMultiplier += ProjectilesExplosionTimeMultiplier;
+        aircraft.ProjectilesModifiers.findRangeMultiplier += ProjectilesFindRangeMultiplier;
+        aircraft.ProjectilesModifiers.rotationSpeedMultiplier += ProjectilesRotationSpeedMultiplier;
+        aircraft.ProjectilesModifiers.selfEffectChanceMultiplier += ProjectilesSelfEffectChanceMultiplier;
+        aircraft.ProjectilesModifiers.targetEffectChanceMultiplier += ProjectilesTargetEffectChanceMultiplier;
+
+        aircraft.SpecialChargeRateMultiplier += SpecialChargeRateMultiplier;
+
+        // Reset here so a Restart call before this point has no lasting effect on the timer.
+        time = 0f;
+
+        //Wait for duration
+        while (time < Duration && isActiveAndEnabled)
+        {
+            time += Time.deltaTime;
+            yield return null;
+        }
+
+        //Destroying particles once finished
+        if (particles != null)
+        {
+            particles.Stop();
+            while (particles.isPlaying)
+            {
+                yield return null;
+            }
+        }
+        // Disabling triggers OnDisable, which reverts the offsets and destroys this object.
+        enabled = false;
+    }
+
+    protected override void RevertEffect()
+    {
+        // Awake found no aircraft, so nothing was added and there is nothing to take back.
+        if (aircraft == null)
+            return;
+
+        // Must mirror the additions field for field; a field added above but not here leaves a
+        // permanent offset.
+        aircraft.BodyLevelModifier -= BodyLevelModifier;
+        aircraft.WingsLevelModifier -= WingsLevelModifier;
+        aircraft.PrimaryWeaponLevelModifier -= PrimaryWeaponLevelModifier;
+        aircraft.SecondaryWeaponLevelModifier -= SecondaryWeaponLevelModifier;
+        aircraft.ShieldLevelModifier -= ShieldLevelModifier;
+        aircraft.SpecialActionLevelModifier -= SpecialActionLevelModifier;
+
+        aircraft.DamageReductionModifier -= DamageReductionMultiplier;
+        aircraft.MovementSpeedMultiplier -= MovementSpeedMultiplier;
+        aircraft.EvasionInvincibilityTimeMultiplier -= EvasionInvincibilityTimeMultiplier;
+        aircraft.EvasionCooldownMultiplier -= EvasionCooldownMultiplier;
+        aircraft.EvasionSpeedMultiplierMultiplier -= EvasionSpeedMultiplierMultiplier;
+        aircraft.ShieldSizeMultiplier -= ShieldSizeMultiplier;
+        aircraft.ShieldChargeRateMultiplier -= ShieldChargeRateMultiplier;
+        aircraft.ShieldConsumeRateMultiplier -= ShieldConsumeRateMultiplier;
+        aircraft.ShieldCooldownMultiplier -= ShieldCooldownMultiplier;
+        aircraft.ShieldSpeedMultiplierMultiplier -= ShieldSpeedMultiplierMultiplier;
+        aircraft.WeaponsBulletsMultiplier -= WeaponsBulletsMultiplier;
+        aircraft.WeaponsCooldownMultiplier -= WeaponsCooldownMultiplier;
+        aircraft.WeaponsThresholdMultiplier -= WeaponsThresholdMultiplier;
+
+        aircraft.ProjectilesModifiers.damageMultiplier -= ProjectilesDamageMultiplier;
+        aircraft.ProjectilesModifiers.scaleMultiplier -= ProjectilesScaleMultiplier;
+        aircraft.ProjectilesModifiers.speedMultiplier -= ProjectilesSpeedMultiplier;
+        aircraft.ProjectilesModifiers.durationMultiplier -= ProjectilesDurationMultiplier;
+        aircraft.ProjectilesModifiers.rangeMultiplier -= ProjectilesRangeMultiplier;
+        aircraft.ProjectilesModifiers.explosionScaleMultiplier -= ProjectilesExplosionScaleMultiplier;
+        aircraft.ProjectilesModifiers.explosionTimeMultiplier -= ProjectilesExplosionTimeMultiplier;
+        aircraft.ProjectilesModifiers.findRangeMultiplier -= ProjectilesFindRangeMultiplier;
+        aircraft.ProjectilesModifiers.rotationSpeedMultiplier -= ProjectilesRotationSpeedMultiplier;
+        aircraft.ProjectilesModifiers.selfEffectChanceMultiplier -= ProjectilesSelfEffectChanceMultiplier;
+        aircraft.ProjectilesModifiers.targetEffectChanceMultiplier -= ProjectilesTargetEffectChanceMultiplier;
+
+        aircraft.SpecialChargeRateMultiplier -= SpecialChargeRateMultiplier;
+    }
+
+    /// <summary>
+    /// Restarts the timer of a running effect at a new level; the stat offsets already added are
+    /// not re-applied.
+    /// </summary>
+    public void Restart(int level)
+    {
+        if (effectCoroutine != null)
+        {
+            time = 0f;
+            Level = level;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// High-score entry; sorts in descending order by score.
+/// </summary>
+[Serializable]
+public class RecordData : IComparable<RecordData>
+{
+    public PilotData Pilot;
+    public string AicraftName;
+    public int Score;
+    public GameDifficulty Difficulty;
+    public int LevelCompleted;
+    public DateAndTime Date;
+
+    public int CompareTo(RecordData other)
+    {
+        return other.Score.CompareTo(Score);
+    }
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+[CreateAssetMenu(menuName = "ScriptableObjects/Aircrafts/SpecialFireFrenzyData")]
+public class SpecialFireFrenzyData : SpecialActionData
+{
+    [SerializeField]
+    private List<ProjectileData> projectiles = new List<ProjectileData>();
+    [SerializeField]
+    private IntParameter projectilesCount;
+    [SerializeField]
+    private FloatParameter fireCooldown;
+
+    [SerializeField]
+    private IntParameter areaOfEffect;
+    public List<ProjectileData> Projectiles
+    {
+        get => projectiles;
+        private set => projectiles = value;
+    }
+
+    /// <summary>
+    /// Only null or objects carrying SpecialFireFrenzy are stored; anything else is silently
+    /// rejected.
+    /// </summary>
+    protected override void SetGameObject(GameObject newGameObject)
+    {
+        if (newGameObject == gameObject)
+            return;
+
+        if (newGameObject == null || newGameObject.GetComponent<SpecialFireFrenzy>())
+            gameObject = newGameObject;
+    }
+    /// <summary>
+    /// At least 10 and at most 60 projectiles are fired, whatever the curve returns.
+    /// </summary>
+    public int ProjectilesCount(int level) => Mathf.Clamp(projectilesCount.ValueAtLevel(level), 10, 60);
+    public float FireCooldown(int level) => Mathf.Clamp(fireCooldown.ValueAtLevel(level), 0.05f, 0.5f);
+    /// <summary>
+    /// Area of effect is clamped to 0..360, matching a full circle.
+    /// </summary>
+    public int AreaOfEffect(int level) => Mathf.Clamp(areaOfEffect.ValueAtLevel(level), 0, 360);
+}
