@@ -655,7 +655,7 @@ public class AdventureMapHandler : MonoBehaviour
                               },
                               RunData.RunModes.Adventure,
                               GameCore.Scenes.AdventureMap);
-        TransitionManager.Instance?.SetNewScene((int)GameCore.Scenes.Gameplay);
+        TransitionManager.Instance?.SetNewScene((int)GameCore.Scenes.GameLevel);
     }
 
     public void CancelSelection()

@@ -29,7 +29,7 @@ public class ChoicePanelManager : MonoBehaviour
     /// Only one, two or three options are supported; any other count leaves the previous buttons in
     /// use, or null on first call.
     /// </summary>
-    public void Display(float scale, LocalizedString message, LocalizedString[] options) {
+    public void Display(float scale, LocalizedString message, params LocalizedString[] options) {
         // Menu input state is saved so it can be restored exactly when the panel closes.
         wasMenuInputEnabled = GameCore.PlayerInput.Menu.enabled;
 

@@ -358,7 +358,7 @@ public class ChooseAircraftHandler : AircraftsNavigator
         RunData runData = GameCore.CurrentRunData;
         // Arcade runs use the whole arcade stage list and return to the main menu.
         runData.InitializeRun(GameCore.ArcadeStages.List, difficulty, AircraftSaveData.CreateFromAircraftData(aircraftData), RunData.RunModes.Arcade, GameCore.Scenes.MainMenu);
-        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.Gameplay);
+        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.GameLevel);
     }
 
     void DifficultyCanceled()
@@ -447,6 +447,6 @@ public class ChooseAircraftHandler : AircraftsNavigator
         GameCore.CurrentPilot.AdventureData = adventureData;
         PilotDataList.Update(GameCore.CurrentPilot);
 
-        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.Adventure);
+        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.AdventureMap);
     }
 }

@@ -34,9 +34,9 @@ public class EnemyInputHandler : AutomatedInputHandler
 
         while (body.transform.position.z > GameCore.PlayAreaEnemyZLimit)
         {
-            // During horizontal flight, movement is sent in the upcoming view, the same way the
+            // During a transition, movement is sent in the upcoming view, the same way the
             // player handler does it.
-            if (GameCore.CurrentFlightMode == GameCore.View.HorizontalFlight)
+            if (GameCore.CurrentFlightMode == GameCore.View.Transitioning)
             {
                 ChangeMovement(GameCore.NextFlightMode, movementDirection, false);
             }

@@ -1,4 +1,4 @@
-using GameCore;
+using static GameCore;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using GameCore;
+using static GameCore;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -82,43 +82,43 @@ public class InventoryHandler : MonoBehaviour
     private void InstantiateItems()
     {
         ShipFamily familyFilter = null;
-        var equipmentSlot = EquipmentSlot.Body;
+        var equipmentSlot = GameCore.EquipmentSlot.Body;
 
         List<AircraftPartData> entries;
 
-        if (equipmentSlot == EquipmentSlot.Body)
+        if (equipmentSlot == GameCore.EquipmentSlot.Body)
         {
             entries = AircraftPartsDB.PartList.FindAll(x =>
                       x is AircraftBodyData &&
                       familyFilter ? x.Family == familyFilter : true);
         }
-        else if (equipmentSlot == EquipmentSlot.Wings)
+        else if (equipmentSlot == GameCore.EquipmentSlot.Wings)
         {
             entries = AircraftPartsDB.PartList.FindAll(x =>
                       x is AircraftWingsData &&
                       familyFilter ? x.Family == familyFilter : true);
         }
-        else if (equipmentSlot == EquipmentSlot.PrimaryWeapon)
+        else if (equipmentSlot == GameCore.EquipmentSlot.PrimaryWeapon)
         {
             entries = AircraftPartsDB.PartList.FindAll(x =>
                       x is AircraftWeaponData &&
                       (x as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Primary &&
                       familyFilter ? x.Family == familyFilter : true);
         }
-        else if (equipmentSlot == EquipmentSlot.SecondaryWeapon)
+        else if (equipmentSlot == GameCore.EquipmentSlot.SecondaryWeapon)
         {
             entries = AircraftPartsDB.PartList.FindAll(x =>
                       x is AircraftWeaponData &&
                      (x as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Secondary &&
                       familyFilter ? x.Family == familyFilter : true);
         }
-        else if (equipmentSlot == EquipmentSlot.Shield)
+        else if (equipmentSlot == GameCore.EquipmentSlot.Shield)
         {
             entries = AircraftPartsDB.PartList.FindAll(x =>
                       x is AircraftShieldData &&
                       familyFilter ? x.Family == familyFilter : true);
         }
-        else if (equipmentSlot == EquipmentSlot.SpecialAction)
+        else if (equipmentSlot == GameCore.EquipmentSlot.SpecialAction)
         {
             entries = AircraftPartsDB.PartList.FindAll(x =>
                       x is SpecialActionData &&

@@ -118,7 +118,7 @@ public class LevelManager : MonoBehaviour
 
         GameObject playerInstance = new(GameCore.CurrentRunData.PlayerAircraft.AircraftName);
         playerInstance.transform.position = playerStartPosition.position;
-        AircraftData playerRef = GameCore.PlayerAircraftData.GetCurrentRunAircraft();
+        GameCore.PlayerAircraftData.GetCurrentRunAircraft();
 
         playerAircraft = GameCore.PlayerAircraftData.Instantiate(playerInstance);
         playerControl = playerInstance.AddComponent<PlayerInputHandler>();
@@ -334,7 +334,7 @@ public class LevelManager : MonoBehaviour
                 // This disables level input while the message shows. The saved actions come back
                 // through LoadLevelActions when the MessagePanelClosed end condition is met.
                 SaveCurrentActiveLevelActions();
-                if (stageEvent.MessageUser == StageEvent.MessageUsers.Pilot)
+                if (stageEvent.MessageUser == StageEvent.MessageUsers.Player)
                 {
                     UIUtilityCanvas.Instance.MessagePanel.Display(
                         GameCore.AvatarListDB.GetAvatarByID(GameCore.CurrentPilot.AvatarID).Icon,
@@ -592,7 +592,7 @@ public class LevelManager : MonoBehaviour
             return false;
         }
 
-        if (wave.StartCondition == StageEvent.StartConditions.None)
+        if (wave.StartCondition == StageEvent.StartConditions.Always)
         {
             return true;
         }
@@ -719,7 +719,7 @@ public class LevelManager : MonoBehaviour
     }
     private Vector3 GetSpawnPosition(SpawnMode spawnMode)
     {
-        if (spawnMode.Mode == SpawnMode.Modes.RandomDistribution)
+        if (spawnMode.Mode == SpawnMode.Modes.Random)
         {
             return GetRandomSpawnPosition();
         }
@@ -861,7 +861,7 @@ public class LevelManager : MonoBehaviour
     {
 
         // Waits until a flight mode is set, so a valid mode is saved into NextFlightMode.
-        while (GameCore.CurrentFlightMode == GameCore.View.None)
+        while (GameCore.CurrentFlightMode == GameCore.View.Transitioning)
         {
             yield return null;
         }

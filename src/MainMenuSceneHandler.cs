@@ -128,7 +128,7 @@ public class MainMenuSceneHandler : MonoBehaviour
             GameCore.Scenes.MainMenu);
 
         // Start the run
-        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.Gameplay);
+        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.GameLevel);
     }
 
     public void NewAdventure()
@@ -168,7 +168,7 @@ public class MainMenuSceneHandler : MonoBehaviour
         // Block the menu navigation
         menuNavigator.enabled = false;
 
-        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.Adventure);
+        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.AdventureMap);
     }
 
     void ChoicePanel_ResponseChosen(int response)
@@ -203,7 +203,7 @@ public class MainMenuSceneHandler : MonoBehaviour
         // Block the menu navigation
         menuNavigator.enabled = false;
 
-        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.Ranking);
+        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.ArcadeRanking);
     }
 
     public void ChangePilot()
@@ -211,7 +211,7 @@ public class MainMenuSceneHandler : MonoBehaviour
         // Block the menu navigation
         menuNavigator.enabled = false;
 
-        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.ChangePilot);
+        TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.PilotMenu);
     }
 
     public void OpenOptions()

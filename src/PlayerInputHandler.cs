@@ -37,7 +37,7 @@ public class PlayerInputHandler : InputHandler
 
         base.Update();
 
-        if (GameCore.CurrentFlightMode != GameCore.View.HorizontalFlight)
+        if (GameCore.CurrentFlightMode != GameCore.View.Transitioning)
         {
             ChangeMovement(GameCore.CurrentFlightMode, movementDirection, CheckBoundaries);
         }

@@ -123,8 +123,8 @@ public class Projectile : MonoBehaviour
 
         aircraft = owner?.GetComponentInParent<Aircraft>();
 
-        // With no FactionSelector above the owner, the shot belongs to RELIC.
-        Faction = owner?.GetComponentInParent<FactionSelector>()?.Faction ?? Faction.RELIC;
+        // With no FactionSelector above the owner, the shot belongs to None.
+        Faction = owner?.GetComponentInParent<FactionSelector>()?.Faction ?? Faction.None;
 
         if(aircraft != null && aircraft.ProjectilesModifiers != null)
         {
@@ -637,7 +637,7 @@ public class Projectile : MonoBehaviour
     /// <summary>
     /// Rejects disabled objects, area markers, UI targets and pickups. Projectile-only shots accept
     /// only live enemy projectiles. Other shots accept only non-projectiles of a different faction,
-    /// and anything with no faction counts as RELIC. A dead shot can still hit things only while it
+    /// and anything with no faction counts as None. A dead shot can still hit things only while it
     /// is exploding.
     /// </summary>
     protected virtual bool IsValidCollision(Collider other, out Faction? otherFaction)
@@ -665,7 +665,7 @@ public class Projectile : MonoBehaviour
             var otherProj = other.gameObject.GetComponentInParent<Projectile>();
 
             var selector = other.gameObject.GetComponentInParent<FactionSelector>();
-            otherFaction = selector?.Faction ?? Faction.RELIC;
+            otherFaction = selector?.Faction ?? Faction.None;
 
             if(otherProj != null || otherFaction == Faction)
                 return false;

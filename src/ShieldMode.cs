@@ -42,7 +42,7 @@ public class ShieldMode : ScriptableObject
                 foreach (var bullet in bullets)
                 {
                     if (bullet.isActiveAndEnabled &&  // 子弹已经开始运动了
-                        bullet.Faction != GameCore.Faction.Enemy && bullet.Faction != GameCore.Faction.Neutral) // 当中有一部分是自己的子弹
+                        bullet.Faction != GameCore.Faction.Enemy && bullet.Faction != GameCore.Faction.None) // 当中有一部分是自己的子弹
                     {
                         if ((enemyBody.transform.position - bullet.transform.position).magnitude <= Range)
                         {

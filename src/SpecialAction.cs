@@ -67,9 +67,9 @@ public abstract class SpecialAction : AircraftPart
 
     private void Activate(GameCore.View view)
     {
-        // A full charge is required unless the input handler ignores charge; a None view or a
+        // A full charge is required unless the input handler ignores charge; a Transitioning view or a
         // special already running also blocks activation.
-        if((!inputHandler.IgnoreSpecialActionCharge && specialChargeValue < 100) || view == GameCore.View.None || isActive)
+        if((!inputHandler.IgnoreSpecialActionCharge && specialChargeValue < 100) || view == GameCore.View.Transitioning || isActive)
         {
             return;
         }

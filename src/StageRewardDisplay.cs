@@ -45,7 +45,7 @@ public class StageRewardDisplay : MonoBehaviour
             else if (reward.AircraftPart is AircraftWingsData) partType = GameCore.StatsDictionary.Wings.GetLocalizedString();
             else if (reward.AircraftPart is AircraftWeaponData)
             {
-                if ((reward.AircraftPart as AircraftWeaponData).Slot == WeaponSlot.Primary) partType = GameCore.StatsDictionary.PrimaryWeapon.GetLocalizedString();
+                if ((reward.AircraftPart as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Primary) partType = GameCore.StatsDictionary.PrimaryWeapon.GetLocalizedString();
                 else partType = GameCore.StatsDictionary.SecondaryWeapon.GetLocalizedString();
             }
             else if (reward.AircraftPart is AircraftShieldData) partType = GameCore.StatsDictionary.Shield.GetLocalizedString();

@@ -1,4 +1,3 @@
-using GameData;
 using System;
 
 public class UIAircraftPartBody : UIAircraftPart

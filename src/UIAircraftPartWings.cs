@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Localization;
-using GameCore;
+using static GameCore;
 
 // ========================================================================================
 public class UIAircraftPartWings : UIAircraftPart

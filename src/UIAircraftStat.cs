@@ -3,7 +3,7 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Components;
 using UnityEngine.UI;
 using TMPro;
-using GameCore;
+using static GameCore;
 
 // ========================================================================================
 public class UIAircraftStat : MonoBehaviour

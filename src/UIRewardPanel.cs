@@ -39,11 +39,11 @@ public class UIRewardPanel : UIPanel
         SpecialSlot.gameObject.SetActive(isSpecial);
 
         // A part matching no known type leaves every slot hidden and fills none.
-        if (isBody) BodySlot.SetSingleData(part as AircraftBodyData);
-        else if (isWings) WingsSlot.SetSingleData(part as AircraftWingsData);
-        else if (isPrimWpn) PrimWpnSlot.SetSingleData(part as AircraftWeaponData);
-        else if (isSecWpn) SecWpnSlot.SetSingleData(part as AircraftWeaponData);
-        else if (isShield) ShieldSlot.SetSingleData(part as AircraftShieldData);
-        else if (isSpecial) SpecialSlot.SetSingleData(part as SpecialActionData);
+        if (isBody) BodySlot.SetSingleData(part as AircraftBodyData, 0);
+        else if (isWings) WingsSlot.SetSingleData(part as AircraftWingsData, 0);
+        else if (isPrimWpn) PrimWpnSlot.SetSingleData(part as AircraftWeaponData, 0);
+        else if (isSecWpn) SecWpnSlot.SetSingleData(part as AircraftWeaponData, 0);
+        else if (isShield) ShieldSlot.SetSingleData(part as AircraftShieldData, 0);
+        else if (isSpecial) SpecialSlot.SetSingleData(part as SpecialActionData, 0);
     }
 }

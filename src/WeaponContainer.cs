@@ -52,7 +52,7 @@ public class WeaponContainer : MonoBehaviour
         float t = 0;
 
         // While a view transition is in progress, the target view is the next one.
-        if(GameCore.CurrentFlightMode == GameCore.View.None)
+        if(GameCore.CurrentFlightMode == GameCore.View.Transitioning)
         {
             if(GameCore.NextFlightMode == GameCore.View.TopView)
             {

@@ -94,9 +94,9 @@ public class WeaponMuzzle : MonoBehaviour
         Quaternion endRotation;
         float elapsedTime = 0f;
 
-        // While in the Game view a transition is under way, so the target pose comes from the view
+        // While a transition is under way, the target pose comes from the view
         // being entered; otherwise from the current view.
-        if (GameCore.CurrentFlightMode == GameCore.View.Game)
+        if (GameCore.CurrentFlightMode == GameCore.View.Transitioning)
         {
             if (GameCore.NextFlightMode == GameCore.View.TopView)
             {

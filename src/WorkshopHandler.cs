@@ -1,4 +1,4 @@
-using GameCore;
+using static GameCore;
 using System;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -46,7 +46,7 @@ public class WorkshopHandler : AircraftsNavigator
 
         // The tour runs only until the pilot's workshop help key is set. Navigation stays locked
         // until the tour chain ends or the player declines it.
-        if (!GameCore.GameCore.CurrentPilot.CheckKey(GameCore.GameCore.PilotEventKeyHelpWorkshop))
+        if (!GameCore.CurrentPilot.CheckKey(GameCore.PilotEventKeyHelpWorkshop))
             StartCoroutine(WorkshopHelp());
         else
             AllowNavigation(true, true);
@@ -57,7 +57,7 @@ public class WorkshopHandler : AircraftsNavigator
         yield return new WaitForSeconds(1.5f);
 
         // Display 1st help message
-        UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_1);
+        UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_1);
         // Each step unsubscribes itself in its handler, so the panel-closed event drives the tour
         // one step at a time without handlers piling up.
         UIUtilityCanvas.Instance.MessagePanel.MessagePanelClosed += EventHelpMessage1PanelClosed;
@@ -75,8 +75,8 @@ public class WorkshopHandler : AircraftsNavigator
     {
         // Display choice
         AllowNavigation(false, true);
-		UIUtilityCanvas.Instance.ChoicePanel.Display(1, GameCore.GameCore.ChoiceDictionary.WorkshopHelpRequest, 
-				new LocalizedString[]{ GameCore.GameCore.ChoiceDictionary.OptionYes, GameCore.GameCore.ChoiceDictionary.OptionNo });
+		UIUtilityCanvas.Instance.ChoicePanel.Display(1, GameCore.ChoiceDictionary.WorkshopHelpRequest, 
+				new LocalizedString[]{ GameCore.ChoiceDictionary.OptionYes, GameCore.ChoiceDictionary.OptionNo });
 		UIUtilityCanvas.Instance.ChoicePanel.ResponseChosen += HelpResponseChosen;
 	}
 
@@ -85,10 +85,10 @@ public class WorkshopHandler : AircraftsNavigator
         UIUtilityCanvas.Instance.ChoicePanel.ResponseChosen -= HelpResponseChosen;
 
         // Store key
-        if (!GameCore.GameCore.CurrentPilot.CheckKey(GameCore.GameCore.PilotEventKeyHelpWorkshop))
+        if (!GameCore.CurrentPilot.CheckKey(GameCore.PilotEventKeyHelpWorkshop))
         {
-            GameCore.GameCore.CurrentPilot.EventKeys[GameCore.GameCore.PilotEventKeyHelpWorkshop] = true;
-            PilotDataList.Update(GameCore.GameCore.CurrentPilot);
+            GameCore.CurrentPilot.EventKeys[GameCore.PilotEventKeyHelpWorkshop] = true;
+            PilotDataList.Update(GameCore.CurrentPilot);
         }
 
         // 0 - Yes, 1 - No
@@ -100,7 +100,7 @@ public class WorkshopHandler : AircraftsNavigator
 
     private void Help_Workshop()
     {
-		UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_2);
+		UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_2);
 		UIUtilityCanvas.Instance.MessagePanel.MessagePanelClosed += Help_Edit;
     }
 
@@ -115,7 +115,7 @@ public class WorkshopHandler : AircraftsNavigator
         // change the aircraft or be closed by Cancel.
         EditAircraft(false);
 
-		UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_3);
+		UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_3);
 		UIUtilityCanvas.Instance.MessagePanel.MessagePanelClosed += Help_Final;
     }
 
@@ -128,7 +128,7 @@ public class WorkshopHandler : AircraftsNavigator
         foreach (UnityEngine.UI.Selectable s in slotsNavigator.GetComponentsInChildren<UnityEngine.UI.Selectable>())
             s.interactable = true;
 
-        UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_4);
+        UIUtilityCanvas.Instance.MessagePanel.Display(GameCore.SorakuAvatar.Icon, "Soraku", eventHelpMsgs_4);
         UIUtilityCanvas.Instance.MessagePanel.MessagePanelClosed += Help_End;
     }
 
@@ -148,20 +148,20 @@ public class WorkshopHandler : AircraftsNavigator
         // calls from stacking handlers.
         if (allow)
         {
-            GameCore.GameCore.PlayerInput.Menu.Delete.performed += DeleteAircraft;
-            GameCore.GameCore.PlayerInput.Menu.SetActive.performed += SetActive;
+            GameCore.PlayerInput.Menu.Delete.performed += DeleteAircraft;
+            GameCore.PlayerInput.Menu.SetActive.performed += SetActive;
 
-            UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Delete,
+            UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Delete,
 				UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_DeleteAircraft"), 
                 Restrictions.None);
-			UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.SetActive,
+			UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.SetActive,
 				UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_SetActive"), 
                 Restrictions.None);
         }
         else
         {
-            GameCore.GameCore.PlayerInput.Menu.Delete.performed -= DeleteAircraft;
-            GameCore.GameCore.PlayerInput.Menu.SetActive.performed -= SetActive;
+            GameCore.PlayerInput.Menu.Delete.performed -= DeleteAircraft;
+            GameCore.PlayerInput.Menu.SetActive.performed -= SetActive;
         }
     }
 
@@ -171,7 +171,7 @@ public class WorkshopHandler : AircraftsNavigator
     {
         // Creates one data instance per saved slot, including empty ones, so indices line up with
         // AdventureData.Aircrafts.
-        AircraftData[] d = new AircraftData[GameCore.GameCore.CurrentPilot.AdventureData.Aircrafts.Count];
+        AircraftData[] d = new AircraftData[GameCore.CurrentPilot.AdventureData.Aircrafts.Count];
         for (int i = 0; i < d.Length; i++)
         {
             AircraftData data = ScriptableObject.CreateInstance<AircraftData>();
@@ -202,7 +202,7 @@ public class WorkshopHandler : AircraftsNavigator
         else
         {
             statsViewer.ShowAllPanels();
-            activeIcon.gameObject.SetActive(GameCore.GameCore.CurrentPilot.AdventureData.SelectedAircraft == selectedAircraftIndex);
+            activeIcon.gameObject.SetActive(GameCore.CurrentPilot.AdventureData.SelectedAircraft == selectedAircraftIndex);
         }
     }
 
@@ -215,7 +215,7 @@ public class WorkshopHandler : AircraftsNavigator
     protected override void StopSimulation()
     {
         base.StopSimulation();
-        activeIcon.gameObject.SetActive(GameCore.GameCore.CurrentPilot.AdventureData.SelectedAircraft == selectedAircraftIndex);
+        activeIcon.gameObject.SetActive(GameCore.CurrentPilot.AdventureData.SelectedAircraft == selectedAircraftIndex);
     }
 
     protected override void EmptyAircraftSelected()
@@ -223,9 +223,9 @@ public class WorkshopHandler : AircraftsNavigator
         // If no family matches StartingFamily, sf stays null and the new aircraft gets no family.
         ShipFamily sf = null;
 
-        foreach (var family in GameCore.GameCore.AircraftFamilyDB.List)
+        foreach (var family in GameCore.AircraftFamilyDB.List)
         {
-            if (family.ID == GameCore.GameCore.CurrentPilot.AdventureData.StartingFamily)
+            if (family.ID == GameCore.CurrentPilot.AdventureData.StartingFamily)
             {
                 sf = family;
             }
@@ -247,12 +247,12 @@ public class WorkshopHandler : AircraftsNavigator
 
         slotsNavigator.gameObject.SetActive(true);
         slotsNavigator.enabled = true;
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Cancel,
+        GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Confirm,
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Confirm,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Select"), Restrictions.None);
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Info,
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Info,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Upgrade"), Restrictions.None);
     }
 
@@ -274,20 +274,20 @@ public class WorkshopHandler : AircraftsNavigator
             slotsNavigator.EquipmentChanged += EquipmentChanged;
             slotsNavigator.EquipmentSet += EquipmentSet;
             slotsNavigator.EquipmentUpgradeRequest += EquipmentUpgradeRequest;
-            GameCore.GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
+            GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
         }
 
-		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Move,
+		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Move,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_ChangeSlot"), Restrictions.Vertical);
-		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Move,
+		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Move,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_ChangeEquip"), Restrictions.Horizontal);
-		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Cancel,
+		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
-		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Cancel,
+		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
-		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Confirm,
+		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Confirm,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Confirm"), Restrictions.None);
-		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Info,
+		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Info,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Upgrade"), Restrictions.None);
 	}
 
@@ -298,7 +298,7 @@ public class WorkshopHandler : AircraftsNavigator
         if (GetAircraftData(selectedAircraftIndex) == null)
             return;
 
-        GameCore.GameCore.CurrentPilot.AdventureData.SelectedAircraft = selectedAircraftIndex;
+        GameCore.CurrentPilot.AdventureData.SelectedAircraft = selectedAircraftIndex;
         activeIcon.gameObject.SetActive(true);
         AudioManager.Instance.PlaySFX(AudioManager.Instance.ConfirmSFX, 1);
     }
@@ -314,7 +314,7 @@ public class WorkshopHandler : AircraftsNavigator
         AllowNavigation(false, false);
 
         // The active aircraft can never be deleted; the player only gets an OK notice.
-        if (GameCore.GameCore.CurrentPilot.AdventureData.SelectedAircraft == selectedAircraftIndex)
+        if (GameCore.CurrentPilot.AdventureData.SelectedAircraft == selectedAircraftIndex)
             CannotDeleteAircraft();
         else
             RequestDeleteAircraft();
@@ -322,14 +322,14 @@ public class WorkshopHandler : AircraftsNavigator
 
     protected void CannotDeleteAircraft()
     {
-        UIUtilityCanvas.Instance.ChoicePanel.Display(1, GameCore.GameCore.ChoiceDictionary.DeleteAircraftDenied,
-            new LocalizedString[] { GameCore.GameCore.ChoiceDictionary.OptionOk });
+        UIUtilityCanvas.Instance.ChoicePanel.Display(1, GameCore.ChoiceDictionary.DeleteAircraftDenied,
+            new LocalizedString[] { GameCore.ChoiceDictionary.OptionOk });
         UIUtilityCanvas.Instance.ChoicePanel.ResponseChosen += DeleteAircraftDeniedResponse;
     }
     protected void RequestDeleteAircraft()
     {
-        UIUtilityCanvas.Instance.ChoicePanel.Display(1, GameCore.GameCore.ChoiceDictionary.DeleteAircraftRequest,
-            new LocalizedString[]{ GameCore.GameCore.ChoiceDictionary.OptionYes, GameCore.GameCore.ChoiceDictionary.OptionNo });
+        UIUtilityCanvas.Instance.ChoicePanel.Display(1, GameCore.ChoiceDictionary.DeleteAircraftRequest,
+            new LocalizedString[]{ GameCore.ChoiceDictionary.OptionYes, GameCore.ChoiceDictionary.OptionNo });
         UIUtilityCanvas.Instance.ChoicePanel.ResponseChosen += DeleteAircraftResponse;
     }
 
@@ -340,14 +340,14 @@ public class WorkshopHandler : AircraftsNavigator
         if (response == 0)
         {
             // Update data
-            GameCore.GameCore.CurrentPilot.AdventureData.Aircrafts.RemoveAt(selectedAircraftIndex);
-            GameCore.GameCore.CurrentPilot.AdventureData.Aircrafts.Add(null);
+            GameCore.CurrentPilot.AdventureData.Aircrafts.RemoveAt(selectedAircraftIndex);
+            GameCore.CurrentPilot.AdventureData.Aircrafts.Add(null);
             // The active aircraft cannot be the deleted one, since DeleteAircraft routes that case
             // to CannotDeleteAircraft. If it sat after the deleted slot it moved down one, so the
             // index follows it. Example: with aircraft 1 deleted, an active index of 3 becomes 2.
-            if (GameCore.GameCore.CurrentPilot.AdventureData.SelectedAircraft > selectedAircraftIndex)
-                GameCore.GameCore.CurrentPilot.AdventureData.SelectedAircraft--;
-            PilotDataList.Update(GameCore.GameCore.CurrentPilot);
+            if (GameCore.CurrentPilot.AdventureData.SelectedAircraft > selectedAircraftIndex)
+                GameCore.CurrentPilot.AdventureData.SelectedAircraft--;
+            PilotDataList.Update(GameCore.CurrentPilot);
 
             RefreshAircrafts();
             BackToNavigation();
@@ -368,7 +368,7 @@ public class WorkshopHandler : AircraftsNavigator
     {
         // Removes the Cancel handler that backs out of the family menu before Cancel is bound to
         // closing the editor.
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed -= BackToNavigation;
+        GameCore.PlayerInput.Menu.Cancel.performed -= BackToNavigation;
         aircraftPlaceholder.gameObject.SetActive(false);
         familyMenu.enabled = false;
         familyMenu.gameObject.SetActive(false);
@@ -385,18 +385,18 @@ public class WorkshopHandler : AircraftsNavigator
 
         slotsNavigator.gameObject.SetActive(true);
         slotsNavigator.enabled = true;
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Cancel,
+        GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Confirm,
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Confirm,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Select"), Restrictions.None);
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Info,
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Info,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Upgrade"), Restrictions.None);
     }
 
     private void BackToNavigation(InputAction.CallbackContext obj)
     {
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed -= BackToNavigation;
+        GameCore.PlayerInput.Menu.Cancel.performed -= BackToNavigation;
         familyMenu.enabled = false;
         familyMenu.gameObject.SetActive(false);
         BackToNavigation();
@@ -409,7 +409,7 @@ public class WorkshopHandler : AircraftsNavigator
 
     private void CloseAircraftDetails(InputAction.CallbackContext obj)
     {
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed -= CloseAircraftDetails;
+        GameCore.PlayerInput.Menu.Cancel.performed -= CloseAircraftDetails;
         UIUtilityCanvas.Instance.PromptPanel.Clear();
 
         slotsNavigator.enabled = false;
@@ -420,7 +420,7 @@ public class WorkshopHandler : AircraftsNavigator
         slotsNavigator.EquipmentUpgradeRequest -= EquipmentUpgradeRequest;
 
         // Convert null weapons
-        AircraftBuildData ABdata = GameCore.GameCore.CurrentPilot.AdventureData.Aircrafts[selectedAircraftIndex];
+        AircraftBuildData ABdata = GameCore.CurrentPilot.AdventureData.Aircrafts[selectedAircraftIndex];
         // When the family allows weapon swapping, a secondary equal to the primary is stored as no
         // secondary at level 0, so the build never saves the same weapon twice.
         if (unmodifiedAircraftData.Family.AllowWeaponSwap)
@@ -616,13 +616,13 @@ public class WorkshopHandler : AircraftsNavigator
         slotsNavigator.EquipmentChanged -= EquipmentChanged;
         slotsNavigator.EquipmentSet -= EquipmentSet;
         slotsNavigator.EquipmentUpgradeRequest -= EquipmentUpgradeRequest;
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed -= CloseAircraftDetails;
+        GameCore.PlayerInput.Menu.Cancel.performed -= CloseAircraftDetails;
         UIUtilityCanvas.Instance.PromptPanel.Clear();
 
         // Upgrade panel
         upgradePanel.FillData(part.ItemData, part.ItemLevel);
-        upgradePanel.Display(1, GameCore.GameCore.ChoiceDictionary.UpgradePartRequest, 
-            new LocalizedString[]{ GameCore.GameCore.ChoiceDictionary.OptionYes, GameCore.GameCore.ChoiceDictionary.OptionNo });
+        upgradePanel.Display(1, GameCore.ChoiceDictionary.UpgradePartRequest, 
+            new LocalizedString[]{ GameCore.ChoiceDictionary.OptionYes, GameCore.ChoiceDictionary.OptionNo });
         upgradePanel.ResponseChosen += UpgradePartResponse;
     }
 
@@ -634,10 +634,10 @@ public class WorkshopHandler : AircraftsNavigator
         if (response == 0)
         {
             // Decrease cost
-            GameCore.GameCore.CurrentPilot.AdventureData.Score -= upgradingItem.ItemData.Family.GetLevelUpCostAtLevel(upgradingItem.ItemLevel);
+            GameCore.CurrentPilot.AdventureData.Score -= upgradingItem.ItemData.Family.GetLevelUpCostAtLevel(upgradingItem.ItemLevel);
 
             // Upgrade part level
-            GameCore.GameCore.CurrentPilot.AdventureData.InventoryItems.Find(x => x.AircraftPartID == upgradingItem.ItemData.ID).Level++;
+            GameCore.CurrentPilot.AdventureData.InventoryItems.Find(x => x.AircraftPartID == upgradingItem.ItemData.ID).Level++;
             // The menu item's level is raised as well, so the refill and EquipmentChangedForAll
             // see the new value.
             upgradingItem.ItemLevel++;
@@ -655,7 +655,7 @@ public class WorkshopHandler : AircraftsNavigator
             AudioManager.Instance?.PlaySFX(AudioManager.Instance.PlayerHealSFX, 1);
 
             // Save
-            PilotDataList.Update(GameCore.GameCore.CurrentPilot);
+            PilotDataList.Update(GameCore.CurrentPilot);
         }
         // Back to menus
         slotsNavigator.EquipmentChanged += EquipmentChanged;
@@ -664,12 +664,12 @@ public class WorkshopHandler : AircraftsNavigator
         slotsNavigator.Fill(currentAircraft, true);
         slotsNavigator.gameObject.SetActive(true);
         slotsNavigator.enabled = true;
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Cancel,
+        GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Confirm,
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Confirm,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Select"), Restrictions.None);
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Info,
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Info,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Upgrade"), Restrictions.None);
     }
 
@@ -686,17 +686,17 @@ public class WorkshopHandler : AircraftsNavigator
     {
         // Leaves the item menu and hands Cancel back to closing the aircraft editor, so one Cancel
         // press does not do both.
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed -= ReturnToEditMenu;
+        GameCore.PlayerInput.Menu.Cancel.performed -= ReturnToEditMenu;
 
         itemMenuNavigator.enabled = false;
         itemMenuNavigator.gameObject.SetActive(false);
         UIUtilityCanvas.Instance.PromptPanel.Clear();
 
         slotsNavigator.enabled = true;
-        GameCore.GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Cancel,
+        GameCore.PlayerInput.Menu.Cancel.performed += CloseAircraftDetails;
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
-        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.GameCore.PlayerInput.Menu.Confirm,
+        UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Confirm,
             UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Select"), Restrictions.None);
     }
 }

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows an avatar's icon; with no avatar the image is hidden.
+/// </summary>
+public class UIAvatar : MonoBehaviour
+{
+    [SerializeField] private Image avatarImage;
+
+    public void Initialize(Avatar avatar)
+    {
+        if (avatarImage == null)
+        {
+            return;
+        }
+
+        avatarImage.sprite = avatar != null ? avatar.Icon : null;
+        avatarImage.enabled = avatar != null;
+    }
+}

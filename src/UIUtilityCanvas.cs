@@ -1,0 +1,38 @@
+using UnityEngine;
+
+/// <summary>
+/// The canvas of the overlays every scene shares: input prompts, messages, choices and options.
+/// It must be a root object. The first one is kept across scene loads; a copy in a scene loaded
+/// later removes itself.
+/// </summary>
+public class UIUtilityCanvas : MonoBehaviour
+{
+    [SerializeField] private UIPromptPanel promptPanel;
+    [SerializeField] private MessagePanelManager messagePanel;
+    [SerializeField] private ChoicePanelManager choicePanel;
+    [SerializeField] private OptionsPanel optionsPanel;
+
+    /// <summary>
+    /// Set in Awake, so scene scripts can use it from their own Awake and Start.
+    /// </summary>
+    public static UIUtilityCanvas Instance { get; private set; }
+
+    public UIPromptPanel PromptPanel => promptPanel;
+    public MessagePanelManager MessagePanel => messagePanel;
+    public ChoicePanelManager ChoicePanel => choicePanel;
+    public OptionsPanel OptionsPanel => optionsPanel;
+
+    private void Awake()
+    {
+        if (Instance != null && Instance != this)
+        {
+            // Deactivated first so the copy's panels never start.
+            gameObject.SetActive(false);
+            Destroy(gameObject);
+            return;
+        }
+
+        Instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+}

@@ -1,0 +1,123 @@
+// Stand-in for Unity's serialization (Resources: assets and prefabs read from Assets/Resources/<path>.json): only what the game calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly object gate = new object();
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static readonly Dictionary<Object, string> paths = new Dictionary<Object, string>(ReferenceEqualityComparer.Instance);
+        static readonly Dictionary<(Type, string), Object> placeholders = new Dictionary<(Type, string), Object>();
+        static string root;
+
+        /// <summary>The Assets folder: beside the build output, else the nearest one up from the current directory.</summary>
+        internal static string AssetsRoot
+        {
+            get
+            {
+                if (root != null) return root;
+                var beside = Path.Combine(AppContext.BaseDirectory, "Assets");
+                if (Directory.Exists(beside)) return root = beside;
+                for (var d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
+                    if (Directory.Exists(Path.Combine(d.FullName, "Assets", "Resources"))) return root = Path.Combine(d.FullName, "Assets");
+                return beside;
+            }
+        }
+
+        internal static void ClearCache()
+        {
+            lock (gate) { cache.Clear(); paths.Clear(); placeholders.Clear(); root = null; }
+        }
+
+        /// <summary>The Resources path an asset was loaded from (a prefab's component: its prefab's), or null.</summary>
+        internal static string PathOf(Object asset)
+        {
+            if (asset is null) return null;
+            lock (gate)
+            {
+                if (paths.TryGetValue(asset, out var p)) return p;
+                return asset is Component c && c.gameObject is GameObject g && paths.TryGetValue(g.transform.root.gameObject, out p) ? p : null;
+            }
+        }
+
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type systemTypeInstance) => Resolve(path, systemTypeInstance ?? typeof(Object));
+
+        /// <summary>The asset at a Resources path as the given type; with no file, a placeholder for art types.</summary>
+        internal static Object Resolve(string path, Type type)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            var o = LoadAsset(path, type);
+            if (o is null && IsArt(type)) return Placeholder(type, path);
+            if (o is null) Serializer.Warn($"no asset Assets/Resources/{path}.json for a {type.Name}");
+            return Fit(o, type);
+        }
+
+        /// <summary>The object as the type asked for: itself, the component of a prefab, or a component's GameObject.</summary>
+        internal static Object Fit(Object o, Type type)
+        {
+            if (o is null) return null;
+            if (type.IsInstanceOfType(o)) return o;
+            if (o is GameObject g && typeof(Component).IsAssignableFrom(type))
+                return g.GetComponent(type) ?? g.GetComponentsInChildren<Component>(true).FirstOrDefault(type.IsInstanceOfType);
+            if (o is Component c && type == typeof(GameObject)) return c.gameObject;
+            return null;
+        }
+
+        static Object LoadAsset(string path, Type type)
+        {
+            lock (gate)
+            {
+                if (cache.TryGetValue(path, out var o)) return o;
+                var file = Path.Combine(AssetsRoot, "Resources", path + ".json");
+                if (!File.Exists(file)) return null;
+                var name = Path.GetFileName(path);
+                try
+                {
+                    using var doc = JsonDocument.Parse(File.ReadAllText(file), Serializer.JsonOptions);
+                    var j = doc.RootElement;
+                    if (j.ValueKind != JsonValueKind.Object) return null;
+                    var typeName = j.TryGetProperty("$type", out var tn) && tn.ValueKind == JsonValueKind.String ? tn.GetString() : null;
+                    bool prefab = typeName == "GameObject" || typeName == null && (typeof(Component).IsAssignableFrom(type) || type.IsAssignableFrom(typeof(GameObject))
+                        || j.TryGetProperty("components", out _) || j.TryGetProperty("children", out _) || j.TryGetProperty("$prefab", out _));
+                    if (prefab) return Serializer.LoadPrefab(j, name, file, go => Register(path, go));
+                    var t = typeName == null ? type : Serializer.FindType(typeName, typeof(Object));
+                    if (t == null || t.IsAbstract || typeof(Component).IsAssignableFrom(t)) { Serializer.Warn($"{file}: unknown asset type \"{typeName}\""); return null; }
+                    if (!((typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : Serializer.New(t)) is Object asset)) return null;
+                    asset.name = name;
+                    Register(path, asset);
+                    Serializer.Fill(asset, j, new Serializer.Ctx { File = file });
+                    return asset;
+                }
+                catch (JsonException ex) { Debug.LogError($"[Serializer] {file}: {ex.Message}"); return null; }
+            }
+        }
+
+        static void Register(string path, Object o) { cache[path] = o; paths[o] = path; }
+
+        // Art the data names but does not ship (sprites, materials, meshes, clips, fonts, TMP sprite assets...).
+        static bool IsArt(Type t) => typeof(Object).IsAssignableFrom(t) && t != typeof(Object) && !typeof(GameObject).IsAssignableFrom(t)
+            && !typeof(Component).IsAssignableFrom(t) && (!typeof(ScriptableObject).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly);
+
+        static Object Placeholder(Type type, string key)
+        {
+            var t = type.IsAbstract ? type.Assembly.GetTypes().FirstOrDefault(x => type.IsAssignableFrom(x) && !x.IsAbstract && x.GetConstructor(Type.EmptyTypes) != null) : type;
+            if (t == null) return null;
+            lock (gate)
+            {
+                if (placeholders.TryGetValue((t, key), out var o)) return o;
+                if (!(Serializer.New(t) is Object p)) return null;
+                p.name = Path.GetFileName(key);
+                placeholders[(t, key)] = p;
+                paths[p] = key;
+                return p;
+            }
+        }
+    }
+}

@@ -1,0 +1,482 @@
+// Stand-in for Unity's serialization (field rules, asset/prefab/scene files): only what the game calls.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.Json;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    internal static partial class Serializer
+    {
+        /// <summary>Returned by a read that leaves the field as it is.</summary>
+        internal static readonly object Skip = new object();
+        internal static readonly JsonDocumentOptions JsonOptions = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
+        const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        static readonly Assembly EngineAsm = typeof(Object).Assembly;
+        static readonly HashSet<Type> CoreBases = new HashSet<Type> { typeof(object), typeof(ValueType), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(GameObject), typeof(Transform), typeof(RectTransform) };
+        static readonly ConcurrentDictionary<Type, FieldInfo[]> serialized = new ConcurrentDictionary<Type, FieldInfo[]>(), copied = new ConcurrentDictionary<Type, FieldInfo[]>();
+        static readonly ConcurrentDictionary<Type, bool> serializable = new ConcurrentDictionary<Type, bool>();
+        static readonly ConcurrentDictionary<(Type, string), Member> members = new ConcurrentDictionary<(Type, string), Member>();
+        static readonly ConcurrentDictionary<(string, Type), Type> types = new ConcurrentDictionary<(string, Type), Type>();
+
+        /// <summary>Unity's rules: public or [SerializeField] instance fields of serializable types, base classes first.</summary>
+        internal static FieldInfo[] SerializedFields(Type t) => serialized.GetOrAdd(t, x => Collect(x, false));
+
+        /// <summary>What Instantiate copies: Unity's rules for the game's classes; for the stand-in's own classes every
+        /// instance field except [NonSerialized] ones and delegates.</summary>
+        internal static FieldInfo[] CopiedFields(Type t) => copied.GetOrAdd(t, x => Collect(x, true));
+
+        static FieldInfo[] Collect(Type t, bool engineAll)
+        {
+            var chain = new List<Type>();
+            for (var b = t; b != null && !CoreBases.Contains(b); b = b.BaseType) chain.Insert(0, b);
+            var r = new List<FieldInfo>();
+            foreach (var b in chain)
+                foreach (var f in b.GetFields(Declared))
+                {
+                    if (f.IsStatic || f.IsLiteral || f.IsNotSerialized) continue;
+                    if (engineAll && b.Assembly == EngineAsm ? !typeof(Delegate).IsAssignableFrom(f.FieldType)
+                        : !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializable(f.FieldType))
+                        r.Add(f);
+                }
+            return r.ToArray();
+        }
+
+        internal static bool IsSerializable(Type t) => serializable.GetOrAdd(t, x =>
+            x.IsArray ? x.GetArrayRank() == 1 && IsElement(x.GetElementType()) : IsList(x) ? IsElement(x.GetGenericArguments()[0]) : IsElement(x));
+
+        static bool IsElement(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+            || !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters && !IsFramework(t) && !typeof(Delegate).IsAssignableFrom(t)
+               && (t.IsValueType && t.Assembly == EngineAsm || t.IsDefined(typeof(SerializableAttribute), false));
+
+        static bool IsFramework(Type t) { var n = t.Assembly.GetName().Name; return t.Assembly == typeof(object).Assembly || n.StartsWith("System") || n == "netstandard" || n == "mscorlib"; }
+        internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+        static object Default(Type t) => t.IsValueType ? Activator.CreateInstance(t) : null;
+
+        /// <summary>A new instance as Unity's deserializer makes it: the parameterless constructor when there is one (no messages).</summary>
+        internal static object New(Type t)
+        {
+            if (t.IsValueType) return Activator.CreateInstance(t);
+            if (t.IsAbstract || t.IsInterface || t == typeof(string)) return null;
+            var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return ctor != null ? ctor.Invoke(null) : typeof(Object).IsAssignableFrom(t) ? null : RuntimeHelpers.GetUninitializedObject(t);
+        }
+
+        internal static void Warn(string message) => Debug.LogWarning("[Serializer] " + message);
+
+        /// <summary>A type by simple or full name, among the loaded assemblies (the game's first).</summary>
+        internal static Type FindType(string name, Type baseType)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            if (types.TryGetValue((name, baseType), out var t)) return t;
+            t = SearchType(name, baseType);
+            if (t == null) { try { Assembly.Load("Game"); } catch (Exception) { } t = SearchType(name, baseType); }
+            if (t != null) types[(name, baseType)] = t;
+            return t;
+        }
+
+        static Type SearchType(string name, Type baseType)
+        {
+            Type best = null;
+            var engineName = EngineAsm.GetName().Name;
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (a != EngineAsm && !a.GetReferencedAssemblies().Any(r => r.Name == engineName)) continue;
+                Type[] all;
+                try { all = a.GetTypes(); } catch (ReflectionTypeLoadException e) { all = e.Types.Where(x => x != null).ToArray(); }
+                foreach (var t in all)
+                    if ((t.Name == name || t.FullName == name) && !t.IsAbstract && baseType.IsAssignableFrom(t) && (best == null || best.Assembly == EngineAsm))
+                        best = t;
+            }
+            return best;
+        }
+
+        /// <summary>A field (or, on the stand-in's own types, a settable property) a data file may set.</summary>
+        internal sealed class Member
+        {
+            public Type Type; public FieldInfo F; public PropertyInfo P;
+            public object Get(object o) => F != null ? F.GetValue(o) : P.GetGetMethod(true) != null ? P.GetValue(o) : null;
+            public void Set(object o, object v) { if (F != null) F.SetValue(o, v); else P.SetValue(o, v); }
+        }
+
+        internal static Member FindMember(Type type, string key) => members.GetOrAdd((type, key), k =>
+        {
+            var (t, n) = k;
+            var fields = CopiedFields(t);
+            var f = fields.LastOrDefault(x => x.Name == n);
+            if (f == null && t.Assembly == EngineAsm)
+            {
+                var p = t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .FirstOrDefault(x => x.Name == n && x.GetIndexParameters().Length == 0 && x.GetSetMethod(true) != null);
+                if (p != null) return new Member { Type = p.PropertyType, P = p };
+                f = fields.LastOrDefault(x => x.Name == "m_" + n || x.Name == "_" + n || x.Name == "<" + n + ">k__BackingField");
+            }
+            return f == null ? null : new Member { Type = f.FieldType, F = f };
+        });
+
+        /// <summary>Per-file state: the objects and components named by "$id".</summary>
+        internal sealed class Ctx
+        {
+            public readonly Dictionary<string, Object> Ids = new Dictionary<string, Object>();
+            public string File;
+        }
+
+        /// <summary>Sets the fields named in a JSON object; absent ones keep their value.</summary>
+        internal static void Fill(object o, JsonElement e, Ctx c, string skip = null)
+        {
+            if (o == null || e.ValueKind != JsonValueKind.Object) return;
+            var t = o.GetType();
+            foreach (var p in e.EnumerateObject())
+            {
+                if (p.Name.StartsWith("$") || p.Name == skip) continue;
+                var m = FindMember(t, p.Name);
+                if (m == null) { if (c != null) Warn($"{t.Name} has no serialized field \"{p.Name}\" ({c.File})"); continue; }
+                var v = Read(p.Value, m.Type, m.Get(o), c);
+                if (v != Skip) m.Set(o, v);
+            }
+        }
+
+        /// <summary>A JSON value as a value of type t (the asset format, which also reads JsonUtility's shapes).</summary>
+        internal static object Read(JsonElement e, Type t, object cur, Ctx c)
+        {
+            var k = e.ValueKind;
+            if (t == typeof(string)) return k == JsonValueKind.String ? e.GetString() : k == JsonValueKind.Null ? null : e.GetRawText();
+            if (t == typeof(bool)) return k == JsonValueKind.True || k == JsonValueKind.Number && e.GetDouble() != 0 || k == JsonValueKind.String && e.GetString().ToLowerInvariant() is "true" or "1";
+            if (t.IsEnum)
+            {
+                if (k == JsonValueKind.Number) return Enum.ToObject(t, Long(e));
+                return k == JsonValueKind.String && Enum.TryParse(t, e.GetString(), true, out var en) ? en : Skip;
+            }
+            if (t.IsPrimitive) return Number(e, t);
+            if (t == typeof(Vector2)) return new Vector2(F(e, 0, "x"), F(e, 1, "y"));
+            if (t == typeof(Vector3)) return new Vector3(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"));
+            if (t == typeof(Vector4)) return new Vector4(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"), F(e, 3, "w"));
+            if (t == typeof(Quaternion))
+                return k == JsonValueKind.Array && e.GetArrayLength() == 3 ? Quaternion.Euler(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"))
+                    : new Quaternion(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"), F(e, 3, "w", 1));
+            if (t == typeof(Color)) return k == JsonValueKind.String ? Hex(e.GetString()) : new Color(F(e, 0, "r"), F(e, 1, "g"), F(e, 2, "b"), F(e, 3, "a", 1));
+            if (t == typeof(Rect)) return new Rect(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "width"), F(e, 3, "height"));
+            if (t == typeof(Bounds))
+            {
+                if (k == JsonValueKind.Array) return new Bounds(new Vector3(F(e, 0, ""), F(e, 1, ""), F(e, 2, "")), new Vector3(F(e, 3, ""), F(e, 4, ""), F(e, 5, "")));
+                if (k != JsonValueKind.Object) return Skip;
+                var center = e.TryGetProperty("center", out var ce) || e.TryGetProperty("m_Center", out ce) ? (Vector3)Read(ce, typeof(Vector3), null, c) : Vector3.zero;
+                var size = e.TryGetProperty("size", out var se) ? (Vector3)Read(se, typeof(Vector3), null, c)
+                    : e.TryGetProperty("m_Extent", out se) ? (Vector3)Read(se, typeof(Vector3), null, c) * 2 : Vector3.zero;
+                return new Bounds(center, size);
+            }
+            if (typeof(Object).IsAssignableFrom(t)) return ReadRef(e, t, c);
+            if (typeof(UnityEventBase).IsAssignableFrom(t)) return ReadEvent(e, t, cur, c);
+            if (t.IsArray || IsList(t))
+            {
+                var et = ElementType(t);
+                var items = new List<object>();
+                if (k == JsonValueKind.Array)
+                    foreach (var x in e.EnumerateArray()) { var v = Read(x, et, null, c); items.Add(v == Skip ? Default(et) : v); }
+                if (t.IsArray)
+                {
+                    var a = Array.CreateInstance(et, items.Count);
+                    for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
+                    return a;
+                }
+                var list = (IList)Activator.CreateInstance(t);
+                foreach (var v in items) list.Add(v);
+                return list;
+            }
+            if (t == typeof(object)) return k == JsonValueKind.String ? e.GetString() : k == JsonValueKind.Number ? e.GetDouble() : k == JsonValueKind.True ? true : k == JsonValueKind.False ? false : Skip;
+            if (k == JsonValueKind.Null) return IsElement(t) ? New(t) : t.IsValueType ? Default(t) : null;
+            if (k == JsonValueKind.Object && !IsPair(e, t)) { var o = cur ?? New(t); Fill(o, e, c); return o ?? Skip; }
+            if (k == JsonValueKind.Array && t.IsValueType)
+            {
+                var o = New(t); var fs = CopiedFields(t); int i = 0;
+                foreach (var x in e.EnumerateArray()) { if (i >= fs.Length) break; var v = Read(x, fs[i].FieldType, null, c); if (v != Skip) fs[i].SetValue(o, v); i++; }
+                return o;
+            }
+            return FromScalar(e, t);
+        }
+
+        static long Long(JsonElement e) => e.TryGetInt64(out var l) ? l : (long)Math.Round(e.GetDouble());
+
+        static object Number(JsonElement e, Type t)
+        {
+            double d;
+            if (e.ValueKind == JsonValueKind.Number) d = e.GetDouble();
+            else if (e.ValueKind == JsonValueKind.True || e.ValueKind == JsonValueKind.False) d = e.ValueKind == JsonValueKind.True ? 1 : 0;
+            else if (e.ValueKind == JsonValueKind.String && t == typeof(char)) return e.GetString().FirstOrDefault();
+            else if (e.ValueKind != JsonValueKind.String || !double.TryParse(e.GetString(), NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return Skip;
+            if (t == typeof(float)) return (float)d;
+            if (t == typeof(double)) return d;
+            if (t == typeof(char)) return (char)d;
+            if (t == typeof(ulong)) return e.ValueKind == JsonValueKind.Number && e.TryGetUInt64(out var u) ? u : (ulong)d;
+            var l = e.ValueKind == JsonValueKind.Number && e.TryGetInt64(out var n) ? n : (long)Math.Round(d);
+            return System.Convert.ChangeType(l, t, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Component i of an array, or the named property of an object, or a single number for all.</summary>
+        static float F(JsonElement e, int i, string name, float def = 0)
+        {
+            JsonElement x = e;
+            if (e.ValueKind == JsonValueKind.Array) { if (i >= e.GetArrayLength()) return def; x = e[i]; }
+            else if (e.ValueKind == JsonValueKind.Object && !e.TryGetProperty(name, out x)) return def;
+            return x.ValueKind == JsonValueKind.Number ? (float)x.GetDouble() : def;
+        }
+
+        static Color Hex(string s)
+        {
+            s = s.TrimStart('#');
+            float P(int i) => i + 2 <= s.Length && int.TryParse(s.Substring(i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v) ? v / 255f : 1f;
+            return new Color(P(0), P(2), P(4), P(6));
+        }
+
+        static string Str(JsonElement e, string name) =>
+            e.ValueKind == JsonValueKind.Object && e.TryGetProperty(name, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
+
+        static bool IsPair(JsonElement e, Type t) => e.ValueKind == JsonValueKind.Object && e.TryGetProperty("table", out _) && FindMember(t, "table") == null;
+
+        /// <summary>A class from a plain value: an implicit conversion (TableReference from a string), a two-part
+        /// "Table/Entry" or {"table","entry"} (LocalizedString), a one-value constructor, or its "value" field.</summary>
+        static object FromScalar(JsonElement e, Type t)
+        {
+            var s = e.ValueKind == JsonValueKind.String ? e.GetString() : null;
+            if (s != null && Implicit(t, s) is var iv && iv != Skip) return iv;
+            if (IsPair(e, t) || s != null && s.Contains('/'))
+            {
+                string a = s == null ? Str(e, "table") : s.Substring(0, s.IndexOf('/')), b = s == null ? Str(e, "entry") : s.Substring(s.IndexOf('/') + 1);
+                foreach (var ctor in t.GetConstructors())
+                {
+                    var ps = ctor.GetParameters();
+                    if (ps.Length == 2 && FromString(a, ps[0].ParameterType) is var x && x != Skip && FromString(b, ps[1].ParameterType) is var y && y != Skip)
+                        return ctor.Invoke(new[] { x, y });
+                }
+                var o = New(t);
+                if (SetFromString(o, "TableReference", a) | SetFromString(o, "TableEntryReference", b)) return o;
+            }
+            if (e.ValueKind != JsonValueKind.Object && e.ValueKind != JsonValueKind.Array)
+                foreach (var ctor in t.GetConstructors())
+                {
+                    var ps = ctor.GetParameters();
+                    if (ps.Length == 0 || ps.Skip(1).Any(p => !p.HasDefaultValue) || !(ps[0].ParameterType.IsPrimitive || ps[0].ParameterType == typeof(string))) continue;
+                    var x = Read(e, ps[0].ParameterType, null, null);
+                    if (x == Skip) continue;
+                    return ctor.Invoke(ps.Select((p, i) => i == 0 ? x : p.DefaultValue).ToArray());
+                }
+            var d = New(t);
+            var m = d == null ? null : FindMember(t, "value");
+            if (m != null && Read(e, m.Type, null, null) is var mv && mv != Skip) m.Set(d, mv);
+            return d ?? Skip;
+        }
+
+        static bool SetFromString(object o, string member, string s)
+        {
+            var m = o == null ? null : FindMember(o.GetType(), member);
+            var v = m == null ? Skip : FromString(s, m.Type);
+            if (v != Skip) m.Set(o, v);
+            return v != Skip;
+        }
+
+        static object FromString(string s, Type t) => t == typeof(string) ? s : Implicit(t, s);
+
+        static object Implicit(Type t, object v)
+        {
+            var m = t.GetMethods(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(x => x.Name == "op_Implicit" && x.ReturnType == t && x.GetParameters()[0].ParameterType == v.GetType());
+            return m == null ? Skip : m.Invoke(null, new[] { v });
+        }
+
+        /// <summary>An Object reference: "#id" in this file, an asset path or art name, JsonUtility's
+        /// {"instanceID":n,"asset":path}, or {"name":..,<fields>} for a placeholder with state (AudioClip length).</summary>
+        static object ReadRef(JsonElement e, Type t, Ctx c)
+        {
+            if (e.ValueKind == JsonValueKind.String)
+            {
+                var s = e.GetString();
+                if (s.Length == 0) return null;
+                if (s[0] != '#') return Resources.Resolve(s, t);
+                if (c != null && c.Ids.TryGetValue(s.Substring(1), out var o)) return Resources.Fit(o, t);
+                Warn($"no \"$id\":\"{s.Substring(1)}\" for a {t.Name} in {c?.File}");
+                return null;
+            }
+            if (e.ValueKind != JsonValueKind.Object) return null;
+            if (e.TryGetProperty("asset", out var a) && a.ValueKind == JsonValueKind.String) return Resources.Resolve(a.GetString(), t);
+            if (e.TryGetProperty("instanceID", out var id) && id.ValueKind == JsonValueKind.Number) return Resources.Fit(JsonUtility.Find(id.GetInt32()), t);
+            var name = Str(e, "name");
+            if (name == null) return null;
+            var p = Resources.Resolve(name, t);
+            Fill(p, e, c, "name");
+            return p;
+        }
+
+        /// <summary>Persistent calls: [{"target":"#id","method":"M","arg":value}], replacing those already there.</summary>
+        static object ReadEvent(JsonElement e, Type t, object cur, Ctx c)
+        {
+            var ev = (UnityEventBase)(cur ?? New(t));
+            if (ev == null || e.ValueKind != JsonValueKind.Array) return ev ?? Skip;
+            ev.persistentCalls.Clear();
+            foreach (var call in e.EnumerateArray())
+            {
+                var target = call.TryGetProperty("target", out var tj) ? ReadRef(tj, typeof(Object), c) as Object : null;
+                var method = Str(call, "method");
+                bool has = call.TryGetProperty("arg", out var aj);
+                object arg = null;
+                if (has)
+                {
+                    var pt = target == null ? null : ParameterType(target, method);
+                    arg = Read(aj, pt ?? typeof(object), null, c);
+                    if (arg == Skip) arg = null;
+                }
+                if (target == null) Warn($"persistent call \"{method}\" has no target ({c?.File})");
+                ev.persistentCalls.Add(new UnityEventBase.PersistentCall { target = target, method = method, arg = arg, hasArg = has });
+            }
+            return ev;
+        }
+
+        static Type ParameterType(Object target, string method)
+        {
+            var candidates = target is GameObject g ? new object[] { g }.Concat(g.GetComponents<Component>()) : new object[] { target };
+            foreach (var o in candidates)
+            {
+                var m = o.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == 1);
+                if (m != null) return m.GetParameters()[0].ParameterType;
+            }
+            return null;
+        }
+
+        // ---- prefabs and scene layouts ----
+
+        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "name", "$id", "$prefab", "active", "tag", "layer", "pos", "rot", "scale", "rect", "components", "children" };
+
+        sealed class Node
+        {
+            public JsonElement J; public GameObject Go; public bool Instance;
+            public readonly List<(Component comp, JsonElement j)> Comps = new List<(Component, JsonElement)>();
+            public readonly List<Node> Kids = new List<Node>();
+        }
+
+        /// <summary>The dormant roots of a scene layout (Assets/Scenes/&lt;idx&gt;_&lt;Name&gt;.json, a path, or a scene name).</summary>
+        internal static List<GameObject> LoadLayout(string file)
+        {
+            var roots = new List<GameObject>();
+            var path = LayoutPath(file);
+            if (path == null) { Warn($"no scene layout \"{file}\""); return roots; }
+            try
+            {
+                using var doc = JsonDocument.Parse(File.ReadAllText(path), JsonOptions);
+                var c = new Ctx { File = path };
+                var root = doc.RootElement;
+                var objs = root.ValueKind == JsonValueKind.Array ? root : root.TryGetProperty("objects", out var o) ? o : default;
+                if (objs.ValueKind != JsonValueKind.Array) return roots;
+                var nodes = objs.EnumerateArray().Where(j => j.ValueKind == JsonValueKind.Object).Select(j => Build(j, null, c)).ToList();
+                foreach (var n in nodes) Apply(n, c);
+                roots.AddRange(nodes.Select(n => n.Go));
+            }
+            catch (JsonException ex) { Debug.LogError($"[Serializer] {path}: {ex.Message}"); }
+            return roots;
+        }
+
+        static string LayoutPath(string file)
+        {
+            if (string.IsNullOrEmpty(file)) return null;
+            if (File.Exists(file)) return file;
+            var dir = Path.Combine(Resources.AssetsRoot, "Scenes");
+            if (!Directory.Exists(dir)) return null;
+            var name = Path.GetFileNameWithoutExtension(file);
+            var p = Path.Combine(dir, name + ".json");
+            if (File.Exists(p)) return p;
+            return Directory.GetFiles(dir, "*.json").OrderBy(x => x, StringComparer.Ordinal)
+                .FirstOrDefault(x => { var n = Path.GetFileNameWithoutExtension(x); return n.Substring(n.IndexOf('_') + 1) == name; });
+        }
+
+        /// <summary>A dormant GameObject read from a prefab file (the caller registers it before its fields are read).</summary>
+        internal static GameObject LoadPrefab(JsonElement j, string name, string file, Action<GameObject> register)
+        {
+            var c = new Ctx { File = file };
+            var n = Build(j, null, c);
+            if (!j.TryGetProperty("name", out _)) n.Go.name = name;
+            register(n.Go);
+            Apply(n, c);
+            return n.Go;
+        }
+
+        /// <summary>First pass: the objects and components, their ids, no field values yet.</summary>
+        static Node Build(JsonElement j, Transform parent, Ctx c)
+        {
+            var n = new Node { J = j };
+            foreach (var p in j.EnumerateObject())
+                if (!ObjectKeys.Contains(p.Name)) Warn($"unknown GameObject key \"{p.Name}\" ({c.File})");
+            var prefabPath = Str(j, "$prefab");
+            if (prefabPath != null)
+            {
+                var prefab = Resources.Load(prefabPath, typeof(GameObject)) as GameObject;
+                if (prefab == null) Warn($"no prefab \"{prefabPath}\" ({c.File})");
+                n.Go = prefab != null ? (GameObject)Clone(prefab) : GameObject.CreateDormant(Path.GetFileName(prefabPath));
+                n.Instance = true;
+            }
+            else n.Go = GameObject.CreateDormant(Str(j, "name") ?? "GameObject");
+            var go = n.Go;
+            if (j.TryGetProperty("rect", out _)) go.MakeRectTransform();
+            if (parent != null) go.transform.SetParent(parent, false);
+            if (Str(j, "$id") is string id) c.Ids[id] = go;
+            var claimed = new HashSet<Component>(ReferenceEqualityComparer.Instance);
+            if (j.TryGetProperty("components", out var comps) && comps.ValueKind == JsonValueKind.Array)
+                foreach (var cj in comps.EnumerateArray().Where(x => x.ValueKind == JsonValueKind.Object))
+                {
+                    var typeName = Str(cj, "$type");
+                    var type = FindType(typeName, typeof(Component));
+                    if (type == null) { Warn($"unknown component type \"{typeName}\" ({c.File})"); continue; }
+                    Component comp = typeof(Transform).IsAssignableFrom(type) ? (type == typeof(RectTransform) ? go.MakeRectTransform() : go.transform)
+                        : n.Instance ? go.GetComponents<Component>().FirstOrDefault(x => x.GetType() == type && !claimed.Contains(x)) : null;
+                    comp ??= go.AddComponentDormant(type);
+                    claimed.Add(comp);
+                    if (Str(cj, "$id") is string cid) c.Ids[cid] = comp;
+                    n.Comps.Add((comp, cj));
+                }
+            if (j.TryGetProperty("children", out var kids) && kids.ValueKind == JsonValueKind.Array)
+                foreach (var kj in kids.EnumerateArray()) if (kj.ValueKind == JsonValueKind.Object) n.Kids.Add(Build(kj, go.transform, c));
+            return n;
+        }
+
+        /// <summary>Second pass: object state, transform and component fields ("#id" references all exist now).</summary>
+        static void Apply(Node n, Ctx c)
+        {
+            var j = n.J; var go = n.Go; var tr = go.transform;
+            if (n.Instance && Str(j, "name") is string name) go.name = name;
+            if (Str(j, "tag") is string tag) go.tag = tag;
+            if (j.TryGetProperty("layer", out var layer) && layer.ValueKind == JsonValueKind.Number) go.layer = layer.GetInt32();
+            if (j.TryGetProperty("pos", out var pos)) tr.localPosition = (Vector3)Read(pos, typeof(Vector3), null, c);
+            if (j.TryGetProperty("rot", out var rot)) tr.localRotation = (Quaternion)Read(rot, typeof(Quaternion), null, c);
+            if (j.TryGetProperty("scale", out var scale)) tr.localScale = (Vector3)Read(scale, typeof(Vector3), null, c);
+            if (j.TryGetProperty("rect", out var rect) && tr is RectTransform rt && rect.ValueKind == JsonValueKind.Object)
+            {
+                Vector2 V(string key, Vector2 def) => rect.TryGetProperty(key, out var v) ? (Vector2)Read(v, typeof(Vector2), null, c) : def;
+                rt.anchorMin = V("anchorMin", rt.anchorMin); rt.anchorMax = V("anchorMax", rt.anchorMax);
+                rt.pivot = V("pivot", rt.pivot); rt.sizeDelta = V("size", rt.sizeDelta); rt.anchoredPosition = V("anchored", rt.anchoredPosition);
+            }
+            foreach (var (comp, cj) in n.Comps)
+            {
+                if (cj.TryGetProperty("enabled", out var en) && (en.ValueKind == JsonValueKind.True || en.ValueKind == JsonValueKind.False))
+                    SetEnabled(comp, en.ValueKind == JsonValueKind.True);
+                Fill(comp, cj, c, "enabled");
+            }
+            foreach (var k in n.Kids) Apply(k, c);
+            if (j.TryGetProperty("active", out var act) && (act.ValueKind == JsonValueKind.True || act.ValueKind == JsonValueKind.False))
+                go.SetActive(act.ValueKind == JsonValueKind.True);
+        }
+
+        static PropertyInfo EnabledProperty(Type t) => t.GetProperties(BindingFlags.Instance | BindingFlags.Public)
+            .FirstOrDefault(p => p.Name == "enabled" && p.PropertyType == typeof(bool) && p.CanRead && p.CanWrite);
+
+        static void SetEnabled(Component comp, bool value)
+        {
+            if (comp is Behaviour b) b.enabled = value;
+            else EnabledProperty(comp.GetType())?.SetValue(comp, value);
+        }
+    }
+}
