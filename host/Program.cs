@@ -22,7 +22,8 @@ static class Program
             string arg = parts.Length > 1 ? parts[1] : "";
             switch (parts[0])
             {
-                case "press": Keyboard.current.Press(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)); EngineHost.Frame(); break;
+                // Down for one frame, up the next, so a following press of the same key is not delayed.
+                case "press": Keyboard.current.Press(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)); EngineHost.Frame(); EngineHost.Frame(); break;
                 case "hold": Keyboard.current.Hold(arg); EngineHost.Frame(); break;
                 case "release": Keyboard.current.Release(arg); EngineHost.Frame(); break;
                 case "type": Keyboard.current.TypeText(arg); EngineHost.Frame(); break;

@@ -45,8 +45,10 @@ public class ChoicePanelManager : MonoBehaviour
         }
 
         for (int i = 0; i < options.Length && i < buttons.Length; i++) {
-            TextMeshProUGUI buttonText = buttons[i].GetComponentInChildren<TextMeshProUGUI>();
-            RectTransform buttonTransform = buttons[i].GetComponentInChildren<RectTransform>();
+            // The buttons of an earlier dialog were deactivated on hide, so inactive ones are searched
+            // too.
+            TextMeshProUGUI buttonText = buttons[i].GetComponentInChildren<TextMeshProUGUI>(true);
+            RectTransform buttonTransform = buttons[i].GetComponentInChildren<RectTransform>(true);
             // Copies the index so each listener captures its own value instead of the final loop
             // counter.
             int value = i;

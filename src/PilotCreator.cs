@@ -235,10 +235,10 @@ public class PilotCreator : UIPanel
     private void DestroyElementsInContent()
     {
         // Children are walked from last to first, and each one's Clicked handler is removed before
-        // it is destroyed.
+        // it is destroyed. Inactive items are searched too: OnDisable runs once the panel is inactive.
         for (int i = content.transform.childCount - 1; i >= 0; i--)
         {
-            content.transform.GetChild(i).GetComponentInChildren<UIAvatarItem>().Clicked -= ConfirmAvatar;
+            content.transform.GetChild(i).GetComponentInChildren<UIAvatarItem>(true).Clicked -= ConfirmAvatar;
             Destroy(content.transform.GetChild(i).gameObject);
         }
     }

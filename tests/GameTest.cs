@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -12,7 +14,7 @@ using Xunit;
 /// Each test is a fresh run of the game: its own data folder, the game's static state as at process
 /// start, and the engine stand-in emptied. The game is then driven as the host drives it.
 /// </summary>
-public abstract class GameTest : IDisposable
+public abstract partial class GameTest : IDisposable
 {
     protected readonly string DataFolder;
 
@@ -20,14 +22,34 @@ public abstract class GameTest : IDisposable
     {
         DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", GetType().Name + "-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataFolder);
-        EngineHost.Reset(DataFolder);
-        foreach (var type in typeof(GameCore).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-        {
-            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
-        }
+        Restart();
     }
+
+    /// <summary>Quits and starts the game again on the same data folder (as a player relaunching it).</summary>
+    protected void Restart()
+    {
+        EngineHost.Reset(DataFolder);
+        foreach (var (field, value) in initialStatics) field.SetValue(null, Fresh(value));
+    }
+
+    /// <summary>The game's static fields as they were at process start (a type initializer runs once).</summary>
+    static readonly List<(FieldInfo, object)> initialStatics = typeof(GameCore).Assembly.GetTypes()
+        .Where(t => !t.IsGenericTypeDefinition)
+        .SelectMany(t =>
+        {
+            RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            return t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null)));
+        }).ToList();
+
+    /// <summary>A value like the initial one, not shared with an earlier run: lists and controls are made anew.</summary>
+    static object Fresh(object value) => value switch
+    {
+        null or Delegate => null,
+        Array array => array.Clone(),
+        string or ValueType => value,
+        _ => value.GetType().GetConstructor(System.Type.EmptyTypes)?.Invoke(null) ?? value,
+    };
 
     public void Dispose()
     {
@@ -60,4 +82,29 @@ public abstract class GameTest : IDisposable
     protected static string Screen => EngineHost.Screen();
 
     protected string DataFile(string name) => Path.Combine(DataFolder, name);
+
+    /// <summary>Loads scene 0 and skips the intro (or waits out the quick one): the pilot menu takes input, "New Pilot" selected.</summary>
+    protected static void BootToPilotMenu()
+    {
+        Boot(0);
+        Wait(4);
+        if (UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject == null) Press("enter");
+        Wait(1.5f);
+    }
+
+    /// <summary>Boots to the pilot menu, creates a pilot with keys (name, then the avatar tile at that index) and lands in
+    /// MainMenu; returns GameCore.CurrentPilot. Call it again right away to make another pilot.</summary>
+    protected static PilotData CreatePilot(string name, int avatar = 0)
+    {
+        BootToPilotMenu();
+        Press("enter");
+        Wait(0.5f);
+        Type(name);
+        Press("enter");
+        Wait(0.3f);
+        for (int i = 0; i < avatar; i++) Press("rightArrow");
+        Press("enter");
+        Wait(1);
+        return GameCore.CurrentPilot;
+    }
 }

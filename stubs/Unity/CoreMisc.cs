@@ -41,7 +41,7 @@ namespace UnityEngine
         internal static void SetDataFolder(string folder)
         {
             persistentDataPath = Path.GetFullPath(folder);
-            dataPath = Path.Combine(persistentDataPath, "Assets");
+            dataPath = Path.GetFullPath(Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? Path.Combine(persistentDataPath, "Assets"));
             PlayerPrefs.Reload();
         }
 

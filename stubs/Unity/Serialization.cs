@@ -142,6 +142,28 @@ namespace UnityEngine
                 var v = Read(p.Value, m.Type, m.Get(o), c);
                 if (v != Skip) m.Set(o, v);
             }
+            if (c != null) FillNulls(o, 0);
+        }
+
+        /// <summary>As Unity's asset loading: a serialized [Serializable] class, array or list field is never null
+        /// (absent from the file: a default instance or an empty collection), down to Unity's depth limit.</summary>
+        static void FillNulls(object o, int depth)
+        {
+            var t = o.GetType();
+            if (depth > 10 || t.Assembly == EngineAsm) return;
+            foreach (var f in SerializedFields(t))
+            {
+                var ft = f.FieldType;
+                if (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || typeof(UnityEventBase).IsAssignableFrom(ft)) continue;
+                var v = f.GetValue(o);
+                if (v == null)
+                {
+                    v = ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : New(ft);
+                    if (v == null) continue;
+                    f.SetValue(o, v);
+                }
+                if (!ft.IsArray && !IsList(ft)) FillNulls(v, depth + 1);
+            }
         }
 
         /// <summary>A JSON value as a value of type t (the asset format, which also reads JsonUtility's shapes).</summary>
@@ -399,7 +421,7 @@ namespace UnityEngine
         {
             var c = new Ctx { File = file };
             var n = Build(j, null, c);
-            if (!j.TryGetProperty("name", out _)) n.Go.name = name;
+            n.Go.name = name; // as Unity: a prefab asset is named by its file
             register(n.Go);
             Apply(n, c);
             return n.Go;

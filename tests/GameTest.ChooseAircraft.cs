@@ -1,0 +1,72 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Shared steps through MainMenu and ChooseAircraft (scene 3), with keys as a player presses them, for the
+/// tests of this scene and of the scenes after it.</summary>
+public abstract partial class GameTest
+{
+    /// <summary>Presses enter (ending the typing of a Soraku message, then closing it) until the screen shows the text.</summary>
+    protected static void PressEnterUntilShown(string text, int maxPresses = 60)
+    {
+        for (int i = 0; i < maxPresses && !Screen.Contains(text); i++) { Press("enter"); Wait(0.1f); }
+        Assert.Contains(text, Screen);
+    }
+
+    /// <summary>Answers the open Yes/No choice panel.</summary>
+    protected static void AnswerChoice(bool yes)
+    {
+        Wait(0.3f);
+        if (!yes) Press("downArrow");
+        Press("enter");
+        Wait(0.5f);
+    }
+
+    /// <summary>From a fresh boot: creates a pilot, answers MainMenu's first-start messages (No tutorial), picks Arcade Mode
+    /// or New Adventure and lands in ChooseAircraft; on this first visit the help tour is declined unless takeTour.</summary>
+    protected static void EnterChooseAircraft(bool adventure = false, string pilot = "Ace", bool takeTour = false)
+    {
+        CreatePilot(pilot);
+        PressEnterUntilShown(GameCore.ChoiceDictionary.StartTutorialRequest.GetLocalizedString());
+        AnswerChoice(false);
+        string label = adventure ? "New Adventure" : "Arcade Mode";
+        for (int i = 0; i < 9 && !Screen.Contains("> " + label + "\n"); i++) Press("downArrow");
+        Press("enter");
+        Wait(1);
+        Assert.Equal(3, SceneManager.GetActiveScene().buildIndex);
+        if (takeTour) return;
+        PressEnterUntilShown(GameCore.ChoiceDictionary.ChooseAircraftHelpRequest.GetLocalizedString());
+        AnswerChoice(false);
+        Wait(0.5f);
+    }
+
+    /// <summary>In ChooseAircraft: moves right to the aircraft at that index, confirms it and picks the difficulty at
+    /// that index of the difficulty menu (0 Easy, 1 Hard), which starts the run.</summary>
+    protected static void PickAircraftAndDifficulty(int aircraft, int difficulty)
+    {
+        for (int i = 0; i < aircraft; i++) { Press("rightArrow"); Wait(0.5f); }
+        Press("enter");
+        Wait(0.3f);
+        for (int i = 0; i < difficulty; i++) Press("downArrow");
+        Press("enter");
+    }
+
+    /// <summary>Fresh boot to an arcade run with that aircraft of Arcade/AircraftList and that difficulty: GameLevel (4).</summary>
+    protected static void StartArcadeRun(int aircraft = 0, int difficulty = 0)
+    {
+        EnterChooseAircraft();
+        PickAircraftAndDifficulty(aircraft, difficulty);
+        Wait(1);
+    }
+
+    /// <summary>Fresh boot to a new adventure with that aircraft of Adventure/AircraftList and that difficulty: the
+    /// AdventureData is saved in pilotdata.json and AdventureMap (5) is loaded.</summary>
+    protected static AdventureData StartAdventure(int aircraft = 0, int difficulty = 0)
+    {
+        EnterChooseAircraft(adventure: true);
+        PickAircraftAndDifficulty(aircraft, difficulty);
+        Wait(1);
+        return GameCore.CurrentPilot.AdventureData;
+    }
+}

@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The pilot menu (scene 0), J1 to J6, played with keys.</summary>
+public class PilotMenuTests : GameTest
+{
+    static int SceneIndex => SceneManager.GetActiveScene().buildIndex;
+    static AudioSource Music => UnityEngine.Object.FindObjectOfType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>();
+
+    JsonElement Prefs() => JsonDocument.Parse(File.ReadAllText(DataFile("playerprefs.json"))).RootElement;
+
+    static void SavePilots(params string[] names)
+    {
+        var list = PilotDataList.Load();
+        for (int i = 0; i < names.Length; i++)
+            list.AddPilot(new PilotData { Name = names[i], AvatarID = 1, CreationTime = new DateAndTime(new DateTime(2020, 1, 1)), LastTimeLoaded = new DateAndTime(new DateTime(2020, 1, 1 + i)) });
+        PilotDataList.Save(list);
+    }
+
+    [Fact]
+    public void J1_BootLoadsResourcesWritesPrefsAndGivesTheMenu()
+    {
+        Boot();
+        Wait(2);
+        Assert.DoesNotContain("New Pilot", Screen);
+        Wait(18);
+        Assert.NotNull(GameCore.StatsDictionary);
+        Assert.NotNull(GameCore.ChoiceDictionary);
+        Assert.True(GameCore.AvatarListDB.Avatars.Count >= 2);
+        Assert.Equal("TutorialArrow", GameCore.PrefabArrow.tag);
+        Assert.NotNull(GameCore.HitMaterial);
+        Assert.Equal(0.7f, Prefs().GetProperty("bgm-volume").GetSingle());
+        Assert.Equal("KeyboardMouse", Prefs().GetProperty("controlscheme").GetString());
+        Assert.Equal(5, Prefs().EnumerateObject().Count());
+        Assert.Contains("> New Pilot\n  Load Pilot\n  Options\n  Exit\n", Screen);
+        Assert.Contains("[enter]", Screen);
+        Press("downArrow");
+        Assert.Contains("> Load Pilot", Screen);
+        Assert.True(Music.isPlaying);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J1_ConfirmSkipsToTheQuickIntro()
+    {
+        BootToPilotMenu();
+        Assert.Contains("> New Pilot", Screen);
+        Assert.NotNull(GameCore.StatsDictionary);
+    }
+
+    [Fact]
+    public void J2_CreatesPilotsAfterRefusingAnEmptyName()
+    {
+        BootToPilotMenu();
+        Press("enter");
+        Wait(0.5f);
+        Type("Zed");
+        Press("enter");
+        Wait(0.3f);
+        Press("escape");
+        Assert.Contains("> [Zed]\n", Screen);
+        Press("escape");
+        Wait(0.5f);
+        Assert.Contains("> New Pilot", Screen);
+        Press("enter");
+        Wait(0.5f);
+        Press("enter");
+        Wait(0.5f);
+        Assert.Contains("> []", Screen);
+        Assert.False(File.Exists(DataFile("pilotdata.json")));
+        Type("Ada");
+        Press("enter");
+        Wait(0.3f);
+        Press("rightArrow");
+        Assert.Contains("> [Avatar_Wolf]", Screen);
+        Press("enter");
+        Wait(1);
+        Assert.Equal(1, SceneIndex);
+        Assert.Equal("Ada", GameCore.CurrentPilot.Name);
+        Assert.Equal(2, PilotDataList.Load().List.Single().AvatarID);
+
+        var bob = CreatePilot("Bob");
+        Assert.Equal(1, SceneIndex);
+        Assert.Equal(new[] { "Ada", "Bob" }, PilotDataList.Load().List.Select(p => p.Name).OrderBy(n => n));
+        Assert.Equal(bob.ID, PilotDataList.Load().List.Single(p => p.Name == "Bob").ID);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J3_LoadsAPilotAndUpdatesIt()
+    {
+        SavePilots("Ada", "Bob");
+        BootToPilotMenu();
+        Press("downArrow");
+        Press("enter");
+        Wait(0.5f);
+        Assert.Contains("> Bob", Screen);
+        Assert.Contains("[delete]: Delete pilot", Screen);
+        Press("downArrow");
+        Press("enter");
+        Wait(1);
+        Assert.Equal(1, SceneIndex);
+        Assert.Equal("Ada", GameCore.CurrentPilot.Name);
+        var ada = PilotDataList.Load().List.Single(p => p.Name == "Ada");
+        Assert.Equal(DateTime.UtcNow.Year, ada.LastTimeLoaded.year);
+        Assert.Equal(2020, PilotDataList.Load().List.Single(p => p.Name == "Bob").LastTimeLoaded.year);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J4_DeletesAPilotOnlyOnYes()
+    {
+        SavePilots("Ada", "Bob");
+        BootToPilotMenu();
+        Press("downArrow");
+        Press("enter");
+        Wait(0.5f);
+        Press("downArrow");
+        Press("delete");
+        Wait(0.5f);
+        Assert.Contains("Delete the pilot Ada? This cannot be undone.\n> Yes\n  No", Screen);
+        Press("rightArrow");
+        Press("enter");
+        Wait(0.5f);
+        Assert.Equal(2, PilotDataList.Load().List.Count);
+        Assert.Contains("> Bob", Screen);
+        Press("downArrow");
+        Press("delete");
+        Wait(0.5f);
+        Press("enter");
+        Wait(0.5f);
+        Assert.Contains("The pilot Ada has been deleted.\n> OK", Screen);
+        Assert.Equal("Bob", PilotDataList.Load().List.Single().Name);
+        Press("enter");
+        Wait(0.5f);
+        Assert.DoesNotContain("Ada", Screen);
+        Assert.Contains("> Bob", Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J5_OptionsApplySaveAndRevert()
+    {
+        BootToPilotMenu();
+        Press("downArrow"); Press("downArrow"); Press("enter");
+        Wait(0.5f);
+        Press("leftArrow");
+        Assert.Equal(0.6f, GameCore.BgmVolume, 3);
+        Assert.Equal(0.6f, Music.volume, 3);
+        Press("downArrow"); Press("rightArrow");
+        Assert.Equal(0.8f, GameCore.SfxVolume, 3);
+        // An open list takes up/down, while the navigator's index moves on behind it (see MenuNavigator).
+        Press("downArrow"); Press("enter"); Press("downArrow"); Press("enter");
+        Assert.Contains("Opciones", Screen);
+        Assert.Contains("Nuevo Piloto", Screen);
+        Press("upArrow"); Press("downArrow"); Press("enter"); Press("upArrow"); Press("enter");
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Press("downArrow"); Press("downArrow"); Press("enter"); Press("downArrow"); Press("enter");
+        Assert.Equal(1600, UnityEngine.Screen.width);
+        Press("upArrow"); Press("downArrow"); Press("enter"); Press("downArrow"); Press("downArrow"); Press("enter");
+        Assert.Equal("Gamepad", GameCore.ActiveControlScheme);
+        Press("upArrow");
+        Assert.Contains("> Guardar", Screen);
+        Press("enter");
+        Wait(0.5f);
+        var prefs = Prefs();
+        Assert.Equal(0.6f, prefs.GetProperty("bgm-volume").GetSingle(), 3);
+        Assert.Equal(0.8f, prefs.GetProperty("sfx-volume").GetSingle(), 3);
+        Assert.Equal("es", prefs.GetProperty("locale").GetString());
+        Assert.Equal(1, prefs.GetProperty("quality").GetInt32());
+        Assert.Equal("Gamepad", prefs.GetProperty("controlscheme").GetString());
+
+        Assert.Contains("> Opciones", Screen);
+        Press("enter");
+        Wait(0.5f);
+        Press("leftArrow");
+        Assert.Equal(0.5f, GameCore.BgmVolume, 3);
+        Press("escape");
+        Wait(0.5f);
+        Assert.Equal(0.6f, GameCore.BgmVolume, 3);
+        Assert.DoesNotContain("Guardar", Screen);
+        Press("upArrow"); Press("enter");
+        Wait(0.5f);
+        Assert.Contains("[buttonEast]: Cancelar", Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J6_ExitFadesTheMusicAndQuits()
+    {
+        BootToPilotMenu();
+        Press("upArrow");
+        Press("enter");
+        Wait(0.5f);
+        Assert.False(EngineHost.QuitRequested);
+        Assert.Equal(0f, Music.volume, 3);
+        Wait(0.5f);
+        Assert.True(EngineHost.QuitRequested);
+    }
+}
