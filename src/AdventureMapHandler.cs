@@ -473,7 +473,8 @@ public class AdventureMapHandler : MonoBehaviour
     {
         Vector2 direction = obj.ReadValue<Vector2>();
 
-        // The 0.5 threshold acts as a dead zone. Only the vertical axis is read here.
+        // The 0.5 threshold acts as a dead zone. The vertical axis moves between the stages of the
+        // area and is read first; the horizontal axis changes area.
         if (direction.y > 0.5f)
         {
             MoveUp();
@@ -481,6 +482,14 @@ public class AdventureMapHandler : MonoBehaviour
         else if (direction.y < -0.5f)
         {
             MoveDown();
+        }
+        else if (direction.x > 0.5f)
+        {
+            MoveRight();
+        }
+        else if (direction.x < -0.5f)
+        {
+            MoveLeft();
         }
     }
 

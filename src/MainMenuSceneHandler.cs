@@ -135,7 +135,7 @@ public class MainMenuSceneHandler : MonoBehaviour
     {
         // With no saved adventure, go straight to aircraft choice; otherwise ask before
         // overwriting the existing one.
-        if (!HasAdventureData())
+        if (string.IsNullOrEmpty(GameCore.CurrentPilot.AdventureData?.Difficulty))
         {
             // Block the menu navigation
             menuNavigator.enabled = false;
@@ -163,22 +163,12 @@ public class MainMenuSceneHandler : MonoBehaviour
     public void LoadAdventure()
     {
         // Nothing to load without saved adventure data; the menu stays enabled.
-        if (!HasAdventureData()) { return; }
+        if (string.IsNullOrEmpty(GameCore.CurrentPilot.AdventureData?.Difficulty)) { return; }
 
         // Block the menu navigation
         menuNavigator.enabled = false;
 
         TransitionManager.Instance?.SetNewScene((byte)GameCore.Scenes.AdventureMap);
-    }
-
-    /// <summary>
-    /// JsonUtility reads a pilot saved without an adventure back with an empty AdventureData (no
-    /// aircraft), so only an adventure with an aircraft counts as saved adventure data.
-    /// </summary>
-    static bool HasAdventureData()
-    {
-        var data = GameCore.CurrentPilot.AdventureData;
-        return data != null && data.Aircrafts != null && data.Aircrafts.Count > 0;
     }
 
     void ChoicePanel_ResponseChosen(int response)

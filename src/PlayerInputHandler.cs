@@ -16,8 +16,8 @@ public class PlayerInputHandler : InputHandler
     public bool IsAutoFireOn 
     { 
         get => isAutoFireOn; 
-        // Stores the new value and raises the event with it in one expression.
-        set => AutoFireChanged?.Invoke(isAutoFireOn = value); 
+        // Stored before the event: inside "?.Invoke(...)" the assignment never ran without a listener.
+        set { isAutoFireOn = value; AutoFireChanged?.Invoke(value); }
     }
 
     public bool CheckBoundaries;

@@ -420,7 +420,7 @@ public class WorkshopHandler : AircraftsNavigator
         slotsNavigator.EquipmentUpgradeRequest -= EquipmentUpgradeRequest;
 
         // Convert null weapons
-        AircraftBuildData ABdata = GameCore.CurrentPilot.AdventureData.Aircrafts[selectedAircraftIndex];
+        AircraftBuildData ABdata = GameCore.CurrentPilot.AdventureData.Aircrafts[selectedAircraftIndex] ??= new AircraftBuildData();
         // When the family allows weapon swapping, a secondary equal to the primary is stored as no
         // secondary at level 0, so the build never saves the same weapon twice.
         if (unmodifiedAircraftData.Family.AllowWeaponSwap)

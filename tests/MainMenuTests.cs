@@ -43,7 +43,7 @@ public class MainMenuTests : GameTest
     {
         if (withAdventure)
         {
-            GameCore.CurrentPilot.AdventureData = new AdventureData { Aircrafts = new List<AircraftBuildData> { new AircraftBuildData() } };
+            GameCore.CurrentPilot.AdventureData = new AdventureData { Difficulty = "easy", Aircrafts = new List<AircraftBuildData> { new AircraftBuildData() } };
             PilotDataList.Update(GameCore.CurrentPilot);
         }
         Restart();

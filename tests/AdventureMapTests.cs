@@ -1,0 +1,183 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The adventure map (J11, J27-J31), reached through the menus as a player does.</summary>
+public class AdventureMapTests : GameTest
+{
+    static int Scene => SceneManager.GetActiveScene().buildIndex;
+    static PilotData Saved => PilotDataList.Load().List.Single();
+    static StageStatusData Status(AdventureData data, string id) => data.StageStatuses.Single(s => s.StageID == id);
+
+    /// <summary>Relaunches the game, loads the saved pilot and picks Continue Adventure in the main menu.</summary>
+    void RelaunchAndContinue()
+    {
+        Restart();
+        BootToPilotMenu();
+        Press("downArrow"); Press("enter"); Wait(0.5f);
+        Press("enter"); Wait(1.5f);
+        Assert.Equal(1, Scene);
+        ChooseInMenu("Continue Adventure");
+        Wait(1.5f);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void J27_FirstVisitOffersTheHelpTourOnce(bool yes)
+    {
+        StartAdventure();
+        PressEnterUntilShown(GameCore.ChoiceDictionary.AdventureHelpRequest.GetLocalizedString());
+        Assert.False(Saved.CheckKey(GameCore.PilotEventKeyHelpAdventure));
+        AnswerChoice(yes);
+        Assert.True(Saved.CheckKey(GameCore.PilotEventKeyHelpAdventure));
+        if (yes)
+        {
+            PressEnterUntilShown("Locked stages stay closed.");
+            PressEnterUntilShown("opens the menu: workshop, inventory, main menu.");
+            Press("enter");
+        }
+        Wait(0.5f);
+        Assert.Contains(MapPrompt, Screen);
+        Assert.Contains("Iron Coast", Screen);
+
+        ChooseInAdventurePauseMenu("Main menu");
+        ChooseInMenu("Continue Adventure");
+        Wait(2);
+        Assert.Equal(5, Scene);
+        Assert.DoesNotContain("Yes", Screen);
+        Assert.Contains(MapPrompt, Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J28_RewardsAfterAStageAreGrantedReportedAndSaved()
+    {
+        var data = EnterAdventureMap();
+        PlayAdventureStage("Bulwark Fuselage"); // score 500 (the two bonuses), 100 spent on a body level
+
+        var report = Screen;
+        foreach (var line in new[] { "Stage report", "0\n  500\n", "-\n  S\n", "Fusion gained\n  650\n", "Stage: Fortress Gate", "Body: Falcon Fuselage", "+1 Aircraft Slot", "+250 points" })
+            Assert.Contains(line, report);
+        Assert.Equal(500, Status(data, "adv-military-1").MaxScore);
+        Assert.True(Status(data, "adv-military-2").Unlocked);
+        Assert.Contains(data.InventoryItems, i => i.AircraftPartID == "mil-body-1" && i.Level == 0);
+        Assert.Contains(data.InventoryItems, i => i.AircraftPartID == "mil-body-2" && i.Level == 1);
+        Assert.Equal(2, data.Aircrafts.Count);
+        Assert.Equal(400 + 250, data.Score);
+        var saved = Saved.AdventureData;
+        Assert.Equal((650, 2, 500, true), (saved.Score, saved.Aircrafts.Count, Status(saved, "adv-military-1").MaxScore, Status(saved, "adv-military-2").Unlocked));
+        Assert.Contains(saved.InventoryItems, i => i.AircraftPartID == "mil-body-1");
+
+        Press("enter"); Wait(1);
+        Assert.DoesNotContain("Stage report", Screen);
+        Assert.Contains("New part!\n  Falcon Fuselage\n  Level 0\n", Screen);
+        Press("enter"); Wait(1);
+        Assert.DoesNotContain("New part!", Screen);
+        Assert.Contains("Best score\n  500\n", Screen);
+        Assert.Contains("▲", Screen);
+        Assert.Contains(MapPrompt, Screen);
+        Assert.False(GameCore.CurrentRunData.IsValid);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J29_MovesBetweenUnlockedStagesAndAreas()
+    {
+        var data = EnterAdventureMap();
+        Assert.True(Saved.CheckKey(GameCore.PilotEventKeyHelpAdventure)); // No saves the key too
+        foreach (var key in new[] { "upArrow", "rightArrow", "leftArrow", "downArrow" }) { Press(key); Wait(0.8f); }
+        Assert.Equal((0, 0), (data.AreaIndex, data.StageIndex)); // all locked around the start
+
+        Status(data, "adv-military-2").Unlocked = true;
+        Status(data, "adv-space-1").Unlocked = true;
+        Press("upArrow"); Wait(0.8f);
+        Assert.Equal((0, 1), (data.AreaIndex, data.StageIndex));
+        Assert.Contains("Fortress Gate", Screen);
+        Press("rightArrow"); Wait(0.8f); // Star Foundry is locked
+        Assert.Equal((0, 1), (data.AreaIndex, data.StageIndex));
+        Press("downArrow"); Wait(0.8f);
+        Press("rightArrow"); Wait(0.8f);
+        Assert.Equal((1, 0), (data.AreaIndex, data.StageIndex));
+        Assert.Contains("Orbit Line", Screen);
+        Assert.Equal(288, Mathf.Round(GameObject.Find("Map").transform.eulerAngles.z));
+        Press("rightArrow"); Wait(0.8f); // Dragon Vale is locked
+        Press("leftArrow"); Wait(0.8f);
+        Assert.Equal((0, 0), (data.AreaIndex, data.StageIndex));
+        Assert.Contains("Iron Coast", Screen);
+        Press("leftArrow"); Wait(0.8f); // Steel Canyon (area 4) is locked
+        Assert.Equal((0, 0), (data.AreaIndex, data.StageIndex));
+        Assert.Equal(0, Mathf.Round(GameObject.Find("Map").transform.eulerAngles.z) % 360);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J30_ConfirmStartsTheSelectedStageWithTheStoredDifficulty()
+    {
+        var data = EnterAdventureMap(difficulty: 1);
+        Status(data, "adv-military-2").Unlocked = true;
+        Press("upArrow"); Wait(0.8f);
+        Press("enter"); Wait(1);
+        Assert.Equal(4, Scene);
+        var run = GameCore.CurrentRunData;
+        Assert.Equal(("hard", RunData.RunModes.Adventure, "adv-military-2", 1), (run.Difficulty.ID, run.RunMode, run.GetCurrentStage().StageID, run.RemainingCredits));
+        Assert.Equal(("mil-body-2", GameCore.Scenes.AdventureMap), (run.PlayerAircraft.BodyID, run.ParentScene));
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10));
+
+        Press("escape"); Wait(0.3f); // leaving a paused stage: back on the map, no rewards
+        ChooseInMenu("Main menu");
+        Wait(1.5f);
+        Assert.Equal(5, Scene);
+        Assert.DoesNotContain("Stage report", Screen);
+        Assert.Contains("Fortress Gate", Screen);
+        Assert.Equal(0, Status(data, "adv-military-2").MaxScore);
+        Assert.Contains(MapPrompt, Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Theory]
+    [InlineData("Workshop", 6)]
+    [InlineData("Inventory", 7)]
+    [InlineData("Main menu", 1)]
+    [InlineData("Exit game", 5)]
+    public void J31_PauseMenu(string button, int scene)
+    {
+        var data = EnterAdventureMap();
+        OpenAdventurePauseMenu();
+        Press("escape"); Wait(0.3f); // Cancel resumes
+        Assert.DoesNotContain("Resume", Screen);
+        Assert.Contains("Change area", Screen);
+        Status(data, "adv-military-2").Unlocked = true;
+        Press("upArrow"); Wait(0.8f);
+
+        ChooseInAdventurePauseMenu(button);
+        Wait(1);
+        Assert.Equal(scene, Scene);
+        Assert.Equal(button == "Exit game", EngineHost.QuitRequested);
+        Assert.Equal(button == "Main menu" || button == "Exit game" ? 1 : 0, Saved.AdventureData.StageIndex);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J11_ContinueAdventureLandsOnThePilotsAreaAndStage()
+    {
+        var data = EnterAdventureMap(aircraft: 1); // Nova: the Space family starts in area 1
+        Assert.Equal(1, data.AreaIndex);
+        Status(data, "adv-space-2").Unlocked = true;
+        Press("upArrow"); Wait(0.8f);
+        ChooseInAdventurePauseMenu("Main menu");
+        Assert.Equal(1, Scene);
+
+        RelaunchAndContinue();
+        Assert.Equal(5, Scene);
+        data = GameCore.CurrentPilot.AdventureData;
+        Assert.Equal((1, 1), (data.AreaIndex, data.StageIndex));
+        Assert.Contains("Star Foundry", Screen);
+        Assert.Contains(MapPrompt, Screen);
+        Assert.Equal(288, Mathf.Round(GameObject.Find("Map").transform.eulerAngles.z));
+        var icon = GameObject.Find("Space2").transform.position;
+        Assert.Equal((icon.x, icon.y), (Camera.main.transform.position.x, Camera.main.transform.position.y));
+        Assert.Empty(EngineHost.Errors);
+    }
+}

@@ -1,0 +1,72 @@
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Shared steps on the adventure map (scene 5), with keys as a player presses them, for the tests of this
+/// scene and of the Workshop (6) and Inventory (7) reached from its pause menu.</summary>
+public abstract partial class GameTest
+{
+    /// <summary>The map's navigation prompt: shown once the player can move, pick a stage or open the pause menu.</summary>
+    protected const string MapPrompt = "[escape]: Open menu";
+
+    /// <summary>Fresh boot to a new adventure (that aircraft of Adventure/AircraftList and difficulty) on the map, the
+    /// first-visit help tour declined: the player can move. Returns the pilot's AdventureData.</summary>
+    protected static AdventureData EnterAdventureMap(int aircraft = 0, int difficulty = 0)
+    {
+        var data = StartAdventure(aircraft, difficulty);
+        Assert.Equal(5, SceneManager.GetActiveScene().buildIndex);
+        PressEnterUntilShown(GameCore.ChoiceDictionary.AdventureHelpRequest.GetLocalizedString());
+        AnswerChoice(false);
+        Wait(0.5f);
+        Assert.Contains(MapPrompt, Screen);
+        return data;
+    }
+
+    /// <summary>On the map with the player moving: escape opens the pause menu, Resume selected.</summary>
+    protected static void OpenAdventurePauseMenu()
+    {
+        Press("escape");
+        Wait(0.3f);
+        Assert.Contains("> Resume\n", Screen);
+    }
+
+    /// <summary>From the map's pause menu: moves down to the labelled button and clicks it, then lets the scene change.</summary>
+    protected static void ChooseInAdventurePauseMenu(string label)
+    {
+        OpenAdventurePauseMenu();
+        for (int i = 0; i < 6 && !Screen.Contains("> " + label + "\n"); i++) Press("downArrow");
+        Assert.Contains("> " + label + "\n", Screen);
+        Press("enter");
+        Wait(1);
+    }
+
+    /// <summary>To the Workshop (6) through the map's pause menu; from a fresh boot (new adventure) unless already on the map.</summary>
+    protected static AdventureData GoToWorkshop() => LeaveMapFor("Workshop", 6);
+
+    /// <summary>To the Inventory (7) through the map's pause menu; from a fresh boot (new adventure) unless already on the map.</summary>
+    protected static AdventureData GoToInventory() => LeaveMapFor("Inventory", 7);
+
+    static AdventureData LeaveMapFor(string label, int scene)
+    {
+        if (SceneManager.GetActiveScene().buildIndex != 5) EnterAdventureMap();
+        ChooseInAdventurePauseMenu(label);
+        Assert.Equal(scene, SceneManager.GetActiveScene().buildIndex);
+        return GameCore.CurrentPilot.AdventureData;
+    }
+
+    /// <summary>On the map: confirms the selected stage (GameLevel, 4), lets it play to its end untouched, buys the
+    /// power-up cards named, closes the power-ups and picks Next stage, which brings the run back to the map (5).</summary>
+    protected static void PlayAdventureStage(params string[] buy)
+    {
+        Press("enter");
+        Wait(1);
+        Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "the stage did not start");
+        FinishStage();
+        foreach (var part in buy) { SelectCard(part); Press("enter"); }
+        Press("escape");
+        Wait(0.5f);
+        ChooseInMenu("Next stage");
+        Wait(1.5f);
+        Assert.Equal(5, SceneManager.GetActiveScene().buildIndex);
+    }
+}

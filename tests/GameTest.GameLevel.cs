@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Shared steps in GameLevel (scene 4): reaching a stage with the player in control and getting through its end.</summary>
+public abstract partial class GameTest
+{
+    protected static LevelManager Level => UnityEngine.Object.FindObjectOfType<LevelManager>();
+    protected static GameCore.StageStates StageState => Level.StageState;
+    protected static Aircraft PlayerAircraft => UnityEngine.Object.FindObjectOfType<PlayerInputHandler>()?.GetComponent<Aircraft>();
+    protected static Health PlayerHealth => PlayerAircraft.GetComponent<Health>();
+    protected static AircraftBody PlayerBody => PlayerAircraft.GetComponentInChildren<AircraftBody>();
+    protected static RunData Run => GameCore.CurrentRunData;
+
+    /// <summary>Runs frames until the condition holds, for at most that much game time (frames, as panels stop the clock).</summary>
+    protected static bool WaitUntil(Func<bool> condition, float seconds)
+    {
+        for (int i = 0; i < seconds / EngineHost.FrameTime && !condition(); i++) EngineHost.Frame();
+        return condition();
+    }
+
+    /// <summary>Fresh boot to an arcade run (Hornet; Easy, or 1 Hard) through the menus; returns once the player has flown in and has control.</summary>
+    protected static void StartStage(int difficulty = 0)
+    {
+        StartArcadeRun(0, difficulty);
+        Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "the player never took control");
+    }
+
+    /// <summary>Waits for the last wave to end and for the tally to finish: the power-up panel (stage with a next one) or the menu.</summary>
+    protected static void FinishStage()
+    {
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.LevelCompleted, 90), "the stage did not end");
+        Assert.True(WaitUntil(() => UnityEngine.Object.FindObjectOfType<UIPowerUpCard>() != null
+            || UnityEngine.Object.FindObjectOfType<LevelMenuNavigator>() != null, 20), "no power-ups nor menu after the tally");
+        Wait(0.5f);
+    }
+
+    /// <summary>In the power-up panel: moves right to the card selling that part (the stat bars in a card are stops too).</summary>
+    protected static UIPowerUpCard SelectCard(string partName)
+    {
+        for (int i = 0; i < 80 && !Screen.Contains("> " + partName + "\n"); i++) Press("rightArrow");
+        Assert.Contains("> " + partName + "\n", Screen);
+        return EventSystem.current.currentSelectedGameObject.GetComponentInParent<UIPowerUpCard>();
+    }
+
+    /// <summary>Moves down the open menu to the labelled button and clicks it.</summary>
+    protected static void ChooseInMenu(string label)
+    {
+        for (int i = 0; i < 9 && !Screen.Contains("> " + label + "\n"); i++) Press("downArrow");
+        Assert.Contains("> " + label + "\n", Screen);
+        Press("enter");
+    }
+
+    /// <summary>Plays stage 1 without touching the controls, closes the power-up panel (after buying the cards named) and picks Next stage.</summary>
+    protected static void PlayFirstStageAndGoOn(params string[] buy)
+    {
+        StartStage();
+        FinishStage();
+        foreach (var part in buy) { SelectCard(part); Press("enter"); }
+        Press("escape");
+        Wait(0.5f);
+        ChooseInMenu("Next stage");
+        Wait(1);
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "stage 2 did not start");
+    }
+}
