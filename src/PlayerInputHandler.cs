@@ -16,7 +16,7 @@ public class PlayerInputHandler : InputHandler
     public bool IsAutoFireOn 
     { 
         get => isAutoFireOn; 
-        // Stored before the event: inside "?.Invoke(...)" the assignment never ran without a listener.
+        // Stores the new value, then raises the event with it.
         set { isAutoFireOn = value; AutoFireChanged?.Invoke(value); }
     }
 

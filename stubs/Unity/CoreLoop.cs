@@ -579,6 +579,7 @@ namespace UnityEngine
             QualitySettings.Reset();
             RenderSettings.Reset();
             InputSystem.InputSystem.Reset();
+            Random.InitState(12345);
             QuitRequested = false;
         }
 

@@ -1,0 +1,317 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Playing the arcade stages in GameLevel (J19-J26), from a run picked in ChooseAircraft.</summary>
+public class GameLevelTests : GameTest
+{
+    static UnityEngine.InputSystem.Keyboard Keyboard => UnityEngine.InputSystem.Keyboard.current;
+    static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
+    static int ActiveShots(string container) =>
+        GameObject.Find(container)?.GetComponentsInChildren<Projectile>().Count(p => p.gameObject.activeInHierarchy) ?? 0;
+
+    [Fact]
+    public void J19_TheStageLoadsThePlayerFliesInAndTheWavesRunToTheEnd()
+    {
+        StartArcadeRun();
+        Assert.Equal("Desert Run", Run.GetCurrentStage().StageName);
+        Assert.NotNull(Object.FindObjectOfType<StageEnvironment>());
+        Assert.Equal("bgm_desert", AudioManager.Instance.GetComponentsInChildren<AudioSource>()[0].clip.name);
+        Assert.True(WaitUntil(() => PlayerAircraft != null, 5));
+        Assert.True(PlayerBody.transform.position.z < 0); // flying in from the start position
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 5));
+        Assert.Equal(Vector3.zero, PlayerBody.transform.position);
+        Assert.Equal(GameCore.View.TopView, GameCore.CurrentFlightMode);
+        Assert.Contains("Credits\n  5\n", Screen);
+
+        var seen = new HashSet<string>();
+        var views = new HashSet<GameCore.View>();
+        float topSpeed = 0;
+        while (StageState == GameCore.StageStates.GameRunning && Time.time < 200)
+        {
+            EngineHost.Frame();
+            foreach (var a in GameCore.InstancedEnemies) seen.Add(a.name);
+            foreach (var t in All<TriggerableObject>()) seen.Add(t.name);
+            views.Add(GameCore.CurrentFlightMode);
+            topSpeed = Mathf.Max(topSpeed, GameCore.LevelBaseSpeed);
+        }
+        Assert.Equal(GameCore.StageStates.LevelCompleted, StageState);
+        Assert.Subset(seen, new HashSet<string> { "Drone", "Gunship", "Rock(Clone)", "RepairPickUp(Clone)", "EnergyPickUp(Clone)" });
+        Assert.Contains(GameCore.View.SideView, views); // the ChangeView event
+        Assert.Equal(45, topSpeed); // the ChangeSpeed event: 30 + 15
+        Assert.Empty(GameCore.InstancedEnemies);
+        Wait(6);
+        Assert.Contains("Stage clear!", Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J20_ThePlayerMovesFiresTogglesAutoFireShieldsAndUsesTheSpecial()
+    {
+        StartStage();
+        var body = PlayerBody;
+
+        var primary = body.PrimaryWeaponsContainer.GetComponent<AircraftWeaponsController>();
+        var secondary = body.SecondaryWeaponsContainer.GetComponent<AircraftWeaponsController>();
+        Keyboard.Hold("space"); Wait(0.4f); Keyboard.Release("space");
+        Assert.True(ActiveShots("Hornet's Primary Projectiles") > 0);
+        Keyboard.Hold("x"); Wait(1); Keyboard.Release("x"); // the missiles are cooling down at first
+        Assert.True(secondary.BulletsPercentage < 1);
+        Assert.True(GameObject.Find("Hornet's Secondary Projectiles").transform.childCount > 0);
+        Wait(1.5f); // the gun reloads
+
+        var input = Object.FindObjectOfType<PlayerInputHandler>();
+        Press("t");
+        Assert.True(input.IsAutoFireOn);
+        Wait(1.5f); // shooting with no key down uses bullets
+        Assert.True(primary.BulletsPercentage < 1);
+        Press("t");
+        Assert.False(input.IsAutoFireOn);
+
+        Keyboard.Hold("c"); Wait(0.3f);
+        Assert.True(PlayerAircraft.IsShielding);
+        Assert.True(body.GetComponentInChildren<AircraftShield>().transform.localScale.x > 1); // grown from 0.1
+        Keyboard.Release("c"); Wait(0.3f);
+        Assert.False(PlayerAircraft.IsShielding);
+
+        // The energy pickup flies straight at the player (spawned in front of it): the special charges faster.
+        Assert.True(WaitUntil(() => body.GetComponentInChildren<ModifierEffect>() != null, 5), "no energy pickup");
+        Keyboard.Hold("rightArrow"); Wait(0.3f); Keyboard.Release("rightArrow"); Wait(0.1f);
+        Assert.True(body.transform.position.x > 3);
+        Keyboard.Hold("leftArrow"); Wait(0.6f); Keyboard.Release("leftArrow"); Wait(0.1f);
+        Assert.True(body.transform.position.x < -3);
+        var special = body.GetComponentInChildren<SpecialAction>();
+        Press("v");
+        Assert.Equal(0, ActiveShots("Hornet's Special Projectiles")); // not charged yet
+        // The special does not fire while the view changes.
+        Assert.True(WaitUntil(() => special.SpecialCharge >= 1 && GameCore.CurrentFlightMode != GameCore.View.Transitioning, 20), "not charged");
+        Assert.Contains("Special: 1.00", Screen);
+        Press("v"); Wait(0.3f);
+        Assert.True(special.SpecialCharge < 0.1f);
+        Assert.True(ActiveShots("Hornet's Special Projectiles") > 0);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J21_ShotsRammingAndObstaclesHurtEnemiesDieAndScoreAndAPickupHeals()
+    {
+        StartStage();
+        var playerHits = new List<int>();
+        PlayerHealth.HealthAltered += v => { if (v != 0) playerHits.Add(Mathf.RoundToInt(v)); };
+        // Hands off through the first waves (top view): what flies at the player hits it.
+        Assert.True(WaitUntil(() => GameCore.CurrentFlightMode == GameCore.View.SideView, 40));
+        Assert.Contains(-18, playerHits); // an enemy bullet: 20 damage less the body's 10 %
+        Assert.Contains(-96, playerHits); // a drone ramming: its whole health (1200 x 0.1, x 0.8 on Easy)
+        Assert.Contains(-108, playerHits); // the rock: its health (150 x 0.8) less 10 %
+        Assert.Contains(playerHits, v => v > 0); // a repair pickup
+        Assert.True(Run.StageScore > 0); // the rammed enemies died and scored
+
+        var enemyHits = new List<int>();
+        var watched = new HashSet<EnemyInputHandler>();
+        float score = Run.StageScore;
+        int kills = 0, drops = 0;
+        Press("t");
+        while (StageState == GameCore.StageStates.GameRunning && Time.time < 200)
+        {
+            foreach (var e in GameCore.InstancedEnemies.Where(watched.Add).ToList())
+            {
+                var health = e.GetComponent<Health>();
+                health.HealthAltered += v => { if (v < 0) enemyHits.Add(Mathf.RoundToInt(v)); };
+                health.Dead += () => kills++;
+            }
+            drops = Mathf.Max(drops, All<PickUp>().Length); // this wave brings no pickups: these are drops
+            EngineHost.Frame();
+            if (kills > 0 && drops > 0 && Run.MultiplierGauge > 0 && !Screen.Contains("Multiplier gauge: 0.00")) break; // the HUD's gauge
+        }
+        Assert.Contains(enemyHits, v => v == -18 || v == -16); // bullets on a drone (10 %) or a gunship (20 %)
+        Assert.True(kills > 0 && drops > 0);
+        Assert.True(Run.StageScore > score);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J22_AtZeroHealthConfirmSpendsACreditToContinueOtherwiseTheGameIsOver()
+    {
+        StartStage();
+        PlayerHealth.AlterHealth(-5000, true, GameCore.Faction.Enemy);
+        Assert.Equal(GameCore.StageStates.PlayerDead, StageState);
+        Wait(2); // the defeat pause, then the countdown
+        Assert.Contains("Continue?\n  10\n  Press [enter] to use a credit", Screen);
+        Wait(1.2f);
+        Assert.Contains("Continue?\n  9\n", Screen);
+        Press("enter");
+        Wait(0.5f);
+        Assert.Equal(GameCore.StageStates.GameRunning, StageState);
+        Assert.True(PlayerAircraft.gameObject.activeInHierarchy);
+        Assert.Equal(1, PlayerHealth.HealthPercentage);
+        Assert.Equal(1, Run.UsedCredits);
+        Assert.Contains("Credits\n  4\n", Screen);
+        Assert.DoesNotContain("Continue?", Screen);
+
+        Wait(1); // past the respawn invulnerability
+        PlayerHealth.AlterHealth(-5000, true, GameCore.Faction.Enemy);
+        Wait(2);
+        Assert.Contains("Continue?", Screen);
+        for (int i = 0; i < 10; i++) Press("escape"); // Cancel cuts each second short
+        Wait(1.5f);
+        Assert.Equal(GameCore.StageStates.GameOver, StageState);
+        Assert.Contains("GAME OVER", Screen);
+        Assert.Equal("bgm_gameover", AudioManager.Instance.GetComponentsInChildren<AudioSource>()[0].clip.name);
+        Assert.Equal(1, Run.UsedCredits);
+        Wait(5); // the tally, without the bonuses, then the menu
+        Assert.Contains("No retry bonus\n  0\n", Screen);
+        Assert.Contains("Menu\n> Restart\n  Main menu\n  Exit game", Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J23_EscapePausesAndThePauseMenuResumesRestartsAfterAskingAndLeaves()
+    {
+        StartStage();
+        Press("escape");
+        Assert.Equal(GameCore.StageStates.Paused, StageState);
+        Assert.Equal(0, Time.timeScale);
+        Assert.Contains("Menu\n> Resume\n  Restart\n  Main menu\n  Exit game", Screen); // no Next stage
+        var z = GameCore.InstancedEnemies[0].GetComponentInChildren<AircraftBody>().transform.position.z;
+        Wait(1);
+        Assert.Equal(z, GameCore.InstancedEnemies[0].GetComponentInChildren<AircraftBody>().transform.position.z); // frozen
+        Press("enter"); // Resume
+        Assert.Equal(GameCore.StageStates.GameRunning, StageState);
+        Assert.Equal(1, Time.timeScale);
+        Press("escape"); Press("escape"); // Cancel resumes too
+        Assert.Equal(GameCore.StageStates.GameRunning, StageState);
+
+        Press("escape");
+        ChooseInMenu("Restart");
+        var ask = GameCore.ChoiceDictionary.RestartStageRequest.GetLocalizedString();
+        Assert.True(WaitUntil(() => Screen.Contains(ask), 2));
+        AnswerChoice(false);
+        Assert.Equal(GameCore.StageStates.Paused, StageState);
+        var level = Level;
+        ChooseInMenu("Restart");
+        AnswerChoice(true);
+        Wait(1);
+        Assert.False(level); // the scene was loaded again
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10));
+        Assert.Equal(0, Run.CurrentStageIndex);
+
+        Press("escape");
+        ChooseInMenu("Main menu");
+        Wait(1);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.False(Run.IsValid);
+        Assert.False(File.Exists(DataFile("recorddata.json"))); // a stage left unfinished is no record
+
+        Restart(); StartStage(); // a new run, then Exit
+        Press("escape");
+        ChooseInMenu("Exit game");
+        Wait(2);
+        Assert.True(EngineHost.QuitRequested);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J24_AfterTheLastWaveTheTallyShowsTimeScoreBonusesAndRank()
+    {
+        StartStage();
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.LevelCompleted, 60));
+        Assert.Empty(GameCore.InstancedEnemies);
+        Wait(1.2f);
+        Assert.Equal("bgm_fanfare", AudioManager.Instance.GetComponentsInChildren<AudioSource>()[0].clip.name);
+        float z = PlayerBody.transform.position.z;
+        Wait(1);
+        Assert.True(PlayerBody.transform.position.z > z + 50); // the fly-out
+        Assert.True(WaitUntil(() => GameObject.Find("FinalScorePanel") != null, 6));
+        Assert.Contains("Stage clear!", Screen);
+        float final = Run.StageScore, stageScore = final - 150; // the bonuses are already in
+        Press("enter"); // skips the count
+        Assert.Matches(new Regex($"Time\n  \\d\\d:\\d\\d\n  Stage score\n  {stageScore:N0}\n  No damage bonus\n  0\n  No retry bonus\n  150\n  " +
+            $"Final score\n  {final:N0}\n  Run score\n  {final:N0}\n"), Screen); // hit on the way: no no-damage bonus
+        Wait(0.2f);
+        string rank = Run.GetCurrentStage().Rewards.Last(r => (int)final > r.MinimumScore).Rank.Rank;
+        foreach (var r in new[] { "S", "A", "B", "C" })
+            Assert.Equal(r == rank ? 1 : 0, GameObject.Find("Rank" + r).GetComponent<Image>().color.a);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J25_BetweenStagesACardRaisesThatPartsLevelForTheScoreAndIsRefusedWhenTooDear()
+    {
+        StartStage(1); // Hard: each hit taken costs more score
+        FinishStage();
+        var aircraft = PlayerAircraft;
+        Assert.Equal(6, All<UIPowerUpCard>().Length);
+        Assert.Contains("> Falcon Fuselage\n> Level 0 > 1\n", Screen);
+        Assert.Contains("Upgrade Cost: 100", Screen); // Military: 100 + 20 x level + 5 x level²
+        var parts = new (string name, System.Func<int> level)[] { ("Falcon Fuselage", () => aircraft.BodyLevel), ("Swept Wings", () => aircraft.WingsLevel),
+            ("Machine Gun", () => aircraft.PrimaryWeaponLevel), ("Homing Missiles", () => aircraft.SecondaryWeaponLevel),
+            ("Flak Screen", () => aircraft.ShieldLevel), ("Barrage", () => aircraft.SpecialActionLevel) };
+        int score = (int)(Run.AvailableScore + Run.StageScore), bought = 0;
+        Assert.InRange(score, 100, 599); // enough for some cards, not for all six
+        foreach (var (name, level) in parts)
+        {
+            SelectCard(name);
+            Press("enter");
+            int left = (int)(Run.AvailableScore + Run.StageScore);
+            if (score >= 100)
+            {
+                Assert.Equal(1, level()); // for this run: the aircraft data keeps level 0
+                Assert.Equal(score - 100, left);
+                Assert.Contains($"Run score\n  {Run.AvailableScore + Run.StageScore:N0}\n", Screen);
+                bought++;
+            }
+            else
+            {
+                Assert.Equal(0, level()); // refused
+                Assert.Equal(score, left);
+                Assert.Contains($"> {name}\n", Screen); // still on sale
+            }
+            score = left;
+        }
+        Assert.Equal(bought, Screen.Split('\n').Count(l => l.EndsWith("Sold out")));
+        Assert.True(bought < 6);
+        Assert.Equal(0, aircraft.Data.BodyLevel);
+        Press("escape");
+        Wait(0.5f);
+        Assert.Contains("Menu\n> Next stage\n  Restart\n  Main menu\n  Exit game", Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J26_NextStagePlaysWithTheBoughtLevelsAndTheRunEndsInTheRecordAndTheRanking()
+    {
+        PlayFirstStageAndGoOn("Falcon Fuselage");
+        Assert.Equal("Ocean Strike", Run.GetCurrentStage().StageName);
+        Assert.Equal(GameCore.View.BackView, GameCore.CurrentFlightMode);
+        Assert.Equal(1, Run.PlayerAircraft.BodyLevel);
+        Assert.Equal(1, PlayerAircraft.BodyLevel); // rebuilt from the run's data
+        float banked = Run.CumulativeScore;
+        Assert.Equal(banked - 100, Run.AvailableScore);
+        Assert.Equal(0, Run.StageScore);
+
+        Assert.True(WaitUntil(() => GameObject.Find("Congratulations") != null, 90)); // the last stage's tally
+        Assert.Contains("Congratulations! Run complete!", Screen);
+        Assert.DoesNotContain("Stage clear!", Screen);
+        FinishStage(); // the last stage: no power-ups, the menu
+        Assert.Empty(All<UIPowerUpCard>());
+        int total = (int)(banked + Run.StageScore);
+        ChooseInMenu("Main menu");
+        Wait(1);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.True(File.Exists(DataFile("recorddata.json")));
+        var record = RecordDataList.Load().List.Single();
+        Assert.Equal(("Ace", "Hornet", total, 2), (record.Pilot.Name, record.AicraftName, record.Score, record.LevelCompleted));
+        Assert.Equal(total, PilotDataList.Load().List.Single().BestArcadeScore);
+
+        ChooseInMenu("Ranking");
+        Wait(1);
+        Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+        Assert.Matches(new Regex($"Ace\n  Hornet\n  2\n(.*\n)*  {total}\n"), Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+}
