@@ -382,12 +382,10 @@ namespace UnityEngine
             public readonly List<Node> Kids = new List<Node>();
         }
 
-        /// <summary>The dormant roots of a scene layout (Assets/Scenes/&lt;idx&gt;_&lt;Name&gt;.json, a path, or a scene name).</summary>
-        internal static List<GameObject> LoadLayout(string file)
+        /// <summary>The dormant roots of the scene layout at that path (the core finds it in Assets/Scenes).</summary>
+        internal static List<GameObject> LoadLayout(string path)
         {
             var roots = new List<GameObject>();
-            var path = LayoutPath(file);
-            if (path == null) { Warn($"no scene layout \"{file}\""); return roots; }
             try
             {
                 using var doc = JsonDocument.Parse(File.ReadAllText(path), JsonOptions);
@@ -401,19 +399,6 @@ namespace UnityEngine
             }
             catch (JsonException ex) { Debug.LogError($"[Serializer] {path}: {ex.Message}"); }
             return roots;
-        }
-
-        static string LayoutPath(string file)
-        {
-            if (string.IsNullOrEmpty(file)) return null;
-            if (File.Exists(file)) return file;
-            var dir = Path.Combine(Resources.AssetsRoot, "Scenes");
-            if (!Directory.Exists(dir)) return null;
-            var name = Path.GetFileNameWithoutExtension(file);
-            var p = Path.Combine(dir, name + ".json");
-            if (File.Exists(p)) return p;
-            return Directory.GetFiles(dir, "*.json").OrderBy(x => x, StringComparer.Ordinal)
-                .FirstOrDefault(x => { var n = Path.GetFileNameWithoutExtension(x); return n.Substring(n.IndexOf('_') + 1) == name; });
         }
 
         /// <summary>A dormant GameObject read from a prefab file (the caller registers it before its fields are read).</summary>
