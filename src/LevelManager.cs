@@ -1388,7 +1388,7 @@ public class LevelManager : MonoBehaviour
         RecordData record = new RecordData();
         record.Pilot = GameCore.CurrentPilot;
         record.AicraftName = GameCore.CurrentRunData.PlayerAircraft.AircraftName;
-        if (gameOverPanel.activeInHierarchy)
+        if (StageState == GameCore.StageStates.GameOver)
         {
             record.Score = (int)GameCore.CurrentRunData.CumulativeScore;
         }
@@ -1396,9 +1396,9 @@ public class LevelManager : MonoBehaviour
         {
             record.Score = (int)(GameCore.CurrentRunData.CumulativeScore + GameCore.CurrentRunData.StageScore);
         }
-        record.Difficulty = GameCore.CurrentRunData.Difficulty;
+        record.Difficulty = GameCore.CurrentRunData.Difficulty.ID;
         record.Date = new(recordDateTime);
-        if (gameOverPanel.activeInHierarchy)
+        if (StageState == GameCore.StageStates.GameOver)
         {
             record.LevelCompleted = GameCore.CurrentRunData.CurrentStageIndex;
         }

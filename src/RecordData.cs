@@ -10,7 +10,7 @@ public class RecordData : IComparable<RecordData>
     public PilotData Pilot;
     public string AicraftName;
     public int Score;
-    public GameDifficulty Difficulty;
+    public string Difficulty;
     public int LevelCompleted;
     public DateAndTime Date;
 

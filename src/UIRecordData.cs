@@ -11,7 +11,7 @@ public class UIRecordData : MonoBehaviour
         pilotNameText.text = recordData.Pilot.Name;
         aircraftNameText.text = recordData.AicraftName;
         levelsCompletedText.text = recordData.LevelCompleted.ToString();
-        difficultyText.text = recordData.Difficulty.Name.GetLocalizedString();
+        difficultyText.text = GameDifficultiesDB.List.Find(x => x.ID == recordData.Difficulty).Name.GetLocalizedString();
         // The stored date is converted to local time before it is shown.
         recordDateText.text = recordData.Date.AsDateTime().ToLocalTime().ToString();
         scoreText.text = recordData.Score.ToString();

@@ -314,4 +314,21 @@ public class GameLevelTests : GameTest
         Assert.Matches(new Regex($"Ace\n  Hornet\n  2\n(.*\n)*  {total}\n"), Screen);
         Assert.Empty(EngineHost.Errors);
     }
+
+    [Fact]
+    public void J26_ARunLostInStageTwoRecordsTheBankedScoreAndOneStage()
+    {
+        PlayFirstStageAndGoOn();
+        int banked = (int)Run.CumulativeScore;
+        PlayerHealth.AlterHealth(-5000, true, GameCore.Faction.Enemy);
+        Wait(2);
+        for (int i = 0; i < 10; i++) Press("escape"); // no credit used
+        Assert.True(WaitUntil(() => Object.FindObjectOfType<LevelMenuNavigator>() != null, 10));
+        Wait(0.5f);
+        ChooseInMenu("Main menu");
+        Wait(1);
+        var record = RecordDataList.Load().List.Single();
+        Assert.Equal((banked, 1), (record.Score, record.LevelCompleted));
+        Assert.Empty(EngineHost.Errors);
+    }
 }

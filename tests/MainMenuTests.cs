@@ -133,7 +133,7 @@ public class MainMenuTests : GameTest
         var records = RecordDataList.Load();
         foreach (var (name, score, i) in new[] { ("Bob", 500, 0), ("Cy", 900, 1) })
             records.AddRecord(new RecordData { Pilot = new PilotData { Name = name, AvatarID = avatars[i].ID }, AicraftName = "Jet" + i,
-                Score = score, Difficulty = difficulties[i], LevelCompleted = i + 1, Date = new DateAndTime(new DateTime(2025, 5, 1 + i, 12, 0, 0)) });
+                Score = score, Difficulty = difficulties[i].ID, LevelCompleted = i + 1, Date = new DateAndTime(new DateTime(2025, 5, 1 + i, 12, 0, 0)) });
         RecordDataList.Save(records);
 
         RelaunchAndLoadPilot(false);

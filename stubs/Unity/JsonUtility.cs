@@ -99,17 +99,13 @@ namespace UnityEngine
             else w.WriteNullValue();
         }
 
-        // A loaded asset is written with its Resources path, so that it reads back as the same asset in a later run.
+        // As Unity: the instance ID alone, which means nothing in a later run.
         static void WriteReference(Utf8JsonWriter w, Object o)
         {
             w.WriteStartObject();
             int id = o ? o.GetInstanceID() : 0;
             w.WriteNumber("instanceID", id);
-            if (id != 0)
-            {
-                lock (written) written[id] = new WeakReference<Object>(o);
-                if (Resources.PathOf(o) is string path) w.WriteString("asset", path);
-            }
+            if (id != 0) lock (written) written[id] = new WeakReference<Object>(o);
             w.WriteEndObject();
         }
 

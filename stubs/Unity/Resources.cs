@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         static readonly object gate = new object();
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-        static readonly Dictionary<Object, string> paths = new Dictionary<Object, string>(ReferenceEqualityComparer.Instance);
         static readonly Dictionary<(Type, string), Object> placeholders = new Dictionary<(Type, string), Object>();
         static string root;
 
@@ -31,18 +30,7 @@ namespace UnityEngine
 
         internal static void ClearCache()
         {
-            lock (gate) { cache.Clear(); paths.Clear(); placeholders.Clear(); root = null; }
-        }
-
-        /// <summary>The Resources path an asset was loaded from (a prefab's component: its prefab's), or null.</summary>
-        internal static string PathOf(Object asset)
-        {
-            if (asset is null) return null;
-            lock (gate)
-            {
-                if (paths.TryGetValue(asset, out var p)) return p;
-                return asset is Component c && c.gameObject is GameObject g && paths.TryGetValue(g.transform.root.gameObject, out p) ? p : null;
-            }
+            lock (gate) { cache.Clear(); placeholders.Clear(); root = null; }
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
@@ -99,7 +87,7 @@ namespace UnityEngine
             }
         }
 
-        static void Register(string path, Object o) { cache[path] = o; paths[o] = path; }
+        static void Register(string path, Object o) { cache[path] = o; }
 
         // Art the data names but does not ship (sprites, materials, meshes, clips, fonts, TMP sprite assets...).
         static bool IsArt(Type t) => typeof(Object).IsAssignableFrom(t) && t != typeof(Object) && !typeof(GameObject).IsAssignableFrom(t)
@@ -115,7 +103,6 @@ namespace UnityEngine
                 if (!(Serializer.New(t) is Object p)) return null;
                 p.name = Path.GetFileName(key);
                 placeholders[(t, key)] = p;
-                paths[p] = key;
                 return p;
             }
         }

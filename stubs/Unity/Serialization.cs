@@ -314,7 +314,7 @@ namespace UnityEngine
         }
 
         /// <summary>An Object reference: "#id" in this file, an asset path or art name, JsonUtility's
-        /// {"instanceID":n,"asset":path}, or {"name":..,<fields>} for a placeholder with state (AudioClip length).</summary>
+        /// {"instanceID":n}, or {"name":..,<fields>} for a placeholder with state (AudioClip length).</summary>
         static object ReadRef(JsonElement e, Type t, Ctx c)
         {
             if (e.ValueKind == JsonValueKind.String)
@@ -327,7 +327,6 @@ namespace UnityEngine
                 return null;
             }
             if (e.ValueKind != JsonValueKind.Object) return null;
-            if (e.TryGetProperty("asset", out var a) && a.ValueKind == JsonValueKind.String) return Resources.Resolve(a.GetString(), t);
             if (e.TryGetProperty("instanceID", out var id) && id.ValueKind == JsonValueKind.Number) return Resources.Fit(JsonUtility.Find(id.GetInt32()), t);
             var name = Str(e, "name");
             if (name == null) return null;
