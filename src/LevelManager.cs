@@ -365,6 +365,8 @@ public class LevelManager : MonoBehaviour
                 {
                     controls = GameCore.PlayerInput.Level;
                     controls.Pause.Enable();
+                    controls.Pause.performed -= Pause;
+                    controls.Pause.performed += Pause;
                     UIUtilityCanvas.Instance.PromptPanel.AddPrompt(
                         GameCore.PlayerInput.Level.Pause, LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Pause"),
                         GameCore.Restrictions.None);

@@ -55,6 +55,10 @@ public class TutorialTests : GameTest
         Assert.True(WaitUntil(() => GameCore.PlayerInput.Level.Move.enabled, 1));
         Assert.False(GameCore.PlayerInput.Level.PrimaryFire.enabled);
         Assert.Contains("[upArrow] / [downArrow] / [leftArrow] / [rightArrow] / [w] / [s] / [a] / [d]: Move", Screen);
+        Press("escape"); // Pause answers in this step
+        Assert.Contains("> Resume\n", Screen);
+        Press("enter");
+        Assert.DoesNotContain("Resume", Screen);
         Wait(1);
         Assert.Equal(Vector3.zero, PlayerBody.transform.position);
         Keyboard().Hold("rightArrow");
