@@ -188,6 +188,10 @@ public class PilotMenuTests : GameTest
         Wait(0.5f);
         Assert.Contains("[buttonEast]: Cancelar", Screen);
         Assert.Empty(EngineHost.Errors);
+
+        Restart(); // the saved language is the language at the next start
+        BootToPilotMenu();
+        Assert.Contains("Nuevo Piloto", Screen);
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the Localization package (com.unity.localization): only what the game calls.
-// String tables: Assets/Localization/<Table>.json = {"en":{"Key":"text",...},"es":{...}}; locales in Locales.json.
+// String tables: Assets/Localization/<Table>.json = {"en":{"Key":"text",...},"es":{...}}; locales and the saved-locale key in Locales.json.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -112,7 +112,8 @@ namespace UnityEngine.Localization.Settings
         /// <summary>Forgets the tables and the selection: they are read again on next use.</summary>
         internal static void Reset() { provider = null; selected = null; }
 
-        // Locales.json lists the locales (code: name), ordered by code; "en" (else the first) selected.
+        // Locales.json lists the locales (code: name), ordered by code, and the PlayerPrefs key of the startup selector:
+        // the saved locale is selected, else "en" (else the first).
         // Every other file is one string table: <Table>.json = {"en":{"Key":"text",...},"es":{...}}.
         static LocalesProvider Load()
         {
@@ -122,9 +123,13 @@ namespace UnityEngine.Localization.Settings
             var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
             var localesFile = Path.Combine(dir, "Locales.json");
             if (!File.Exists(localesFile)) return provider;
+            string saved;
             using (var doc = JsonDocument.Parse(File.ReadAllText(localesFile), options))
-                foreach (var l in doc.RootElement.EnumerateObject().OrderBy(l => l.Name, StringComparer.Ordinal))
+            {
+                foreach (var l in doc.RootElement.GetProperty("Locales").EnumerateObject().OrderBy(l => l.Name, StringComparer.Ordinal))
                     provider.Locales.Add(new Locale { Identifier = new LocaleIdentifier(l.Name), name = l.Value.GetString() });
+                saved = PlayerPrefs.GetString(doc.RootElement.GetProperty("PlayerPrefKey").GetString(), "");
+            }
             foreach (var file in Directory.GetFiles(dir, "*.json").Where(f => f != localesFile))
             {
                 try
@@ -139,7 +144,8 @@ namespace UnityEngine.Localization.Settings
                 }
                 catch (Exception e) { Debug.LogError($"Localization: cannot read {file}: {e.Message}"); }
             }
-            selected = provider.Locales.FirstOrDefault(l => l.Identifier.Code == "en") ?? provider.Locales.FirstOrDefault();
+            selected = provider.Locales.FirstOrDefault(l => l.Identifier.Code == saved)
+                ?? provider.Locales.FirstOrDefault(l => l.Identifier.Code == "en") ?? provider.Locales.FirstOrDefault();
             return provider;
         }
     }
