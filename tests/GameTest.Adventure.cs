@@ -53,15 +53,18 @@ public abstract partial class GameTest
         return GameCore.CurrentPilot.AdventureData;
     }
 
-    /// <summary>On the map: confirms the selected stage (GameLevel, 4), lets it play to its end untouched, buys the
-    /// power-up cards named, closes the power-ups and picks Next stage, which brings the run back to the map (5).</summary>
+    /// <summary>On the map: confirms the selected stage (GameLevel, 4), flies it to its end holding the primary fire
+    /// (space) and nothing else, buys the power-up cards named, closes the power-ups and picks Next stage, which
+    /// brings the run back to the map (5).</summary>
     protected static void PlayAdventureStage(params string[] buy)
     {
         Press("enter");
         Wait(1);
         Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
         Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "the stage did not start");
+        UnityEngine.InputSystem.Keyboard.current.Hold("space");
         FinishStage();
+        UnityEngine.InputSystem.Keyboard.current.Release("space");
         foreach (var part in buy) { SelectCard(part); Press("enter"); }
         Press("escape");
         Wait(0.5f);
