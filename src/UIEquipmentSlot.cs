@@ -21,7 +21,7 @@ public class UIEquipmentSlot : MonoBehaviour
     public event EquipmentChangeDelegate EquipmentChanged;
     public event EquipmentChangeDelegate EquipmentSet;
     /// <summary>
-    /// Raised only for an actual part, never for "none" or an empty slot.
+    /// Raised only for an actual part the score can pay to upgrade, never for "none" or an empty slot.
     /// </summary>
     public event EquipmentChangeDelegate EquipmentUpgradeRequest;
 
@@ -117,7 +117,10 @@ public class UIEquipmentSlot : MonoBehaviour
     private void Info(InputAction.CallbackContext ctx)
     {
         if (CurrentItem?.ItemData == null || !IsSelected()) return;
-        EquipmentUpgradeRequest?.Invoke(equipmentSlot, CurrentItem);
+        // As in the inventory, an upgrade that costs nothing or more than the score is refused.
+        int cost = CurrentItem.ItemData.Family.GetLevelUpCostAtLevel(CurrentItem.ItemLevel);
+        if (cost == 0 || GameCore.CurrentPilot.AdventureData.Score < cost) AudioManager.Instance?.PlaySFX(AudioManager.Instance.CancelSFX, 1f);
+        else EquipmentUpgradeRequest?.Invoke(equipmentSlot, CurrentItem);
     }
     #endregion
 

@@ -419,6 +419,15 @@ public class WorkshopHandler : AircraftsNavigator
         slotsNavigator.EquipmentSet -= EquipmentSet;
         slotsNavigator.EquipmentUpgradeRequest -= EquipmentUpgradeRequest;
 
+        // A build still lacking its body, wings or primary weapon can't be saved: the slot is left
+        // empty, as a deleted aircraft leaves it.
+        if (unmodifiedAircraftData.Body == null || unmodifiedAircraftData.Wings == null || unmodifiedAircraftData.PrimaryWeapon == null)
+        {
+            RefreshAircrafts();
+            BackToNavigation();
+            return;
+        }
+
         // Convert null weapons
         AircraftBuildData ABdata = GameCore.CurrentPilot.AdventureData.Aircrafts[selectedAircraftIndex] ??= new AircraftBuildData();
         // When the family allows weapon swapping, a secondary equal to the primary is stored as no
@@ -436,6 +445,9 @@ public class WorkshopHandler : AircraftsNavigator
         ABdata.SecWpnID = unmodifiedAircraftData.SecondaryWeapon?.ID ?? "";
         ABdata.ShieldID = unmodifiedAircraftData.Shield?.ID ?? "";
         ABdata.SpecialActionID = unmodifiedAircraftData.SpecialAction?.ID ?? "";
+        // The committed build is read back as the scene loads it, so it carries the levels raised by
+        // upgrades made in the editor.
+        unmodifiedAircraftData.GetWorkshopAircraft(selectedAircraftIndex);
         // Revert to pre-edit state
         currentAircraft.Data.Body = unmodifiedAircraftData.Body;
         currentAircraft.Data.Wings = unmodifiedAircraftData.Wings;

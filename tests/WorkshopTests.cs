@@ -196,7 +196,8 @@ public class WorkshopTests : GameTest
 
         Press("i"); Wait(0.5f);
         AnswerChoice(true);
-        int cost = GameCore.AircraftFamilyDB.List.Single(f => f.ID == "military").GetLevelUpCostAtLevel(0);
+        var military = GameCore.AircraftFamilyDB.List.Single(f => f.ID == "military");
+        int cost = military.GetLevelUpCostAtLevel(0);
         Assert.Equal(score - cost, data.Score);
         Assert.Equal(1, data.InventoryItems.Single(i => i.AircraftPartID == "mil-wings-2").Level);
         Assert.Contains("> Wings\n> Delta Wings\n> Level 1\n", Screen);
@@ -204,6 +205,16 @@ public class WorkshopTests : GameTest
         var saved = Saved.AdventureData;
         Assert.Equal(score - cost, saved.Score);
         Assert.Equal(1, saved.InventoryItems.Single(i => i.AircraftPartID == "mil-wings-2").Level);
+
+        for (int level = 1; level < 4; level++) { Press("i"); Wait(0.5f); AnswerChoice(true); }
+        score = data.Score;
+        Assert.True(score < military.GetLevelUpCostAtLevel(4));
+        Press("i"); Wait(0.5f); // refused: no dialog, nothing paid
+        Assert.Contains("> Wings\n> Delta Wings\n> Level 4\n", Screen);
+        Assert.Equal(score, data.Score);
+        Assert.Equal(4, data.InventoryItems.Single(i => i.AircraftPartID == "mil-wings-2").Level);
+        Press("escape"); Wait(0.6f);
+        Assert.Contains("Delta Wings\n  Level 4\n", Screen); // the hangar shows the raised level
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -211,6 +222,17 @@ public class WorkshopTests : GameTest
     public void J37_BuildANewAircraftInASlotGainedThisRun()
     {
         var data = EnterWorkshopAfterAStage();
+        Press("rightArrow"); Wait(0.6f);
+        Press("enter"); Wait(0.5f);
+        Press("rightArrow"); // a body previewed, not fitted
+        Assert.Contains("> Body\n> Falcon Fuselage\n", Screen);
+        Press("escape"); Wait(0.6f); // a build without its parts is not kept
+        Assert.Contains(HangarPrompt, Screen);
+        Assert.Contains("Empty slot", Screen);
+        Assert.Null(data.Aircrafts[1]);
+        Assert.Null(Object.FindObjectsOfType<AircraftBody>().SingleOrDefault(b => b.transform.position.x == 20));
+        Press("leftArrow"); Wait(0.6f);
+
         BuildInSecondSlot();
         Assert.Equal("mil-body-1,mil-wings-2,mil-prim-2,,,", Ids(data.Aircrafts[1]));
         Assert.Equal(Bulwark, Ids(data.Aircrafts[0]));
