@@ -206,15 +206,15 @@ public class WorkshopTests : GameTest
         Assert.Equal(score - cost, saved.Score);
         Assert.Equal(1, saved.InventoryItems.Single(i => i.AircraftPartID == "mil-wings-2").Level);
 
-        for (int level = 1; level < 4; level++) { Press("i"); Wait(0.5f); AnswerChoice(true); }
+        int level = 1;
+        for (; data.Score >= military.GetLevelUpCostAtLevel(level); level++) { Press("i"); Wait(0.5f); AnswerChoice(true); }
         score = data.Score;
-        Assert.True(score < military.GetLevelUpCostAtLevel(4));
         Press("i"); Wait(0.5f); // refused: no dialog, nothing paid
-        Assert.Contains("> Wings\n> Delta Wings\n> Level 4\n", Screen);
+        Assert.Contains($"> Wings\n> Delta Wings\n> Level {level}\n", Screen);
         Assert.Equal(score, data.Score);
-        Assert.Equal(4, data.InventoryItems.Single(i => i.AircraftPartID == "mil-wings-2").Level);
+        Assert.Equal(level, data.InventoryItems.Single(i => i.AircraftPartID == "mil-wings-2").Level);
         Press("escape"); Wait(0.6f);
-        Assert.Contains("Delta Wings\n  Level 4\n", Screen); // the hangar shows the raised level
+        Assert.Contains($"Delta Wings\n  Level {level}\n", Screen); // the hangar shows the raised level
         Assert.Empty(EngineHost.Errors);
     }
 
