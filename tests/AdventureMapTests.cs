@@ -1,26 +1,12 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The adventure map (J11, J27-J31), reached through the menus as a player does.</summary>
 public class AdventureMapTests : GameTest
 {
-    static int Scene => SceneManager.GetActiveScene().buildIndex;
     static PilotData Saved => PilotDataList.Load().List.Single();
     static StageStatusData Status(AdventureData data, string id) => data.StageStatuses.Single(s => s.StageID == id);
-
-    /// <summary>Relaunches the game, loads the saved pilot and picks Continue Adventure in the main menu.</summary>
-    void RelaunchAndContinue()
-    {
-        Restart();
-        BootToPilotMenu();
-        Press("downArrow"); Press("enter"); Wait(0.5f);
-        Press("enter"); Wait(1.5f);
-        Assert.Equal(1, Scene);
-        ChooseInMenu("Continue Adventure");
-        Wait(1.5f);
-    }
 
     [Theory]
     [InlineData(true)]
@@ -44,7 +30,7 @@ public class AdventureMapTests : GameTest
 
         ChooseInAdventurePauseMenu("Main menu");
         ChooseInMenu("Continue Adventure");
-        Wait(2);
+        Wait(1);
         Assert.Equal(5, Scene);
         Assert.DoesNotContain("Yes", Screen);
         Assert.Contains(MapPrompt, Screen);
@@ -127,7 +113,7 @@ public class AdventureMapTests : GameTest
 
         Press("escape"); Wait(0.3f); // leaving a paused stage: back on the map, no rewards
         ChooseInMenu("Main menu");
-        Wait(1.5f);
+        Wait(0.5f);
         Assert.Equal(5, Scene);
         Assert.DoesNotContain("Stage report", Screen);
         Assert.Contains("Fortress Gate", Screen);
@@ -169,7 +155,9 @@ public class AdventureMapTests : GameTest
         ChooseInAdventurePauseMenu("Main menu");
         Assert.Equal(1, Scene);
 
-        RelaunchAndContinue();
+        RelaunchAndLoadPilot();
+        ChooseInMenu("Continue Adventure");
+        Wait(0.5f);
         Assert.Equal(5, Scene);
         data = GameCore.CurrentPilot.AdventureData;
         Assert.Equal((1, 1), (data.AreaIndex, data.StageIndex));

@@ -1,12 +1,10 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The aircraft choice (scene 3, J14-J18), reached from the main menu.</summary>
 public class ChooseAircraftTests : GameTest
 {
-    static int Scene => SceneManager.GetActiveScene().buildIndex;
     static readonly Vector3 CameraOffset = new Vector3(0, 4, -14); // the layout's cameraPositionOffset
 
     /// <summary>The camera rests behind the named aircraft (the selected one) and looks at it.</summary>
@@ -17,12 +15,6 @@ public class ChooseAircraftTests : GameTest
         Assert.True((cam.position - target - CameraOffset).magnitude < 0.01f, $"camera at {cam.position}, not on {aircraft}");
         Assert.True(Vector3.Dot(cam.forward, (target - cam.position).normalized) > 0.999f);
     }
-
-    /// <summary>The scene the game asked for: loaded, or refused while its layout does not exist yet.</summary>
-    static void AssertSceneRequested(int index) =>
-        Assert.True(Scene == index || EngineHost.Errors.Any(e => e.Contains($"Scene '{index}'")), $"scene {index} not requested");
-
-    static void AssertNoErrors() => Assert.DoesNotContain(EngineHost.Errors, e => !e.StartsWith("Scene '"));
 
     [Fact]
     public void J14_BrowseTheAircraftAndTurnTheStatPages()
@@ -54,7 +46,7 @@ public class ChooseAircraftTests : GameTest
         Press("leftArrow"); Wait(0.6f); // wraps from the first to the last
         AssertCameraOn("Titan");
         Assert.Contains("Titan Frame", Screen);
-        AssertNoErrors();
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
@@ -80,7 +72,7 @@ public class ChooseAircraftTests : GameTest
         Assert.Equal(camStart, Camera.main.transform.position);
         Assert.Equal(0, leftPanel.anchoredPosition.x);
         Assert.Contains("Start preview", Screen);
-        AssertNoErrors();
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
@@ -94,7 +86,7 @@ public class ChooseAircraftTests : GameTest
         Assert.DoesNotContain("Easy", Screen);
         Assert.Equal(3, Scene);
         PickAircraftAndDifficulty(1, 1);
-        AssertNoErrors();
+        Assert.Empty(EngineHost.Errors);
         var hard = GameCore.GameDifficultiesDB.List[1];
         var run = GameCore.CurrentRunData;
         Assert.True(run.IsValid);
@@ -107,13 +99,13 @@ public class ChooseAircraftTests : GameTest
         Assert.Equal(0, run.CurrentStageIndex);
         Assert.Equal(GameCore.ArcadeAircraftsDB.Aircrafts[1].Body.ID, run.PlayerAircraft.BodyID);
         Wait(1);
-        AssertSceneRequested(4);
+        Assert.Equal(4, Scene);
 
         // Adventure: a new pilot takes the first aircraft on Easy.
         Restart();
         EnterChooseAircraft(adventure: true, pilot: "Bo");
         PickAircraftAndDifficulty(0, 0);
-        AssertNoErrors();
+        Assert.Empty(EngineHost.Errors);
         var a = GameCore.AdventureAircraftsDB.Aircrafts[0];
         var data = PilotDataList.Load().List.Single(p => p.Name == "Bo").AdventureData;
         var build = data.Aircrafts.Single();
@@ -129,7 +121,7 @@ public class ChooseAircraftTests : GameTest
         Assert.Equal(a.Family.ID, data.StartingFamily);
         Assert.Equal((a.Family.AreaIndex, 0), (data.AreaIndex, data.StageIndex));
         Wait(1);
-        AssertSceneRequested(5);
+        Assert.Equal(5, Scene);
     }
 
     [Fact]
@@ -160,7 +152,7 @@ public class ChooseAircraftTests : GameTest
         Press("rightArrow"); Wait(0.6f);
         AssertCameraOn("Nova");
         Assert.True(PilotDataList.Load().List.Single().EventKeys[1]);
-        AssertNoErrors();
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
@@ -170,6 +162,6 @@ public class ChooseAircraftTests : GameTest
         Press("escape"); Wait(1);
         Assert.Equal(1, Scene);
         Assert.Contains("> Arcade Mode", Screen);
-        AssertNoErrors();
+        Assert.Empty(EngineHost.Errors);
     }
 }

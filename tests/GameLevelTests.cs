@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -197,20 +196,19 @@ public class GameLevelTests : GameTest
         AnswerChoice(true);
         Wait(1);
         Assert.False(level); // the scene was loaded again
-        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10));
+        WaitForControl();
         Assert.Equal(0, Run.CurrentStageIndex);
 
         Press("escape");
         ChooseInMenu("Main menu");
-        Wait(1);
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(1, Scene);
         Assert.False(Run.IsValid);
         Assert.False(File.Exists(DataFile("recorddata.json"))); // a stage left unfinished is no record
 
         Restart(); StartStage(); // a new run, then Exit
         Press("escape");
         ChooseInMenu("Exit game");
-        Wait(2);
+        Wait(1);
         Assert.True(EngineHost.QuitRequested);
         Assert.Empty(EngineHost.Errors);
     }
@@ -301,16 +299,14 @@ public class GameLevelTests : GameTest
         Assert.Empty(All<UIPowerUpCard>());
         int total = (int)(banked + Run.StageScore);
         ChooseInMenu("Main menu");
-        Wait(1);
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(1, Scene);
         Assert.True(File.Exists(DataFile("recorddata.json")));
         var record = RecordDataList.Load().List.Single();
         Assert.Equal(("Ace", "Hornet", total, 2), (record.Pilot.Name, record.AicraftName, record.Score, record.LevelCompleted));
         Assert.Equal(total, PilotDataList.Load().List.Single().BestArcadeScore);
 
         ChooseInMenu("Ranking");
-        Wait(1);
-        Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(2, Scene);
         Assert.Matches(new Regex($"Ace\n  Hornet\n  2\n(.*\n)*  {total}\n"), Screen);
         Assert.Empty(EngineHost.Errors);
     }
@@ -326,7 +322,6 @@ public class GameLevelTests : GameTest
         Assert.True(WaitUntil(() => Object.FindObjectOfType<LevelMenuNavigator>() != null, 10));
         Wait(0.5f);
         ChooseInMenu("Main menu");
-        Wait(1);
         var record = RecordDataList.Load().List.Single();
         Assert.Equal((banked, 1), (record.Score, record.LevelCompleted));
         Assert.Empty(EngineHost.Errors);

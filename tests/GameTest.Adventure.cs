@@ -1,4 +1,3 @@
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Shared steps on the adventure map (scene 5), with keys as a player presses them, for the tests of this
@@ -13,7 +12,7 @@ public abstract partial class GameTest
     protected static AdventureData EnterAdventureMap(int aircraft = 0, int difficulty = 0)
     {
         var data = StartAdventure(aircraft, difficulty);
-        Assert.Equal(5, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(5, Scene);
         PressEnterUntilShown(GameCore.ChoiceDictionary.AdventureHelpRequest.GetLocalizedString());
         AnswerChoice(false);
         Wait(0.5f);
@@ -33,10 +32,7 @@ public abstract partial class GameTest
     protected static void ChooseInAdventurePauseMenu(string label)
     {
         OpenAdventurePauseMenu();
-        for (int i = 0; i < 6 && !Screen.Contains("> " + label + "\n"); i++) Press("downArrow");
-        Assert.Contains("> " + label + "\n", Screen);
-        Press("enter");
-        Wait(1);
+        ChooseInMenu(label);
     }
 
     /// <summary>To the Workshop (6) through the map's pause menu; from a fresh boot (new adventure) unless already on the map.</summary>
@@ -47,9 +43,9 @@ public abstract partial class GameTest
 
     static AdventureData LeaveMapFor(string label, int scene)
     {
-        if (SceneManager.GetActiveScene().buildIndex != 5) EnterAdventureMap();
+        if (Scene != 5) EnterAdventureMap();
         ChooseInAdventurePauseMenu(label);
-        Assert.Equal(scene, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(scene, Scene);
         return GameCore.CurrentPilot.AdventureData;
     }
 
@@ -60,16 +56,13 @@ public abstract partial class GameTest
     {
         Press("enter");
         Wait(1);
-        Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
-        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "the stage did not start");
+        Assert.Equal(4, Scene);
+        WaitForControl();
         UnityEngine.InputSystem.Keyboard.current.Hold("space");
         FinishStage();
         UnityEngine.InputSystem.Keyboard.current.Release("space");
-        foreach (var part in buy) { SelectCard(part); Press("enter"); }
-        Press("escape");
+        BuyCardsAndGoOn(buy);
         Wait(0.5f);
-        ChooseInMenu("Next stage");
-        Wait(1.5f);
-        Assert.Equal(5, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(5, Scene);
     }
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Shared steps through MainMenu and ChooseAircraft (scene 3), with keys as a player presses them, for the
@@ -23,18 +22,36 @@ public abstract partial class GameTest
         Wait(0.5f);
     }
 
-    /// <summary>From a fresh boot: creates a pilot, answers MainMenu's first-start messages (No tutorial), picks Arcade Mode
-    /// or New Adventure and lands in ChooseAircraft; on this first visit the help tour is declined unless takeTour.</summary>
-    protected static void EnterChooseAircraft(bool adventure = false, string pilot = "Ace", bool takeTour = false)
+    /// <summary>Moves down the open menu until the labelled item is selected.</summary>
+    protected static void MoveTo(string label)
+    {
+        for (int i = 0; i < 9 && !Screen.Contains("> " + label + "\n"); i++) Press("downArrow");
+        Assert.Contains("> " + label + "\n", Screen);
+    }
+
+    /// <summary>Moves down the open menu to the labelled button, clicks it and lets a second go by.</summary>
+    protected static void ChooseInMenu(string label)
+    {
+        MoveTo(label);
+        Press("enter");
+        Wait(1);
+    }
+
+    /// <summary>From a fresh boot: creates a pilot and answers MainMenu's first-start tutorial offer (No: the menu takes input).</summary>
+    protected static void EnterMainMenu(string pilot = "Ace", bool tutorial = false)
     {
         CreatePilot(pilot);
         PressEnterUntilShown(GameCore.ChoiceDictionary.StartTutorialRequest.GetLocalizedString());
-        AnswerChoice(false);
-        string label = adventure ? "New Adventure" : "Arcade Mode";
-        for (int i = 0; i < 9 && !Screen.Contains("> " + label + "\n"); i++) Press("downArrow");
-        Press("enter");
-        Wait(1);
-        Assert.Equal(3, SceneManager.GetActiveScene().buildIndex);
+        AnswerChoice(tutorial);
+    }
+
+    /// <summary>From a fresh boot: a pilot in MainMenu (no tutorial) picks Arcade Mode or New Adventure and lands in
+    /// ChooseAircraft; on this first visit the help tour is declined unless takeTour.</summary>
+    protected static void EnterChooseAircraft(bool adventure = false, string pilot = "Ace", bool takeTour = false)
+    {
+        EnterMainMenu(pilot);
+        ChooseInMenu(adventure ? "New Adventure" : "Arcade Mode");
+        Assert.Equal(3, Scene);
         if (takeTour) return;
         PressEnterUntilShown(GameCore.ChoiceDictionary.ChooseAircraftHelpRequest.GetLocalizedString());
         AnswerChoice(false);

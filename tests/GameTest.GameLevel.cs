@@ -26,8 +26,8 @@ public abstract partial class GameTest
     protected static void StartStage(int difficulty = 0)
     {
         StartArcadeRun(0, difficulty);
-        Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
-        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "the player never took control");
+        Assert.Equal(4, Scene);
+        WaitForControl();
     }
 
     /// <summary>Waits for the last wave to end and for the tally to finish: the power-up panel (stage with a next one) or the menu.</summary>
@@ -47,24 +47,25 @@ public abstract partial class GameTest
         return EventSystem.current.currentSelectedGameObject.GetComponentInParent<UIPowerUpCard>();
     }
 
-    /// <summary>Moves down the open menu to the labelled button and clicks it.</summary>
-    protected static void ChooseInMenu(string label)
-    {
-        for (int i = 0; i < 9 && !Screen.Contains("> " + label + "\n"); i++) Press("downArrow");
-        Assert.Contains("> " + label + "\n", Screen);
-        Press("enter");
-    }
+    /// <summary>Waits for the stage to run with the player in control.</summary>
+    protected static void WaitForControl() =>
+        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "the player never took control");
 
-    /// <summary>Plays stage 1 without touching the controls, closes the power-up panel (after buying the cards named) and picks Next stage.</summary>
-    protected static void PlayFirstStageAndGoOn(params string[] buy)
+    /// <summary>In the power-up panel: buys the cards named, closes the panel and picks Next stage.</summary>
+    protected static void BuyCardsAndGoOn(params string[] buy)
     {
-        StartStage();
-        FinishStage();
         foreach (var part in buy) { SelectCard(part); Press("enter"); }
         Press("escape");
         Wait(0.5f);
         ChooseInMenu("Next stage");
-        Wait(1);
-        Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "stage 2 did not start");
+    }
+
+    /// <summary>Plays stage 1 without touching the controls, buys the cards named and goes on to stage 2.</summary>
+    protected static void PlayFirstStageAndGoOn(params string[] buy)
+    {
+        StartStage();
+        FinishStage();
+        BuyCardsAndGoOn(buy);
+        WaitForControl();
     }
 }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -81,6 +82,8 @@ public abstract partial class GameTest : IDisposable
 
     protected static string Screen => EngineHost.Screen();
 
+    protected static int Scene => SceneManager.GetActiveScene().buildIndex;
+
     protected string DataFile(string name) => Path.Combine(DataFolder, name);
 
     /// <summary>Loads scene 0 and skips the intro (or waits out the quick one): the pilot menu takes input, "New Pilot" selected.</summary>
@@ -106,5 +109,16 @@ public abstract partial class GameTest : IDisposable
         Press("enter");
         Wait(1);
         return GameCore.CurrentPilot;
+    }
+
+    /// <summary>Relaunches the game on the same data folder and loads the first pilot of the list (the last one
+    /// loaded) into MainMenu.</summary>
+    protected void RelaunchAndLoadPilot()
+    {
+        Restart();
+        BootToPilotMenu();
+        Press("downArrow"); Press("enter"); Wait(0.5f);
+        Press("enter"); Wait(1.5f);
+        Assert.Equal(1, Scene);
     }
 }

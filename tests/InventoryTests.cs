@@ -1,12 +1,10 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The inventory (scene 7, J39), reached from the adventure map's pause menu.</summary>
 public class InventoryTests : GameTest
 {
-    static int Scene => SceneManager.GetActiveScene().buildIndex;
     static string UpgradeRequest => GameCore.ChoiceDictionary.UpgradePartRequest.GetLocalizedString();
 
     /// <summary>The camera rests on the owned part at that index (itemDistance 8 apart, cameraPositionOffset [0,2,-7]).</summary>

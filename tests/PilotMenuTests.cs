@@ -3,13 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The pilot menu (scene 0), J1 to J6, played with keys.</summary>
 public class PilotMenuTests : GameTest
 {
-    static int SceneIndex => SceneManager.GetActiveScene().buildIndex;
     static AudioSource Music => UnityEngine.Object.FindObjectOfType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>();
 
     JsonElement Prefs() => JsonDocument.Parse(File.ReadAllText(DataFile("playerprefs.json"))).RootElement;
@@ -80,12 +78,12 @@ public class PilotMenuTests : GameTest
         Assert.Contains("> [Avatar_Wolf]", Screen);
         Press("enter");
         Wait(1);
-        Assert.Equal(1, SceneIndex);
+        Assert.Equal(1, Scene);
         Assert.Equal("Ada", GameCore.CurrentPilot.Name);
         Assert.Equal(2, PilotDataList.Load().List.Single().AvatarID);
 
         var bob = CreatePilot("Bob");
-        Assert.Equal(1, SceneIndex);
+        Assert.Equal(1, Scene);
         Assert.Equal(new[] { "Ada", "Bob" }, PilotDataList.Load().List.Select(p => p.Name).OrderBy(n => n));
         Assert.Equal(bob.ID, PilotDataList.Load().List.Single(p => p.Name == "Bob").ID);
         Assert.Empty(EngineHost.Errors);
@@ -104,7 +102,7 @@ public class PilotMenuTests : GameTest
         Press("downArrow");
         Press("enter");
         Wait(1);
-        Assert.Equal(1, SceneIndex);
+        Assert.Equal(1, Scene);
         Assert.Equal("Ada", GameCore.CurrentPilot.Name);
         var ada = PilotDataList.Load().List.Single(p => p.Name == "Ada");
         Assert.Equal(DateTime.UtcNow.Year, ada.LastTimeLoaded.year);

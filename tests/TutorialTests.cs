@@ -1,13 +1,11 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The tutorial (J8): offered to a new pilot on the first start (J7) and on the main menu's Tutorial button.</summary>
 public class TutorialTests : GameTest
 {
-    static int Scene => SceneManager.GetActiveScene().buildIndex;
     static ArrowAnimator[] Arrows => Object.FindObjectsOfType<ArrowAnimator>();
     static readonly string[] HudTags = { "Player1_Health", "Player1_Coins", "Player1_Score", "Player1_Multiplier", "Player1_Weapon", "Player1_Evasion", "Player1_Special" };
 

@@ -1,13 +1,11 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The workshop (scene 6, J32-J38), reached from the adventure map's pause menu as a player does.</summary>
 public class WorkshopTests : GameTest
 {
     const string HangarPrompt = "[escape]: Exit workshop";
-    static int Scene => SceneManager.GetActiveScene().buildIndex;
     static PilotData Saved => PilotDataList.Load().List.Single();
     static string Ids(AircraftBuildData b) => b == null ? null : string.Join(",", b.BodyID, b.WingsID, b.PrimWpnID, b.SecWpnID, b.ShieldID, b.SpecialActionID);
     const string Bulwark = "mil-body-2,mil-wings-2,mil-prim-2,mil-sec-2,mil-shield-2,mil-special-2";
@@ -36,13 +34,6 @@ public class WorkshopTests : GameTest
         return data;
     }
 
-    /// <summary>In the editor: moves down to the row of that slot.</summary>
-    static void Row(string slot)
-    {
-        for (int i = 0; i < 6 && !Screen.Contains("> " + slot + "\n"); i++) Press("downArrow");
-        Assert.Contains("> " + slot + "\n", Screen);
-    }
-
     /// <summary>From the first build: opens the empty second slot, fits the first owned body, wings and primary weapon
     /// (Falcon Fuselage, Delta Wings, Autocannon) and closes the editor.</summary>
     static void BuildInSecondSlot()
@@ -52,7 +43,7 @@ public class WorkshopTests : GameTest
         Press("enter"); Wait(0.5f);
         foreach (var (slot, part) in new[] { ("Body", "Falcon Fuselage"), ("Wings", "Delta Wings"), ("Primary Weapon", "Autocannon") })
         {
-            Row(slot);
+            MoveTo(slot);
             Press("rightArrow");
             Assert.Contains("> " + slot + "\n> " + part + "\n", Screen);
             Press("enter");
@@ -159,14 +150,14 @@ public class WorkshopTests : GameTest
         Assert.Contains("Falcon Fuselage\n  Level 0\n  Health\n  1800 > 1200\n", Screen); // committed > preview
         Press("enter"); // equipped: committed and preview agree
         Assert.Contains("Falcon Fuselage\n  Level 0\n  Health\n  1200\n", Screen);
-        Row("Wings");
+        MoveTo("Wings");
         Press("rightArrow"); // a single owned wings part: nothing else to show
         Assert.Contains("> Wings\n> Delta Wings\n", Screen);
-        Row("Shield");
+        MoveTo("Shield");
         Press("rightArrow"); // an optional slot also offers none
         Assert.Contains("> Shield\n> Empty\n", Screen);
         Press("enter");
-        Row("Special Action");
+        MoveTo("Special Action");
         Press("rightArrow"); // previewed only, not equipped
         Assert.Contains("> Special Action\n> Empty\n", Screen);
         Assert.Equal(Bulwark, Ids(data.Aircrafts[0]));
@@ -187,7 +178,7 @@ public class WorkshopTests : GameTest
         var data = EnterWorkshopAfterAStage();
         int score = data.Score;
         Press("enter"); Wait(0.5f);
-        Row("Wings");
+        MoveTo("Wings");
         Press("i"); Wait(0.5f);
         Assert.Contains("Upgrade this part?\n  Delta Wings\n  Level 0 > 1\n", Screen);
         AnswerChoice(false);
