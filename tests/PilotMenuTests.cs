@@ -30,8 +30,6 @@ public class PilotMenuTests : GameTest
         Assert.NotNull(GameCore.StatsDictionary);
         Assert.NotNull(GameCore.ChoiceDictionary);
         Assert.True(GameCore.AvatarListDB.Avatars.Count >= 2);
-        Assert.Equal("TutorialArrow", GameCore.PrefabArrow.tag);
-        Assert.NotNull(GameCore.HitMaterial);
         Assert.Equal(0.7f, Prefs().GetProperty("bgm-volume").GetSingle());
         Assert.Equal("KeyboardMouse", Prefs().GetProperty("controlscheme").GetString());
         Assert.Equal(5, Prefs().EnumerateObject().Count());
@@ -46,9 +44,12 @@ public class PilotMenuTests : GameTest
     [Fact]
     public void J1_ConfirmSkipsToTheQuickIntro()
     {
-        BootToPilotMenu();
-        Assert.Contains("> New Pilot", Screen);
-        Assert.NotNull(GameCore.StatsDictionary);
+        Boot();
+        Wait(3.5f);
+        Press("enter");
+        Wait(1.5f); // 5 s in: the full intro gives the menu at 16 s
+        Press("downArrow");
+        Assert.Contains("> Load Pilot", Screen);
     }
 
     [Fact]

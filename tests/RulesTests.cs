@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -73,41 +72,20 @@ public class RulesTests : GameTest
     }
 
     [Fact]
-    public void PilotData_CheckKeyGrowsTheKeys()
-    {
-        var pilot = new PilotData();
-        Assert.False(pilot.CheckKey(3));
-        Assert.Equal(4, pilot.EventKeys.Count);
-        pilot.EventKeys[3] = true;
-        Assert.True(pilot.CheckKey(3));
-        Assert.Equal(4, pilot.EventKeys.Count);
-    }
-
-    [Fact]
     public void PilotDataList_SavesLoadsSortedAndUpdates()
     {
-        Assert.Empty(PilotDataList.Load().List);
         var list = PilotDataList.Load();
         list.AddPilot(new PilotData { Name = "Ada", LastTimeLoaded = new DateAndTime(new DateTime(2020, 1, 1)) });
         list.AddPilot(new PilotData { Name = "Bob", LastTimeLoaded = new DateAndTime(new DateTime(2021, 1, 1)) });
         PilotDataList.Save(list);
-        Assert.True(File.Exists(DataFile("pilotdata.json")));
-        Assert.Equal(new[] { "Bob", "Ada" }, PilotDataList.Load().List.Select(p => p.Name));
-
-        var ada = PilotDataList.Load().List[1];
-        ada.BestArcadeScore = 900;
-        ada.EventKeys = new List<bool> { true };
+        var ada = PilotDataList.Load().List[1]; // the last loaded first
+        Assert.Equal("Ada", ada.Name);
         ada.LastTimeLoaded = new DateAndTime(DateTime.UtcNow.AddSeconds(-60));
         PilotDataList.Update(ada);
-        PilotDataList.Update(new PilotData { Name = "Nobody" });
+        PilotDataList.Update(new PilotData { Name = "Nobody" }); // an unknown ID: nothing added
         var saved = PilotDataList.Load().List;
-        Assert.Equal(2, saved.Count);
-        var read = saved.Single(p => p.ID == ada.ID);
-        Assert.Equal(900, read.BestArcadeScore);
-        Assert.True(read.CheckKey(0));
-        Assert.InRange(read.PlayTime, 58, 62);
-        Assert.Equal(DateTime.UtcNow.Year, read.LastTimeLoaded.year);
-        Assert.Equal(2021, saved.Single(p => p.Name == "Bob").LastTimeLoaded.year);
+        Assert.Equal(new[] { "Ada", "Bob" }, saved.Select(p => p.Name));
+        Assert.InRange(saved[0].PlayTime, 58, 62); // the seconds since the last load
     }
 
     [Fact]

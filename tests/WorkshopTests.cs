@@ -15,6 +15,7 @@ public class WorkshopTests : GameTest
     {
         PressEnterUntilShown(GameCore.ChoiceDictionary.WorkshopHelpRequest.GetLocalizedString());
         AnswerChoice(false);
+        Assert.True(Saved.CheckKey(GameCore.PilotEventKeyHelpWorkshop)); // No saves the key too
         Wait(0.5f);
         Assert.Contains(HangarPrompt, Screen);
     }
@@ -52,25 +53,20 @@ public class WorkshopTests : GameTest
         Assert.Contains(HangarPrompt, Screen);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void J32_FirstVisitOffersTheHelpTourOnce(bool yes)
+    [Fact]
+    public void J32_FirstVisitOffersTheHelpTourOnce()
     {
         GoToWorkshop();
         PressEnterUntilShown(GameCore.ChoiceDictionary.WorkshopHelpRequest.GetLocalizedString());
         Assert.False(Saved.CheckKey(GameCore.PilotEventKeyHelpWorkshop));
-        AnswerChoice(yes);
+        AnswerChoice(true);
         Assert.True(Saved.CheckKey(GameCore.PilotEventKeyHelpWorkshop));
-        if (yes)
-        {
-            PressEnterUntilShown("to scrap one you no longer need.");
-            PressEnterUntilShown("opens the editor.");
-            Assert.Contains("Body\n> Bulwark Fuselage\n", Screen); // the editor is shown, not usable
-            PressEnterUntilShown("Good luck, pilot!");
-            Assert.DoesNotContain("Bulwark Fuselage\n> Level 0\n  Wings\n", Screen); // the editor is gone
-            Press("enter");
-        }
+        PressEnterUntilShown("to scrap one you no longer need.");
+        PressEnterUntilShown("opens the editor.");
+        Assert.Contains("Body\n> Bulwark Fuselage\n", Screen); // the editor is shown, not usable
+        PressEnterUntilShown("Good luck, pilot!");
+        Assert.DoesNotContain("Bulwark Fuselage\n> Level 0\n  Wings\n", Screen); // the editor is gone
+        Press("enter");
         Wait(0.5f);
         Assert.Contains(HangarPrompt, Screen);
 
