@@ -5,17 +5,13 @@ using Xunit;
 /// <summary>The adventure map (J11, J27-J31), reached through the menus as a player does.</summary>
 public class AdventureMapTests : GameTest
 {
-    static PilotData Saved => PilotDataList.Load().List.Single();
     static StageStatusData Status(AdventureData data, string id) => data.StageStatuses.Single(s => s.StageID == id);
 
     [Fact]
     public void J27_FirstVisitOffersTheHelpTourOnce()
     {
         StartAdventure();
-        PressEnterUntilShown(GameCore.ChoiceDictionary.AdventureHelpRequest.GetLocalizedString());
-        Assert.False(Saved.CheckKey(GameCore.PilotEventKeyHelpAdventure));
-        AnswerChoice(true);
-        Assert.True(Saved.CheckKey(GameCore.PilotEventKeyHelpAdventure));
+        TakeHelpTour(GameCore.ChoiceDictionary.AdventureHelpRequest, GameCore.PilotEventKeyHelpAdventure);
         PressEnterUntilShown("Locked stages stay closed.");
         PressEnterUntilShown("opens the menu: workshop, inventory, main menu.");
         Press("enter");

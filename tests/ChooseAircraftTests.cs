@@ -20,7 +20,7 @@ public class ChooseAircraftTests : GameTest
     public void J14_BrowseTheAircraftAndTurnTheStatPages()
     {
         EnterChooseAircraft();
-        Assert.True(PilotDataList.Load().List.Single().EventKeys[1]); // the declined help is not offered again
+        Assert.True(Saved.EventKeys[1]); // the declined help is not offered again
         AssertCameraOn("Hornet");
         string s = Screen;
         foreach (var text in new[] { "Hornet", "Falcon Fuselage", "Machine Gun", "Homing Missiles", "Flak Screen", "Barrage", "Health\n  1,200" })
@@ -78,61 +78,54 @@ public class ChooseAircraftTests : GameTest
     [Fact]
     public void J16_ConfirmADifficultyAndStartTheRun()
     {
-        // Arcade: Confirm opens the difficulty menu, Cancel closes it, then Nova on Hard.
         EnterChooseAircraft();
-        Press("enter"); Wait(0.3f);
-        Assert.Contains("> Easy", Screen);
-        Press("escape"); Wait(0.2f);
-        Assert.DoesNotContain("Easy", Screen);
-        Assert.Equal(3, Scene);
-        PickAircraftAndDifficulty(1, 1);
-        Assert.Empty(EngineHost.Errors);
+        PickAircraftAndDifficulty(1, 1); // Nova on Hard
+        Wait(1);
+        Assert.Equal(4, Scene);
         var hard = GameCore.GameDifficultiesDB.List[1];
         var run = GameCore.CurrentRunData;
         Assert.True(run.IsValid);
-        Assert.Equal(RunData.RunModes.Arcade, run.RunMode);
+        Assert.Equal((RunData.RunModes.Arcade, GameCore.Scenes.MainMenu, 0), (run.RunMode, run.ParentScene, run.CurrentStageIndex));
         Assert.Same(hard, run.Difficulty);
         Assert.Equal(hard.StartingCreditsArcade, run.RemainingCredits);
         Assert.Same(GameCore.ArcadeStages.List.FirstOrDefault(), run.GetCurrentStage()); // the arcade stages, from the first
         Assert.Equal(GameCore.ArcadeStages.List.Count == 1, run.IsLastStage);
-        Assert.Equal(GameCore.Scenes.MainMenu, run.ParentScene);
-        Assert.Equal(0, run.CurrentStageIndex);
         Assert.Equal(GameCore.ArcadeAircraftsDB.Aircrafts[1].Body.ID, run.PlayerAircraft.BodyID);
-        Wait(1);
-        Assert.Equal(4, Scene);
-
-        // Adventure: a new pilot takes the first aircraft on Easy.
-        Restart();
-        EnterChooseAircraft(adventure: true, pilot: "Bo");
-        PickAircraftAndDifficulty(0, 0);
         Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void CancelClosesTheDifficultyMenuAndANewAdventureIsSavedWithItsBuildPartsAndStartingStage()
+    {
+        EnterChooseAircraft(adventure: true);
+        Press("enter"); Wait(0.3f);
+        Assert.Contains("> Easy", Screen);
+        Press("escape"); Wait(0.2f);
+        Assert.DoesNotContain("Easy", Screen);
+        PickAircraftAndDifficulty(0, 0);
+        Wait(1);
+        Assert.Equal(5, Scene);
         var a = GameCore.AdventureAircraftsDB.Aircrafts[0];
-        var data = PilotDataList.Load().List.Single(p => p.Name == "Bo").AdventureData;
+        var data = Saved.AdventureData;
         var build = data.Aircrafts.Single();
-        Assert.Equal(new[] { a.Body.ID, a.Wings.ID, a.PrimaryWeapon.ID, a.SecondaryWeapon.ID, a.Shield.ID, a.SpecialAction.ID },
-            new[] { build.BodyID, build.WingsID, build.PrimWpnID, build.SecWpnID, build.ShieldID, build.SpecialActionID });
-        Assert.Equal(new[] { build.BodyID, build.WingsID, build.PrimWpnID, build.SecWpnID, build.ShieldID, build.SpecialActionID },
-            data.InventoryItems.Select(i => i.AircraftPartID));
+        var ids = new[] { build.BodyID, build.WingsID, build.PrimWpnID, build.SecWpnID, build.ShieldID, build.SpecialActionID };
+        Assert.Equal(new[] { a.Body.ID, a.Wings.ID, a.PrimaryWeapon.ID, a.SecondaryWeapon.ID, a.Shield.ID, a.SpecialAction.ID }, ids);
+        Assert.Equal(ids, data.InventoryItems.Select(i => i.AircraftPartID));
         Assert.All(data.InventoryItems, i => Assert.Equal(0, i.Level));
         var start = GameCore.AdventureStartStagesDB.List.Find(x => x.Family.AreaIndex == a.Family.AreaIndex);
         Assert.Equal(GameCore.AdventureStagesDB.List.Select(st => (st.StageID, st.StageID == start?.Stage.StageID)),
             data.StageStatuses.Select(st => (st.StageID, st.Unlocked)));
-        Assert.Equal(GameCore.GameDifficultiesDB.List[0].ID, data.Difficulty);
-        Assert.Equal(a.Family.ID, data.StartingFamily);
+        Assert.Equal((GameCore.GameDifficultiesDB.List[0].ID, a.Family.ID), (data.Difficulty, data.StartingFamily));
         Assert.Equal((a.Family.AreaIndex, 0), (data.AreaIndex, data.StageIndex));
-        Wait(1);
-        Assert.Equal(5, Scene);
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
     public void J17_HelpTourWalksTheFiveFamilies()
     {
         EnterChooseAircraft(takeTour: true);
-        string request = GameCore.ChoiceDictionary.ChooseAircraftHelpRequest.GetLocalizedString();
         PressEnterUntilShown("Welcome to the hangar! This is where you choose the aircraft you will fly.");
-        PressEnterUntilShown(request);
-        AnswerChoice(true);
-        Assert.True(PilotDataList.Load().List.Single().EventKeys[1]);
+        TakeHelpTour(GameCore.ChoiceDictionary.ChooseAircraftHelpRequest, GameCore.PilotEventKeyHelpChooseAircraft);
 
         var tour = new[] {
             ("Hornet", "Military aircraft are sturdy all-rounders: solid armor, reliable guns and a shield to soak up hits."),
@@ -147,11 +140,11 @@ public class ChooseAircraftTests : GameTest
         }
         PressEnterUntilShown("and choose a difficulty.");
         AssertCameraOn("Hornet");
-        PressEnterUntilShown(request); // the tour offers itself again
+        PressEnterUntilShown(GameCore.ChoiceDictionary.ChooseAircraftHelpRequest.GetLocalizedString()); // the tour offers itself again
         AnswerChoice(false);
         Press("rightArrow"); Wait(0.6f);
         AssertCameraOn("Nova");
-        Assert.True(PilotDataList.Load().List.Single().EventKeys[1]);
+        Assert.True(Saved.EventKeys[1]);
         Assert.Empty(EngineHost.Errors);
     }
 

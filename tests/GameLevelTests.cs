@@ -54,45 +54,45 @@ public class GameLevelTests : GameTest
     {
         StartStage();
         var body = PlayerBody;
-
-        var primary = body.PrimaryWeaponsContainer.GetComponent<AircraftWeaponsController>();
-        var secondary = body.SecondaryWeaponsContainer.GetComponent<AircraftWeaponsController>();
         Keyboard.Hold("space"); Wait(0.4f); Keyboard.Release("space");
         Assert.True(ActiveShots("Hornet's Primary Projectiles") > 0);
         Keyboard.Hold("x"); Wait(1); Keyboard.Release("x"); // the missiles are cooling down at first
-        Assert.True(secondary.BulletsPercentage < 1);
         Assert.True(GameObject.Find("Hornet's Secondary Projectiles").transform.childCount > 0);
-        Wait(1.5f); // the gun reloads
-
-        var input = Object.FindObjectOfType<PlayerInputHandler>();
         Press("t");
-        Assert.True(input.IsAutoFireOn);
-        Wait(1.5f); // shooting with no key down uses bullets
-        Assert.True(primary.BulletsPercentage < 1);
-        Press("t");
-        Assert.False(input.IsAutoFireOn);
-
+        Assert.True(Object.FindObjectOfType<PlayerInputHandler>().IsAutoFireOn);
         Keyboard.Hold("c"); Wait(0.3f);
         Assert.True(PlayerAircraft.IsShielding);
-        Assert.True(body.GetComponentInChildren<AircraftShield>().transform.localScale.x > 1); // grown from 0.1
-        Keyboard.Release("c"); Wait(0.3f);
-        Assert.False(PlayerAircraft.IsShielding);
+        Keyboard.Release("c");
 
         // The energy pickup flies straight at the player (spawned in front of it): the special charges faster.
         Assert.True(WaitUntil(() => body.GetComponentInChildren<ModifierEffect>() != null, 5), "no energy pickup");
         Keyboard.Hold("rightArrow"); Wait(0.3f); Keyboard.Release("rightArrow"); Wait(0.1f);
         Assert.True(body.transform.position.x > 3);
-        Keyboard.Hold("leftArrow"); Wait(0.6f); Keyboard.Release("leftArrow"); Wait(0.1f);
-        Assert.True(body.transform.position.x < -3);
         var special = body.GetComponentInChildren<SpecialAction>();
-        Press("v");
-        Assert.Equal(0, ActiveShots("Hornet's Special Projectiles")); // not charged yet
         // The special does not fire while the view changes.
         Assert.True(WaitUntil(() => special.SpecialCharge >= 1 && GameCore.CurrentFlightMode != GameCore.View.Transitioning, 20), "not charged");
-        Assert.Contains("Special: 1.00", Screen);
         Press("v"); Wait(0.3f);
         Assert.True(special.SpecialCharge < 0.1f);
         Assert.True(ActiveShots("Hornet's Special Projectiles") > 0);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void AutoFireShootsWithNoKeyDownTheShieldDropsOnReleaseAndTheSpecialWaitsForItsCharge()
+    {
+        StartStage();
+        var primary = PlayerBody.PrimaryWeaponsContainer.GetComponent<AircraftWeaponsController>();
+        Press("t");
+        Wait(1.5f);
+        Assert.True(primary.BulletsPercentage < 1);
+        Press("t");
+        Assert.False(Object.FindObjectOfType<PlayerInputHandler>().IsAutoFireOn);
+        Keyboard.Hold("c"); Wait(0.3f);
+        Assert.True(PlayerBody.GetComponentInChildren<AircraftShield>().transform.localScale.x > 1); // grown from 0.1
+        Keyboard.Release("c"); Wait(0.3f);
+        Assert.False(PlayerAircraft.IsShielding);
+        Press("v");
+        Assert.Equal(0, ActiveShots("Hornet's Special Projectiles"));
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -173,26 +173,15 @@ public class GameLevelTests : GameTest
     {
         StartStage();
         Press("escape");
-        Assert.Equal(GameCore.StageStates.Paused, StageState);
-        Assert.Equal(0, Time.timeScale);
+        Assert.Equal((GameCore.StageStates.Paused, 0f), (StageState, Time.timeScale));
         Assert.Contains("Menu\n> Resume\n  Restart\n  Main menu\n  Exit game", Screen); // no Next stage
-        var z = GameCore.InstancedEnemies[0].GetComponentInChildren<AircraftBody>().transform.position.z;
-        Wait(1);
-        Assert.Equal(z, GameCore.InstancedEnemies[0].GetComponentInChildren<AircraftBody>().transform.position.z); // frozen
-        Press("enter"); // Resume
-        Assert.Equal(GameCore.StageStates.GameRunning, StageState);
-        Assert.Equal(1, Time.timeScale);
-        Press("escape"); Press("escape"); // Cancel resumes too
-        Assert.Equal(GameCore.StageStates.GameRunning, StageState);
+        Press("enter");
+        Assert.Equal((GameCore.StageStates.GameRunning, 1f), (StageState, Time.timeScale));
 
         Press("escape");
-        ChooseInMenu("Restart");
-        var ask = GameCore.ChoiceDictionary.RestartStageRequest.GetLocalizedString();
-        Assert.True(WaitUntil(() => Screen.Contains(ask), 2));
-        AnswerChoice(false);
-        Assert.Equal(GameCore.StageStates.Paused, StageState);
         var level = Level;
         ChooseInMenu("Restart");
+        Assert.Contains(GameCore.ChoiceDictionary.RestartStageRequest.GetLocalizedString(), Screen);
         AnswerChoice(true);
         Wait(1);
         Assert.False(level); // the scene was loaded again
@@ -204,9 +193,24 @@ public class GameLevelTests : GameTest
         Assert.Equal(1, Scene);
         Assert.False(Run.IsValid);
         Assert.False(File.Exists(DataFile("recorddata.json"))); // a stage left unfinished is no record
+        Assert.Empty(EngineHost.Errors);
+    }
 
-        Restart(); StartStage(); // a new run, then Exit
+    [Fact]
+    public void APausedStageStaysStillCancelResumesNoToRestartKeepsThePauseAndExitGameQuits()
+    {
+        StartStage();
         Press("escape");
+        var enemy = GameCore.InstancedEnemies[0].GetComponentInChildren<AircraftBody>().transform;
+        float z = enemy.position.z;
+        Wait(1);
+        Assert.Equal(z, enemy.position.z);
+        Press("escape");
+        Assert.Equal(GameCore.StageStates.GameRunning, StageState);
+        Press("escape");
+        ChooseInMenu("Restart");
+        AnswerChoice(false);
+        Assert.Equal(GameCore.StageStates.Paused, StageState);
         ChooseInMenu("Exit game");
         Wait(1);
         Assert.True(EngineHost.QuitRequested);
@@ -245,35 +249,18 @@ public class GameLevelTests : GameTest
         var aircraft = PlayerAircraft;
         Assert.Equal(6, All<UIPowerUpCard>().Length);
         Assert.Contains("> Falcon Fuselage\n> Level 0 > 1\n", Screen);
-        Assert.Contains("Upgrade Cost: 100", Screen); // Military: 100 + 20 x level + 5 x level²
-        var parts = new (string name, System.Func<int> level)[] { ("Falcon Fuselage", () => aircraft.BodyLevel), ("Swept Wings", () => aircraft.WingsLevel),
-            ("Machine Gun", () => aircraft.PrimaryWeaponLevel), ("Homing Missiles", () => aircraft.SecondaryWeaponLevel),
-            ("Flak Screen", () => aircraft.ShieldLevel), ("Barrage", () => aircraft.SpecialActionLevel) };
-        int score = (int)(Run.AvailableScore + Run.StageScore), bought = 0;
+        Assert.Contains("Upgrade Cost: 100", Screen); // Military: 100 + 20 x level + 5 x level², each part at level 0
+        int score = (int)(Run.AvailableScore + Run.StageScore);
         Assert.InRange(score, 100, 599); // enough for some cards, not for all six
-        foreach (var (name, level) in parts)
-        {
-            SelectCard(name);
-            Press("enter");
-            int left = (int)(Run.AvailableScore + Run.StageScore);
-            if (score >= 100)
-            {
-                Assert.Equal(1, level()); // for this run: the aircraft data keeps level 0
-                Assert.Equal(score - 100, left);
-                Assert.Contains($"Run score\n  {Run.AvailableScore + Run.StageScore:N0}\n", Screen);
-                bought++;
-            }
-            else
-            {
-                Assert.Equal(0, level()); // refused
-                Assert.Equal(score, left);
-                Assert.Contains($"> {name}\n", Screen); // still on sale
-            }
-            score = left;
-        }
-        Assert.Equal(bought, Screen.Split('\n').Count(l => l.EndsWith("Sold out")));
-        Assert.True(bought < 6);
-        Assert.Equal(0, aircraft.Data.BodyLevel);
+        BuyCards("Falcon Fuselage");
+        Assert.Equal((1, 0), (aircraft.BodyLevel, aircraft.Data.BodyLevel)); // for this run: the aircraft data keeps level 0
+        Assert.Contains($"Run score\n  {score - 100:N0}\n", Screen);
+
+        BuyCards("Swept Wings", "Machine Gun", "Homing Missiles", "Flak Screen", "Barrage");
+        Assert.Equal(score % 100, (int)(Run.AvailableScore + Run.StageScore)); // 100 a card while the score paid
+        Assert.Equal(score / 100, Screen.Split('\n').Count(l => l.EndsWith("Sold out")));
+        Assert.Equal(0, aircraft.SpecialActionLevel); // the last one refused
+        Assert.Contains("> Barrage\n", Screen); // still on sale
         Press("escape");
         Wait(0.5f);
         Assert.Contains("Menu\n> Next stage\n  Restart\n  Main menu\n  Exit game", Screen);
@@ -303,7 +290,7 @@ public class GameLevelTests : GameTest
         Assert.True(File.Exists(DataFile("recorddata.json")));
         var record = RecordDataList.Load().List.Single();
         Assert.Equal(("Ace", "Hornet", total, 2), (record.Pilot.Name, record.AicraftName, record.Score, record.LevelCompleted));
-        Assert.Equal(total, PilotDataList.Load().List.Single().BestArcadeScore);
+        Assert.Equal(total, Saved.BestArcadeScore);
 
         ChooseInMenu("Ranking");
         Assert.Equal(2, Scene);

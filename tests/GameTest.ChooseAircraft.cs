@@ -22,6 +22,15 @@ public abstract partial class GameTest
         Wait(0.5f);
     }
 
+    /// <summary>Waits for a first-visit help tour's question and answers Yes: the answer saves the tour's event key.</summary>
+    protected static void TakeHelpTour(UnityEngine.Localization.LocalizedString request, int key)
+    {
+        PressEnterUntilShown(request.GetLocalizedString());
+        Assert.False(Saved.CheckKey(key));
+        AnswerChoice(true);
+        Assert.True(Saved.CheckKey(key));
+    }
+
     /// <summary>Moves down the open menu until the labelled item is selected.</summary>
     protected static void MoveTo(string label)
     {

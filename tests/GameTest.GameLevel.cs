@@ -51,10 +51,16 @@ public abstract partial class GameTest
     protected static void WaitForControl() =>
         Assert.True(WaitUntil(() => StageState == GameCore.StageStates.GameRunning, 10), "the player never took control");
 
+    /// <summary>In the power-up panel: clicks the cards selling those parts, in turn.</summary>
+    protected static void BuyCards(params string[] parts)
+    {
+        foreach (var part in parts) { SelectCard(part); Press("enter"); }
+    }
+
     /// <summary>In the power-up panel: buys the cards named, closes the panel and picks Next stage.</summary>
     protected static void BuyCardsAndGoOn(params string[] buy)
     {
-        foreach (var part in buy) { SelectCard(part); Press("enter"); }
+        BuyCards(buy);
         Press("escape");
         Wait(0.5f);
         ChooseInMenu("Next stage");

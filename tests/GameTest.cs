@@ -84,6 +84,9 @@ public abstract partial class GameTest : IDisposable
 
     protected static int Scene => SceneManager.GetActiveScene().buildIndex;
 
+    /// <summary>The pilot as saved in pilotdata.json, the only one.</summary>
+    protected static PilotData Saved => PilotDataList.Load().List.Single();
+
     protected string DataFile(string name) => Path.Combine(DataFolder, name);
 
     /// <summary>Loads scene 0 and skips the intro (or waits out the quick one): the pilot menu takes input, "New Pilot" selected.</summary>

@@ -72,7 +72,7 @@ public class InventoryTests : GameTest
         Assert.Equal(5, Scene);
         ChooseInAdventurePauseMenu("Main menu"); // GoToMain saves the pilot
         Assert.Equal(1, Scene);
-        var saved = PilotDataList.Load().List.Single().AdventureData;
+        var saved = Saved.AdventureData;
         Assert.Equal(score, saved.Score);
         Assert.Equal(level, saved.InventoryItems.Single(i => i.AircraftPartID == "mil-body-1").Level);
         Assert.Empty(EngineHost.Errors);

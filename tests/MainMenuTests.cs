@@ -23,7 +23,7 @@ public class MainMenuTests : GameTest
         Assert.Contains(GameCore.ChoiceDictionary.StartTutorialRequest.GetLocalizedString(), Screen);
         AnswerChoice(false);
         Assert.Contains("> Arcade Mode", Screen);
-        Assert.True(PilotDataList.Load().List.Single().EventKeys[0]);
+        Assert.True(Saved.EventKeys[0]);
 
         RelaunchAndLoadPilot();
         Wait(3);
@@ -65,9 +65,9 @@ public class MainMenuTests : GameTest
         EnterMainMenu();
         RelaunchAndLoadPilot(); // a saved pilot without an adventure
         ChooseInMenu("Continue Adventure");
-        Assert.Equal(1, Scene);
-        Assert.Contains("> Continue Adventure", Screen);
         Assert.Empty(EngineHost.Errors);
+        Assert.Equal(1, Scene);
+        Assert.Contains("> Continue Adventure", Screen); // the menu still takes input
     }
 
     [Fact]

@@ -81,7 +81,7 @@ public class PilotMenuTests : GameTest
         Wait(1);
         Assert.Equal(1, Scene);
         Assert.Equal("Ada", GameCore.CurrentPilot.Name);
-        Assert.Equal(2, PilotDataList.Load().List.Single().AvatarID);
+        Assert.Equal(2, Saved.AvatarID);
 
         var bob = CreatePilot("Bob");
         Assert.Equal(1, Scene);
@@ -134,7 +134,7 @@ public class PilotMenuTests : GameTest
         Press("enter");
         Wait(0.5f);
         Assert.Contains("The pilot Ada has been deleted.\n> OK", Screen);
-        Assert.Equal("Bob", PilotDataList.Load().List.Single().Name);
+        Assert.Equal("Bob", Saved.Name);
         Press("enter");
         Wait(0.5f);
         Assert.DoesNotContain("Ada", Screen);
@@ -142,55 +142,64 @@ public class PilotMenuTests : GameTest
         Assert.Empty(EngineHost.Errors);
     }
 
+    /// <summary>In the open options: moves to the dropdown showing that text, opens it, presses the keys in its list and confirms.</summary>
+    static void Pick(string dropdown, params string[] keys)
+    {
+        MoveTo(dropdown);
+        Press("enter");
+        foreach (var key in keys) Press(key);
+        Press("enter");
+    }
+
     [Fact]
     public void J5_OptionsApplySaveAndRevert()
     {
         BootToPilotMenu();
-        Press("downArrow"); Press("downArrow"); Press("enter");
-        Wait(0.5f);
+        ChooseInMenu("Options");
         Press("leftArrow");
         Assert.Equal(0.6f, GameCore.BgmVolume, 3);
         Assert.Equal(0.6f, Music.volume, 3);
-        Press("downArrow"); Press("rightArrow");
-        Assert.Equal(0.8f, GameCore.SfxVolume, 3);
-        // An open list takes up/down, while the navigator's index moves on behind it (see MenuNavigator).
-        Press("downArrow"); Press("enter"); Press("downArrow"); Press("enter");
-        Assert.Contains("Opciones", Screen);
+        Pick("Language: English", "downArrow");
         Assert.Contains("Nuevo Piloto", Screen);
-        Press("upArrow"); Press("downArrow"); Press("enter"); Press("upArrow"); Press("enter");
-        Assert.Equal(1, QualitySettings.GetQualityLevel());
-        Press("downArrow"); Press("downArrow"); Press("enter"); Press("downArrow"); Press("enter");
-        Assert.Equal(1600, UnityEngine.Screen.width);
-        Press("upArrow"); Press("downArrow"); Press("enter"); Press("downArrow"); Press("downArrow"); Press("enter");
-        Assert.Equal("Gamepad", GameCore.ActiveControlScheme);
-        Press("upArrow");
-        Assert.Contains("> Guardar", Screen);
-        Press("enter");
-        Wait(0.5f);
-        var prefs = Prefs();
-        Assert.Equal(0.6f, prefs.GetProperty("bgm-volume").GetSingle(), 3);
-        Assert.Equal(0.8f, prefs.GetProperty("sfx-volume").GetSingle(), 3);
-        Assert.Equal("es", prefs.GetProperty("locale").GetString());
-        Assert.Equal(1, prefs.GetProperty("quality").GetInt32());
-        Assert.Equal("Gamepad", prefs.GetProperty("controlscheme").GetString());
+        ChooseInMenu("Guardar");
+        Assert.Equal(0.6f, Prefs().GetProperty("bgm-volume").GetSingle(), 3);
+        Assert.Equal("es", Prefs().GetProperty("locale").GetString());
 
-        Assert.Contains("> Opciones", Screen);
-        Press("enter");
-        Wait(0.5f);
+        ChooseInMenu("Opciones");
         Press("leftArrow");
         Assert.Equal(0.5f, GameCore.BgmVolume, 3);
         Press("escape");
         Wait(0.5f);
         Assert.Equal(0.6f, GameCore.BgmVolume, 3);
         Assert.DoesNotContain("Guardar", Screen);
-        Press("upArrow"); Press("enter");
-        Wait(0.5f);
-        Assert.Contains("[buttonEast]: Cancelar", Screen);
         Assert.Empty(EngineHost.Errors);
 
         Restart(); // the saved language is the language at the next start
         BootToPilotMenu();
         Assert.Contains("Nuevo Piloto", Screen);
+    }
+
+    [Fact]
+    public void EachOtherOptionAppliesAtOnceAndIsSaved()
+    {
+        BootToPilotMenu();
+        ChooseInMenu("Options");
+        Press("downArrow"); Press("rightArrow");
+        Assert.Equal(0.8f, GameCore.SfxVolume, 3);
+        Pick("Quality: High", "upArrow");
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Pick("Resolution: 1920 x 1080", "downArrow");
+        Assert.Equal(1600, UnityEngine.Screen.width);
+        Pick("Input: KeyboardMouse", "downArrow", "downArrow");
+        Assert.Equal("Gamepad", GameCore.ActiveControlScheme);
+        ChooseInMenu("Save");
+        var prefs = Prefs();
+        Assert.Equal(0.8f, prefs.GetProperty("sfx-volume").GetSingle(), 3);
+        Assert.Equal(1, prefs.GetProperty("quality").GetInt32());
+        Assert.Equal("Gamepad", prefs.GetProperty("controlscheme").GetString());
+        ChooseInMenu("Load Pilot");
+        Assert.Contains("[buttonEast]: Cancel", Screen); // the prompts follow the scheme
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]

@@ -28,12 +28,7 @@ public class TutorialTests : GameTest
     [Fact]
     public void J8_TheTutorialLeadsANewPilotThroughMovingAndFiringAndReturnsToTheMainMenu()
     {
-        CreatePilot("Ace");
-        Wait(1.6f);
-        for (int i = 0; i < 2; i++) { Press("enter"); Press("enter"); Wait(0.1f); } // J7's welcome
-        Wait(0.6f);
-        Assert.Contains("> Yes", Screen);
-        Press("enter");
+        EnterMainMenu(tutorial: true);
         Assert.True(WaitUntil(() => Scene == 4, 3));
         Assert.Equal(RunData.RunModes.Tutorial, Run.RunMode);
         Assert.Equal("Flight Training", Run.GetCurrentStage().StageName);
@@ -94,12 +89,16 @@ public class TutorialTests : GameTest
         Wait(1);
         Assert.Contains("> Arcade Mode", Screen);
         Assert.False(File.Exists(DataFile("recorddata.json")));
-        Assert.True(PilotDataList.Load().List.Single().EventKeys[0]);
+        Assert.True(Saved.EventKeys[0]);
+        Assert.Empty(EngineHost.Errors);
+    }
 
-        // The Tutorial button starts it again.
-        for (int i = 0; i < 9 && !Screen.Contains("> Tutorial\n"); i++) Press("downArrow");
-        Press("enter");
-        Assert.True(WaitUntil(() => Scene == 4, 3));
+    [Fact]
+    public void TheMainMenusTutorialButtonStartsTheTutorial()
+    {
+        EnterMainMenu();
+        ChooseInMenu("Tutorial");
+        Assert.Equal((4, RunData.RunModes.Tutorial), (Scene, Run.RunMode));
         Read("Soraku", "Welcome to flight training! Nothing can shoot you down here, so relax and follow my lead.");
         Assert.Empty(EngineHost.Errors);
     }

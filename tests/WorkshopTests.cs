@@ -6,7 +6,6 @@ using Xunit;
 public class WorkshopTests : GameTest
 {
     const string HangarPrompt = "[escape]: Exit workshop";
-    static PilotData Saved => PilotDataList.Load().List.Single();
     static string Ids(AircraftBuildData b) => b == null ? null : string.Join(",", b.BodyID, b.WingsID, b.PrimWpnID, b.SecWpnID, b.ShieldID, b.SpecialActionID);
     const string Bulwark = "mil-body-2,mil-wings-2,mil-prim-2,mil-sec-2,mil-shield-2,mil-special-2";
 
@@ -57,10 +56,7 @@ public class WorkshopTests : GameTest
     public void J32_FirstVisitOffersTheHelpTourOnce()
     {
         GoToWorkshop();
-        PressEnterUntilShown(GameCore.ChoiceDictionary.WorkshopHelpRequest.GetLocalizedString());
-        Assert.False(Saved.CheckKey(GameCore.PilotEventKeyHelpWorkshop));
-        AnswerChoice(true);
-        Assert.True(Saved.CheckKey(GameCore.PilotEventKeyHelpWorkshop));
+        TakeHelpTour(GameCore.ChoiceDictionary.WorkshopHelpRequest, GameCore.PilotEventKeyHelpWorkshop);
         PressEnterUntilShown("to scrap one you no longer need.");
         PressEnterUntilShown("opens the editor.");
         Assert.Contains("Body\n> Bulwark Fuselage\n", Screen); // the editor is shown, not usable
