@@ -1,5 +1,3 @@
-using System.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>Shared steps through MainMenu and ChooseAircraft (scene 3), with keys as a player presses them, for the

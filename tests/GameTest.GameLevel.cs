@@ -1,8 +1,6 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Shared steps in GameLevel (scene 4): reaching a stage with the player in control and getting through its end.</summary>
