@@ -101,14 +101,14 @@ public class AdventureMapTests : GameTest
         Press("rightArrow"); Wait(0.8f);
         Assert.Equal((1, 0), (data.AreaIndex, data.StageIndex));
         Assert.Contains("Orbit Line", Screen);
-        Assert.Equal(288, Mathf.Round(GameObject.Find("Map").transform.eulerAngles.z));
+        Assert.Equal(288, Mathf.Round(Find("Map").transform.rotation.eulerAngles.z));
         Press("rightArrow"); Wait(0.8f); // Dragon Vale is locked
         Press("leftArrow"); Wait(0.8f);
         Assert.Equal((0, 0), (data.AreaIndex, data.StageIndex));
         Assert.Contains("Iron Coast", Screen);
         Press("leftArrow"); Wait(0.8f); // Steel Canyon (area 4) is locked
         Assert.Equal((0, 0), (data.AreaIndex, data.StageIndex));
-        Assert.Equal(0, Mathf.Round(GameObject.Find("Map").transform.eulerAngles.z) % 360);
+        Assert.Equal(0, Mathf.Round(Find("Map").transform.rotation.eulerAngles.z) % 360);
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -175,8 +175,8 @@ public class AdventureMapTests : GameTest
         Assert.Equal((1, 1), (data.AreaIndex, data.StageIndex));
         Assert.Contains("Star Foundry", Screen);
         Assert.Contains(MapPrompt, Screen);
-        Assert.Equal(288, Mathf.Round(GameObject.Find("Map").transform.eulerAngles.z));
-        var icon = GameObject.Find("Space2").transform.position;
+        Assert.Equal(288, Mathf.Round(Find("Map").transform.rotation.eulerAngles.z));
+        var icon = Find("Space2").transform.position;
         Assert.Equal((icon.x, icon.y), (Camera.main.transform.position.x, Camera.main.transform.position.y));
         Assert.Empty(EngineHost.Errors);
     }

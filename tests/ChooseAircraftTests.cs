@@ -13,7 +13,7 @@ public class ChooseAircraftTests : GameTest
     static void AssertCameraOn(string aircraft)
     {
         var cam = Camera.main.transform;
-        var target = GameObject.Find(aircraft).transform.position;
+        var target = Find(aircraft).transform.position;
         Assert.True((cam.position - target - CameraOffset).magnitude < 0.01f, $"camera at {cam.position}, not on {aircraft}");
         Assert.True(Vector3.Dot(cam.forward, (target - cam.position).normalized) > 0.999f);
     }
@@ -61,10 +61,10 @@ public class ChooseAircraftTests : GameTest
     public void J15_PreviewFlightMovesAndFires()
     {
         EnterChooseAircraft();
-        var aircraft = GameObject.Find("Hornet");
+        var aircraft = Find("Hornet");
         var body = aircraft.GetComponentInChildren<AircraftBody>().transform;
         Vector3 bodyStart = body.position, camStart = Camera.main.transform.position;
-        var leftPanel = (RectTransform)GameObject.Find("LeftPanel").transform;
+        var leftPanel = (RectTransform)Find("LeftPanel").transform;
 
         Press("i"); Wait(3);
         var ai = aircraft.GetComponent<AutomatedInputHandler>();

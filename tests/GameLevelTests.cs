@@ -13,7 +13,7 @@ public class GameLevelTests : GameTest
     static UnityEngine.InputSystem.Keyboard Keyboard => UnityEngine.InputSystem.Keyboard.current;
     static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
     static int ActiveShots(string container) =>
-        GameObject.Find(container)?.GetComponentsInChildren<Projectile>().Count(p => p.gameObject.activeInHierarchy) ?? 0;
+        Find(container)?.GetComponentsInChildren<Projectile>().Count(p => p.gameObject.activeInHierarchy) ?? 0;
 
     [Fact]
     public void J19_TheStageLoadsThePlayerFliesInAndTheWavesRunToTheEnd()
@@ -62,7 +62,7 @@ public class GameLevelTests : GameTest
         Assert.True(ActiveShots("Hornet's Primary Projectiles") > 0);
         Keyboard.Hold("x"); Wait(1); Keyboard.Release("x"); // the missiles are cooling down at first
         Assert.True(secondary.BulletsPercentage < 1);
-        Assert.True(GameObject.Find("Hornet's Secondary Projectiles").transform.childCount > 0);
+        Assert.True(Find("Hornet's Secondary Projectiles").transform.childCount > 0);
         Wait(1.5f); // the gun reloads
 
         var input = Object.FindObjectOfType<PlayerInputHandler>();
@@ -226,7 +226,7 @@ public class GameLevelTests : GameTest
         float z = PlayerBody.transform.position.z;
         Wait(1);
         Assert.True(PlayerBody.transform.position.z > z + 50); // the fly-out
-        Assert.True(WaitUntil(() => GameObject.Find("FinalScorePanel") != null, 6));
+        Assert.True(WaitUntil(() => Find("FinalScorePanel") != null, 6));
         Assert.Contains("Stage clear!", Screen);
         float final = Run.StageScore, stageScore = final - 150; // the bonuses are already in
         Press("enter"); // skips the count
@@ -235,7 +235,7 @@ public class GameLevelTests : GameTest
         Wait(0.2f);
         string rank = Run.GetCurrentStage().Rewards.Last(r => (int)final > r.MinimumScore).Rank.Rank;
         foreach (var r in new[] { "S", "A", "B", "C" })
-            Assert.Equal(r == rank ? 1 : 0, GameObject.Find("Rank" + r).GetComponent<Image>().color.a);
+            Assert.Equal(r == rank ? 1 : 0, Find("Rank" + r).GetComponent<Image>().color.a);
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -294,7 +294,7 @@ public class GameLevelTests : GameTest
         Assert.Equal(banked - 100, Run.AvailableScore);
         Assert.Equal(0, Run.StageScore);
 
-        Assert.True(WaitUntil(() => GameObject.Find("Congratulations") != null, 90)); // the last stage's tally
+        Assert.True(WaitUntil(() => Find("Congratulations") != null, 90)); // the last stage's tally
         Assert.Contains("Congratulations! Run complete!", Screen);
         Assert.DoesNotContain("Stage clear!", Screen);
         FinishStage(); // the last stage: no power-ups, the menu

@@ -18,7 +18,7 @@ public abstract partial class GameTest
     /// <summary>Runs frames until the condition holds, for at most that much game time (frames, as panels stop the clock).</summary>
     protected static bool WaitUntil(Func<bool> condition, float seconds)
     {
-        for (int i = 0; i < seconds / EngineHost.FrameTime && !condition(); i++) EngineHost.Frame();
+        for (int i = 0; i < seconds * 60 && !condition(); i++) EngineHost.Frame();
         return condition();
     }
 

@@ -57,6 +57,9 @@ public abstract partial class GameTest : IDisposable
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
     }
 
+    /// <summary>The first active object of that name, as GameObject.Find.</summary>
+    protected static GameObject Find(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
+
     protected static void Boot(int scene = 0)
     {
         EngineHost.LoadScene(scene);

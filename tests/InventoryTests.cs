@@ -41,7 +41,7 @@ public class InventoryTests : GameTest
         var falcon = data.InventoryItems.Single(i => i.AircraftPartID == "mil-body-1");
         var family = GameCore.AircraftPartsDB.PartList.Find(p => p.ID == "mil-body-1").Family;
         AssertPanel("Falcon Fuselage", 0, score, 100);
-        Assert.Equal("Logo_Military", GameObject.Find("FamilyLogo").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.Equal("Logo_Military", Find("FamilyLogo").GetComponent<UnityEngine.UI.Image>().sprite.name);
 
         Press("rightArrow"); Wait(0.6f);
         AssertCameraOnItem(1);

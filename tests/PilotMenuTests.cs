@@ -10,7 +10,7 @@ using Xunit;
 public class PilotMenuTests : GameTest
 {
     static int SceneIndex => SceneManager.GetActiveScene().buildIndex;
-    static AudioSource Music => UnityEngine.Object.FindObjectOfType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>();
+    static AudioSource Music => UnityEngine.Object.FindObjectOfType<AudioManager>().GetComponentsInChildren<AudioSource>().Single(a => a.name == "Music");
 
     JsonElement Prefs() => JsonDocument.Parse(File.ReadAllText(DataFile("playerprefs.json"))).RootElement;
 
@@ -32,7 +32,7 @@ public class PilotMenuTests : GameTest
         Assert.NotNull(GameCore.StatsDictionary);
         Assert.NotNull(GameCore.ChoiceDictionary);
         Assert.True(GameCore.AvatarListDB.Avatars.Count >= 2);
-        Assert.Equal("TutorialArrow", GameCore.PrefabArrow.tag);
+        Assert.True(GameCore.PrefabArrow.CompareTag("TutorialArrow"));
         Assert.NotNull(GameCore.HitMaterial);
         Assert.Equal(0.7f, Prefs().GetProperty("bgm-volume").GetSingle());
         Assert.Equal("KeyboardMouse", Prefs().GetProperty("controlscheme").GetString());

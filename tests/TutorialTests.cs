@@ -21,7 +21,7 @@ public class TutorialTests : GameTest
         if (arrowAt != null)
         {
             var arrow = Assert.Single(Arrows).transform;
-            Assert.Equal("MainCanvas", arrow.parent.tag);
+            Assert.True(arrow.parent.CompareTag("MainCanvas"));
             Assert.Equal(arrowAt, HudTags.OrderBy(t => (GameObject.FindGameObjectWithTag(t).transform.position - arrow.position).magnitude).First());
         }
         Press("enter");

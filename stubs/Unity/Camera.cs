@@ -25,9 +25,8 @@ namespace UnityEngine
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main => Engine.LiveComponents<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 
-        /// <summary>Set by the media stand-in: draws the camera into its targetTexture.</summary>
-        internal static Action<Camera> OnRender;
-        public void Render() => OnRender?.Invoke(this);
+        /// <summary>Draws nothing: the targetTexture's pixels stay blank.</summary>
+        public void Render() { }
 
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;

@@ -15,16 +15,13 @@ namespace UnityEngine
 {
     internal sealed class SceneData
     {
-        static int nextHandle = 1;
         public string name = "";
         public int buildIndex = -1;
-        public readonly int handle = nextHandle++;
         public readonly List<GameObject> roots = new List<GameObject>();
     }
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
@@ -41,7 +38,7 @@ namespace UnityEngine
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        public float waitTime { get; set; }
+        readonly float waitTime;
         float until = -1;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting
@@ -56,24 +53,9 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting;
         internal float resumeAt;
@@ -88,19 +70,14 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta * timeScale;
         public static float unscaledDeltaTime => frameDelta;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
+        internal const float fixedDeltaTime = 0.02f;
         public static float time { get; internal set; }
-        public static float fixedTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            timeScale = 1; time = fixedTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0;
+            timeScale = 1; time = realtimeSinceStartup = 0;
             frameCount = 0; frameDelta = 0;
         }
     }
@@ -116,7 +93,7 @@ namespace UnityEngine
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly Dictionary<Type, bool> engineUpdaters = new Dictionary<Type, bool>();
-        static object pendingScene;
+        static int? pendingScene;
         static float fixedAccumulator;
         internal static readonly List<string> Errors = new List<string>();
 
@@ -160,7 +137,6 @@ namespace UnityEngine
             if (!scene.roots.Contains(go)) scene.roots.Add(go);
         }
         internal static void RemoveRoot(GameObject go) => go.sceneData?.roots.Remove(go);
-        internal static int RootIndex(GameObject go) => go.sceneData?.roots.IndexOf(go) ?? 0;
         internal static void MoveToDontDestroy(GameObject go)
         {
             RemoveRoot(go);
@@ -175,7 +151,7 @@ namespace UnityEngine
             if (root.IsLive && root.activeInHierarchy) Activate(root);
         }
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
+        internal static Object Instantiate(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (!original) { Debug.LogError("The Object you want to instantiate is null."); return null; }
             var clone = Serializer.Clone(original);
@@ -193,7 +169,6 @@ namespace UnityEngine
             {
                 go.tr.parentTr = parent;
                 parent.children.Add(go.tr);
-                if (worldSpace) { go.tr.position = source.tr.position; go.tr.rotation = source.tr.rotation; }
             }
             else if (source.tr.parentTr != null)
             {
@@ -219,8 +194,6 @@ namespace UnityEngine
             }
             return methodCache[key] = found;
         }
-
-        internal static bool HasMessage(Object target, string method, int argCount = 0) => FindMethod(target.GetType(), method, argCount) != null;
 
         internal static object SendMessage(Object target, string method, params object[] args)
         {
@@ -338,7 +311,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 StopCoroutines(mb);
-                CancelInvoke(mb, null);
+                CancelInvoke(mb);
                 if (c.awoken) SendMessage(c, "OnDestroy");
             }
             if (c.awoken) Call(() => { c.EngineOnDestroy(); return null; });
@@ -355,7 +328,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -394,10 +367,6 @@ namespace UnityEngine
         }
 
         internal static void StopCoroutine(Coroutine co) { if (co != null) Finish(co); }
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in coroutines.Where(c => c.owner == owner && c.routine == routine).ToArray()) Finish(co);
-        }
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var co in coroutines.Where(c => c.owner == owner).ToArray()) Finish(co);
@@ -420,8 +389,7 @@ namespace UnityEngine
             {
                 case WaitForSeconds _: return Time.time >= co.resumeAt;
                 case Coroutine other: return other.done;
-                case WaitForEndOfFrame _:
-                case WaitForFixedUpdate _: return false;
+                case WaitForEndOfFrame _: return false;
                 default: return true;
             }
         }
@@ -430,9 +398,7 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat) =>
             invokes.Add(new InvokeEntry { target = target, method = method, at = Time.time + time, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour target, string method) =>
-            invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour target, string method) => invokes.Any(i => i.target == target && i.method == method);
+        internal static void CancelInvoke(MonoBehaviour target) => invokes.RemoveAll(i => i.target == target);
 
         static void RunInvokes()
         {
@@ -440,8 +406,7 @@ namespace UnityEngine
             {
                 if (!invokes.Contains(entry) || entry.at > Time.time) continue;
                 if (!entry.target) { invokes.Remove(entry); continue; }
-                if (entry.repeat > 0) entry.at += entry.repeat;
-                else invokes.Remove(entry);
+                entry.at += entry.repeat;
                 SendMessage(entry.target, entry.method);
             }
         }
@@ -469,8 +434,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.frameDelta = FrameTime;
             Time.time += FrameTime * Time.timeScale;
-            Time.timeSinceLevelLoad += FrameTime * Time.timeScale;
-            Time.unscaledTime += FrameTime;
             Time.realtimeSinceStartup += FrameTime;
 
             InputSystem.InputSystem.Update();
@@ -487,12 +450,10 @@ namespace UnityEngine
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 Time.inFixedStep = true;
                 CallOnRunning("FixedUpdate");
                 Physics.Step();
                 Time.inFixedStep = false;
-                ResumeCoroutines(co => co.waiting is WaitForFixedUpdate);
             }
 
             foreach (var c in Running())
@@ -508,7 +469,7 @@ namespace UnityEngine
 
             if (pendingScene != null)
             {
-                var target = pendingScene;
+                var target = pendingScene.Value;
                 pendingScene = null;
                 LoadSceneNow(target);
             }
@@ -526,7 +487,7 @@ namespace UnityEngine
                 .OrderBy(x => x.Item1 < 0 ? int.MaxValue : x.Item1).ToList();
         }
 
-        internal static void RequestScene(object indexOrName) => pendingScene = indexOrName;
+        internal static void RequestScene(int index) => pendingScene = index;
 
         internal static void LoadSceneNow(object indexOrName)
         {
@@ -537,7 +498,6 @@ namespace UnityEngine
             pendingStart.RemoveAll(c => c.destroyed);
             var scene = new SceneData { name = entry.name, buildIndex = entry.index };
             ActiveScene = scene;
-            Time.timeSinceLevelLoad = 0;
             var roots = Serializer.LoadLayout(entry.path);
             foreach (var root in roots) AddRoot(root, scene);
             foreach (var root in roots) if (root.IsLive && root.activeInHierarchy) Activate(root);
@@ -562,7 +522,6 @@ namespace UnityEngine
     /// </summary>
     public static class EngineHost
     {
-        public static float FrameTime => Engine.FrameTime;
         public static bool QuitRequested { get; internal set; }
         /// <summary>Exceptions and errors the game logged (Unity logs them and goes on).</summary>
         public static IReadOnlyList<string> Errors => Engine.Errors;
@@ -605,35 +564,18 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
         public int buildIndex => data?.buildIndex ?? -1;
-        public int handle => data?.handle ?? 0;
-        public bool isLoaded => data != null;
-        public bool IsValid() => data != null;
-        public GameObject[] GetRootGameObjects() => data?.roots.ToArray() ?? new GameObject[0];
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
-        public override bool Equals(object o) => o is Scene s && s.data == data;
-        public override int GetHashCode() => handle;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => Engine.BuildScenes().Count(s => s.index >= 0);
         public static Scene GetActiveScene() => new Scene(Engine.ActiveScene);
 
         /// <summary>As in Unity, the load happens at the end of the frame.</summary>
         public static void LoadScene(int sceneBuildIndex) => Engine.RequestScene(sceneBuildIndex);
-        public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
 
-        internal static void ClearHandlers() { activeSceneChanged = null; sceneLoaded = null; }
+        internal static void ClearHandlers() => activeSceneChanged = null;
 
-        internal static void RaiseLoaded(Scene old, Scene now)
-        {
-            Engine.Call(() => { activeSceneChanged?.Invoke(old, now); return null; });
-            Engine.Call(() => { sceneLoaded?.Invoke(now, LoadSceneMode.Single); return null; });
-        }
+        internal static void RaiseLoaded(Scene old, Scene now) => Engine.Call(() => { activeSceneChanged?.Invoke(old, now); return null; });
     }
 }

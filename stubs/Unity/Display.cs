@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     public static class Screen
@@ -17,9 +15,9 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
         /// <summary>The modes the display offers, smallest first (a new array each call).</summary>
-        public static Resolution[] resolutions => System.Array.ConvertAll(modes, m => new Resolution { width = m.w, height = m.h, refreshRate = 60 });
+        public static Resolution[] resolutions => System.Array.ConvertAll(modes, m => new Resolution { width = m.w, height = m.h });
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -35,7 +33,7 @@ namespace UnityEngine
         static int level = 2;
         public static string[] names => new[] { "Low", "Medium", "High" };
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, 2);
+        public static void SetQualityLevel(int index) => level = Mathf.Clamp(index, 0, 2);
         internal static void Reset() => level = 2;
     }
 

@@ -6,7 +6,6 @@ using System.Reflection;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
@@ -62,7 +61,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke()
         {
             InvokePersistent(null, null);
@@ -73,12 +71,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(typeof(T0), arg0);
-            foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent(typeof(T0), arg0);
     }
 }

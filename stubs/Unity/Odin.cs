@@ -4,25 +4,25 @@ using System;
 namespace Sirenix.OdinInspector
 {
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public sealed class BoxGroupAttribute : Attribute { public string GroupID; public BoxGroupAttribute(string group) { GroupID = group; } }
+    public sealed class BoxGroupAttribute : Attribute { public BoxGroupAttribute(string group) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public sealed class HorizontalGroupAttribute : Attribute { public string GroupID; public HorizontalGroupAttribute(string group = "_DefaultHorizontalGroup") { GroupID = group; } }
+    public sealed class HorizontalGroupAttribute : Attribute { public HorizontalGroupAttribute(string group = null) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public sealed class VerticalGroupAttribute : Attribute { public string GroupID; public VerticalGroupAttribute(string groupId) { GroupID = groupId; } }
+    public sealed class VerticalGroupAttribute : Attribute { public VerticalGroupAttribute(string groupId) { } }
 
     [AttributeUsage(AttributeTargets.All)]
-    public sealed class LabelWidthAttribute : Attribute { public float Width; public LabelWidthAttribute(float width) { Width = width; } }
+    public sealed class LabelWidthAttribute : Attribute { public LabelWidthAttribute(float width) { } }
 
     [AttributeUsage(AttributeTargets.All)]
     public sealed class ReadOnlyAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public sealed class ShowIfAttribute : Attribute { public string Condition; public ShowIfAttribute(string condition) { Condition = condition; } }
+    public sealed class ShowIfAttribute : Attribute { public ShowIfAttribute(string condition) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public sealed class OnValueChangedAttribute : Attribute { public string Action; public OnValueChangedAttribute(string action) { Action = action; } }
+    public sealed class OnValueChangedAttribute : Attribute { public OnValueChangedAttribute(string action) { } }
 
     [AttributeUsage(AttributeTargets.All)]
     public sealed class EnumToggleButtonsAttribute : Attribute { }

@@ -11,8 +11,6 @@ namespace UnityEngine
         bool on = true;
         public bool enabled { get => on; set => on = value; }
         public bool isTrigger;
-        /// <summary>World-space bounds; empty (size zero) while disabled or inactive, as in Unity.</summary>
-        public Bounds bounds => Active ? WorldBounds() : new Bounds(Vector3.zero, Vector3.zero);
         /// <summary>The Rigidbody on this object or the nearest parent.</summary>
         public Rigidbody attachedRigidbody => go == null ? null : go.GetComponentInParent<Rigidbody>(true);
         internal virtual Bounds WorldBounds() => new Bounds(transform.position, Vector3.zero);
@@ -47,16 +45,13 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Rigidbody rigidbody => collider == null ? null : collider.attachedRigidbody;
-        public Transform transform => collider == null ? null : collider.transform;
     }
 
     public static class Physics
     {
-        const int IgnoreRaycastLayer = 2;
         static Dictionary<long, (Collider a, Collider b)> touching = new Dictionary<long, (Collider, Collider)>();
 
         static List<Collider> ActiveColliders() => Engine.LiveComponents<Collider>().Where(c => c.Active).ToList();
-        static IEnumerable<Collider> Queryable() => ActiveColliders().Where(c => c.gameObject.layer != IgnoreRaycastLayer);
 
         /// <summary>The nearest collider along the ray; colliders the ray starts inside are not hit (Unity's rule).</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
@@ -64,7 +59,7 @@ namespace UnityEngine
             hitInfo = default;
             var ray = new Ray(origin, direction);
             float best = float.PositiveInfinity;
-            foreach (var c in Queryable())
+            foreach (var c in ActiveColliders())
             {
                 var b = c.WorldBounds();
                 if (b.Contains(origin) || !b.IntersectRay(ray, out float d) || d > maxDistance || d >= best) continue;
@@ -78,7 +73,7 @@ namespace UnityEngine
         public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance)
         {
             var hits = new List<RaycastHit>();
-            foreach (var c in Queryable())
+            foreach (var c in ActiveColliders())
             {
                 var b = c.WorldBounds();
                 var grown = b;

@@ -372,7 +372,7 @@ namespace UnityEngine
 
         // ---- prefabs and scene layouts ----
 
-        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "name", "$id", "$prefab", "active", "tag", "layer", "pos", "rot", "scale", "rect", "components", "children" };
+        static readonly HashSet<string> ObjectKeys = new HashSet<string> { "name", "$id", "$prefab", "active", "tag", "pos", "rot", "scale", "rect", "components", "children" };
 
         sealed class Node
         {
@@ -455,7 +455,6 @@ namespace UnityEngine
             var j = n.J; var go = n.Go; var tr = go.transform;
             if (n.Instance && Str(j, "name") is string name) go.name = name;
             if (Str(j, "tag") is string tag) go.tag = tag;
-            if (j.TryGetProperty("layer", out var layer) && layer.ValueKind == JsonValueKind.Number) go.layer = layer.GetInt32();
             if (j.TryGetProperty("pos", out var pos)) tr.localPosition = (Vector3)Read(pos, typeof(Vector3), null, c);
             if (j.TryGetProperty("rot", out var rot)) tr.localRotation = (Quaternion)Read(rot, typeof(Quaternion), null, c);
             if (j.TryGetProperty("scale", out var scale)) tr.localScale = (Vector3)Read(scale, typeof(Vector3), null, c);

@@ -44,7 +44,7 @@ namespace UnityEngine
                     dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.pivot = sr.pivot;
                     dr.sizeDelta = sr.sizeDelta; dr.anchoredPosition = sr.anchoredPosition;
                 }
-                d.tag = s.tag; d.layer = s.layer;
+                d.tag = s.tag;
                 foreach (var sc in s.GetComponents<Component>())
                 {
                     if (sc is Transform || !map.TryGetValue(sc, out var dc)) continue;
