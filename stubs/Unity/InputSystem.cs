@@ -1,6 +1,5 @@
 // Stand-in for Unity's Input System package: only what the game calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -8,16 +7,13 @@ using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem.Utilities
 {
-    public struct ReadOnlyArray<TValue> : IReadOnlyList<TValue>
+    public struct ReadOnlyArray<TValue>
     {
         readonly TValue[] array;
         public ReadOnlyArray(TValue[] array) { this.array = array; }
-        public int Count => array?.Length ?? 0;
+        public int Count => array.Length;
         public TValue this[int index] => array[index];
-        public IEnumerator<TValue> GetEnumerator() => ((IEnumerable<TValue>)(array ?? Array.Empty<TValue>())).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public TValue[] ToArray() => array == null ? Array.Empty<TValue>() : (TValue[])array.Clone();
-        public static implicit operator ReadOnlyArray<TValue>(TValue[] array) => new ReadOnlyArray<TValue>(array);
+        public IEnumerator<TValue> GetEnumerator() => ((IEnumerable<TValue>)array).GetEnumerator();
     }
 }
 
@@ -101,7 +97,7 @@ namespace UnityEngine.InputSystem
             ["left"] = "leftarrow", ["right"] = "rightarrow", ["shift"] = "leftshift", ["ctrl"] = "leftctrl", ["alt"] = "leftalt",
         };
 
-        class KeyState { public bool down; public int downUpdate = -1, upUpdate = -1; }
+        class KeyState { public bool down; public int downUpdate = -1; }
 
         readonly Dictionary<string, KeyState> keys = new Dictionary<string, KeyState>();
         // batches[0] is applied at the next update, batches[1] at the one after, ...
@@ -128,9 +124,7 @@ namespace UnityEngine.InputSystem
         /// <summary>Raises onTextInput for each character at the next input update (no key presses).</summary>
         public void TypeText(string text) { if (text != null) pendingText.AddRange(text); }
 
-        internal bool IsPressed(string control) => keys.TryGetValue(Normalize(control) ?? "", out var k) && k.down;
         internal bool WasPressedThisFrame(string control) => keys.TryGetValue(Normalize(control) ?? "", out var k) && k.downUpdate == InputSystem.updateCount;
-        internal bool WasReleasedThisFrame(string control) => keys.TryGetValue(Normalize(control) ?? "", out var k) && k.upUpdate == InputSystem.updateCount;
         internal float ReadValue(string control) => keys.TryGetValue(control.ToLowerInvariant(), out var k) && k.down ? 1f : 0f;
 
         internal void Apply(int update)
@@ -144,7 +138,7 @@ namespace UnityEngine.InputSystem
                     if (!keys.TryGetValue(control, out var k)) keys[control] = k = new KeyState();
                     if (k.down == down) continue;
                     k.down = down;
-                    if (down) k.downUpdate = update; else k.upUpdate = update;
+                    if (down) k.downUpdate = update;
                 }
             }
             if (pendingText.Count == 0) return;
@@ -182,32 +176,29 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    public enum InputActionType { Value, Button, PassThrough }
+    internal enum InputActionType { Value, Button }
 
-    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    internal enum InputActionPhase { Disabled, Waiting, Performed }
 
     public struct InputBinding
     {
         public string name { get; set; }
         public string path { get; set; }
         public string groups { get; set; }
-        public string action { get; set; }
-        public bool isComposite { get; set; }
         public bool isPartOfComposite { get; set; }
-        public override string ToString() => $"{action}:{path}" + (string.IsNullOrEmpty(groups) ? "" : $" [{groups}]");
+        internal string action;
+        internal bool isComposite;
     }
 
     public struct InputControlScheme
     {
-        internal InputControlScheme(string name, string bindingGroup) { this.name = name; this.bindingGroup = string.IsNullOrEmpty(bindingGroup) ? name : bindingGroup; }
+        internal InputControlScheme(string name) { this.name = name; }
         public string name { get; }
-        public string bindingGroup { get; }
-        public override string ToString() => name;
     }
 
     /// <summary>
-    /// An action: Button actions perform when a bound control crosses the press point and cancel on
-    /// release; Value actions perform whenever their value changes to a non-zero one and cancel when it
+    /// An action: Button actions perform when a bound control crosses the press point and end on
+    /// release; Value actions perform whenever their value changes to a non-zero one and end when it
     /// returns to zero (and check the controls' state at the first update after being enabled).
     /// </summary>
     public sealed class InputAction
@@ -217,38 +208,30 @@ namespace UnityEngine.InputSystem
 
         internal readonly int order = created++;
         internal InputBinding[] m_Bindings = Array.Empty<InputBinding>();
-        internal InputActionMap m_Map;
         internal int enabledDuring = -1;
-        int pressedUpdate = -1, releasedUpdate = -1, performedUpdate = -1;
+        int pressedUpdate = -1, performedUpdate = -1;
         Vector2 lastVector, vector;
         float lastMagnitude, magnitude;
+        InputActionPhase phase = InputActionPhase.Disabled;
 
-        public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
+        internal readonly string name;
+        readonly InputActionType type;
+
+        internal InputAction(string name, InputActionType type)
         {
             this.name = name;
             this.type = type;
-            if (!string.IsNullOrEmpty(binding))
-                m_Bindings = new[] { new InputBinding { name = "", path = binding, groups = "", action = name } };
         }
 
-        public string name { get; }
-        public InputActionType type { get; }
-        public string expectedControlType { get; internal set; }
-        public InputActionMap actionMap => m_Map;
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_Bindings);
-        public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
         public bool enabled => phase != InputActionPhase.Disabled;
         /// <summary>Performed during this frame's input update (even if disabled since).</summary>
         public bool triggered => performedUpdate == InputSystem.updateCount;
 
-        public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
-        public event Action<CallbackContext> canceled;
 
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(vector, magnitude);
         public bool WasPressedThisFrame() => pressedUpdate == InputSystem.updateCount;
-        public bool WasReleasedThisFrame() => releasedUpdate == InputSystem.updateCount;
-        public bool WasPerformedThisFrame() => triggered;
 
         public void Enable()
         {
@@ -263,26 +246,19 @@ namespace UnityEngine.InputSystem
             InputSystem.enabledActions.Add(this);
         }
 
-        /// <summary>Disables the action; an action in progress is canceled (canceled is raised).</summary>
         public void Disable()
         {
             if (!enabled) return;
-            bool inProgress = InProgress;
             InputSystem.enabledActions.Remove(this);
             phase = InputActionPhase.Disabled;
             vector = Vector2.zero; magnitude = 0;
-            if (inProgress) InputSystem.Invoke(canceled, new CallbackContext(this, InputActionPhase.Canceled, vector, magnitude));
         }
-
-        public override string ToString() => m_Map != null ? $"{m_Map.name}/{name}" : name;
-
-        bool InProgress => phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
 
         internal void ResetSilently()
         {
             phase = InputActionPhase.Disabled;
             vector = lastVector = Vector2.zero; magnitude = lastMagnitude = 0;
-            pressedUpdate = releasedUpdate = performedUpdate = enabledDuring = -1;
+            pressedUpdate = performedUpdate = enabledDuring = -1;
         }
 
         internal void Evaluate()
@@ -293,42 +269,33 @@ namespace UnityEngine.InputSystem
             bool changed = v != lastVector || m != lastMagnitude;
             lastVector = v; lastMagnitude = m;
             if (!was && now) pressedUpdate = update;
-            if (was && !now) releasedUpdate = update;
+            bool performing = phase == InputActionPhase.Performed;
 
             if (type == InputActionType.Button)
             {
-                if (now && !was && phase == InputActionPhase.Waiting) StartAndPerform(v, m);
-                else if (!now && InProgress) Cancel();
-                else if (InProgress) { vector = v; magnitude = m; }
+                if (now && !was && phase == InputActionPhase.Waiting) Perform(v, m);
+                else if (!now && performing) End();
+                else if (performing) { vector = v; magnitude = m; }
             }
             else if (changed)
             {
-                if (m > 0) StartAndPerform(v, m);
-                else if (InProgress) Cancel();
+                if (m > 0) Perform(v, m);
+                else if (performing) End();
             }
         }
 
-        // Callbacks may disable or re-enable this action; each step checks the phase it left.
-        void StartAndPerform(Vector2 v, float m)
+        void Perform(Vector2 v, float m)
         {
             vector = v; magnitude = m;
-            if (phase == InputActionPhase.Waiting)
-            {
-                phase = InputActionPhase.Started;
-                InputSystem.Invoke(started, new CallbackContext(this, phase, v, m));
-                if (phase != InputActionPhase.Started) return;
-            }
-            if (!InProgress) return;
             phase = InputActionPhase.Performed;
             performedUpdate = InputSystem.updateCount;
-            InputSystem.Invoke(performed, new CallbackContext(this, phase, v, m));
+            InputSystem.Invoke(performed, new CallbackContext(v, m));
         }
 
-        void Cancel()
+        void End()
         {
             phase = InputActionPhase.Waiting;
             vector = Vector2.zero; magnitude = 0;
-            InputSystem.Invoke(canceled, new CallbackContext(this, InputActionPhase.Canceled, vector, magnitude));
         }
 
         /// <summary>The action's value from its bindings now: the most actuated binding wins.</summary>
@@ -343,7 +310,7 @@ namespace UnityEngine.InputSystem
                 float m;
                 if (b[i].isComposite)
                 {
-                    // "2DVector" (parts up/down/left/right) or "1DAxis" (negative/positive), digital and normalized.
+                    // "2DVector" (parts up/down/left/right), digital and normalized.
                     float up = 0, down = 0, left = 0, right = 0;
                     int j = i + 1;
                     for (; j < b.Length && b[j].isPartOfComposite; j++)
@@ -353,8 +320,8 @@ namespace UnityEngine.InputSystem
                         {
                             case "up": up = Math.Max(up, p); break;
                             case "down": down = Math.Max(down, p); break;
-                            case "left": case "negative": left = Math.Max(left, p); break;
-                            case "right": case "positive": right = Math.Max(right, p); break;
+                            case "left": left = Math.Max(left, p); break;
+                            case "right": right = Math.Max(right, p); break;
                         }
                     }
                     i = j - 1;
@@ -382,32 +349,20 @@ namespace UnityEngine.InputSystem
             readonly Vector2 vector;
             readonly float magnitude;
 
-            internal CallbackContext(InputAction action, InputActionPhase phase, Vector2 vector, float magnitude)
-            {
-                this.action = action; this.phase = phase; this.vector = vector; this.magnitude = magnitude;
-            }
+            internal CallbackContext(Vector2 vector, float magnitude) { this.vector = vector; this.magnitude = magnitude; }
 
-            public InputAction action { get; }
-            public InputActionPhase phase { get; }
-            public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(vector, magnitude);
-            public override string ToString() => $"{action} {phase}";
         }
     }
 
     public sealed class InputActionMap
     {
         internal InputAction[] m_Actions = Array.Empty<InputAction>();
-        internal InputBinding[] m_Bindings = Array.Empty<InputBinding>();
 
-        public InputActionMap(string name = null) { this.name = name; }
+        internal readonly string name;
 
-        public string name { get; }
-        public InputActionAsset asset { get; internal set; }
-        public ReadOnlyArray<InputAction> actions => new ReadOnlyArray<InputAction>(m_Actions);
-        public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_Bindings);
+        internal InputActionMap(string name) { this.name = name; }
+
         /// <summary>True while any action of the map is enabled.</summary>
         public bool enabled => m_Actions.Any(a => a.enabled);
 
@@ -420,7 +375,6 @@ namespace UnityEngine.InputSystem
 
         public void Enable() { foreach (var action in m_Actions) action.Enable(); }
         public void Disable() { foreach (var action in m_Actions) action.Disable(); }
-        public override string ToString() => asset != null ? $"{asset.name}:{name}" : name;
     }
 
     /// <summary>An .inputactions asset: action maps and control schemes, read from its JSON form.</summary>
@@ -429,9 +383,7 @@ namespace UnityEngine.InputSystem
         internal InputActionMap[] m_ActionMaps = Array.Empty<InputActionMap>();
         internal InputControlScheme[] m_ControlSchemes = Array.Empty<InputControlScheme>();
 
-        public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(m_ActionMaps);
         public ReadOnlyArray<InputControlScheme> controlSchemes => new ReadOnlyArray<InputControlScheme>(m_ControlSchemes);
-        public bool enabled => m_ActionMaps.Any(m => m.enabled);
 
         public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
         {
@@ -440,27 +392,12 @@ namespace UnityEngine.InputSystem
             return map;
         }
 
-        /// <summary>"Map/Action", or the first action of that name in any map.</summary>
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
-        {
-            int slash = actionNameOrId?.IndexOf('/') ?? -1;
-            var action = slash >= 0
-                ? FindActionMap(actionNameOrId.Substring(0, slash))?.FindAction(actionNameOrId.Substring(slash + 1))
-                : m_ActionMaps.Select(m => m.FindAction(actionNameOrId)).FirstOrDefault(a => a != null);
-            if (action == null && throwIfNotFound) Debug.LogError($"Cannot find action '{actionNameOrId}' in '{name}'");
-            return action;
-        }
-
-        public int FindControlSchemeIndex(string name) =>
-            Array.FindIndex(m_ControlSchemes, s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
-
-        public void Enable() { foreach (var map in m_ActionMaps) map.Enable(); }
         public void Disable() { foreach (var map in m_ActionMaps) map.Disable(); }
 
         /// <summary>
-        /// Reads the .inputactions JSON format: {"name", "maps": [{"name", "actions": [{"name", "type",
-        /// "expectedControlType"}], "bindings": [{"name", "path", "groups", "action", "isComposite",
-        /// "isPartOfComposite"}]}], "controlSchemes": [{"name", "bindingGroup"}]}. Other fields are ignored.
+        /// Reads the .inputactions JSON format: {"name", "maps": [{"name", "actions": [{"name", "type"}],
+        /// "bindings": [{"name", "path", "groups", "action", "isComposite", "isPartOfComposite"}]}],
+        /// "controlSchemes": [{"name"}]}. Other fields are ignored.
         /// </summary>
         public static InputActionAsset FromJson(string json)
         {
@@ -473,8 +410,8 @@ namespace UnityEngine.InputSystem
                 asset.name = Str(root, "name");
                 asset.m_ActionMaps = Arr(root, "maps").Select(m =>
                 {
-                    var map = new InputActionMap(Str(m, "name")) { asset = asset };
-                    map.m_Bindings = Arr(m, "bindings").Select(b => new InputBinding
+                    var map = new InputActionMap(Str(m, "name"));
+                    var bindings = Arr(m, "bindings").Select(b => new InputBinding
                     {
                         name = Str(b, "name"), path = Str(b, "path"), groups = Str(b, "groups"), action = Str(b, "action"),
                         isComposite = Bool(b, "isComposite"), isPartOfComposite = Bool(b, "isPartOfComposite"),
@@ -485,15 +422,13 @@ namespace UnityEngine.InputSystem
                         Enum.TryParse(Str(a, "type"), true, out InputActionType type);
                         return new InputAction(actionName, type)
                         {
-                            m_Map = map,
-                            expectedControlType = Str(a, "expectedControlType"),
-                            m_Bindings = map.m_Bindings.Where(b => string.Equals(b.action, actionName, StringComparison.OrdinalIgnoreCase)).ToArray(),
+                            m_Bindings = bindings.Where(b => string.Equals(b.action, actionName, StringComparison.OrdinalIgnoreCase)).ToArray(),
                         };
                     }).ToArray();
                     return map;
                 }).ToArray();
                 asset.m_ControlSchemes = Arr(root, "controlSchemes")
-                    .Select(s => new InputControlScheme(Str(s, "name"), Str(s, "bindingGroup"))).ToArray();
+                    .Select(s => new InputControlScheme(Str(s, "name"))).ToArray();
             }
             catch (JsonException e) { Debug.LogException(e); }
             return asset;
