@@ -33,9 +33,7 @@ namespace UnityEngine
             lock (gate) { cache.Clear(); placeholders.Clear(); root = null; }
         }
 
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => Resolve(path, systemTypeInstance ?? typeof(Object));
+        public static T Load<T>(string path) where T : Object => Resolve(path, typeof(T)) as T;
 
         /// <summary>The asset at a Resources path as the given type; with no file, a placeholder for art types.</summary>
         internal static Object Resolve(string path, Type type)
@@ -47,16 +45,9 @@ namespace UnityEngine
             return Fit(o, type);
         }
 
-        /// <summary>The object as the type asked for: itself, the component of a prefab, or a component's GameObject.</summary>
-        internal static Object Fit(Object o, Type type)
-        {
-            if (o is null) return null;
-            if (type.IsInstanceOfType(o)) return o;
-            if (o is GameObject g && typeof(Component).IsAssignableFrom(type))
-                return g.GetComponent(type) ?? g.GetComponentsInChildren<Component>(true).FirstOrDefault(type.IsInstanceOfType);
-            if (o is Component c && type == typeof(GameObject)) return c.gameObject;
-            return null;
-        }
+        /// <summary>The object as the type asked for: itself, or the component of a prefab or object.</summary>
+        internal static Object Fit(Object o, Type type) =>
+            type.IsInstanceOfType(o) ? o : o is GameObject g && typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : null;
 
         static Object LoadAsset(string path, Type type)
         {
@@ -70,12 +61,10 @@ namespace UnityEngine
                 {
                     using var doc = JsonDocument.Parse(File.ReadAllText(file), Serializer.JsonOptions);
                     var j = doc.RootElement;
-                    if (j.ValueKind != JsonValueKind.Object) return null;
-                    var typeName = j.TryGetProperty("$type", out var tn) && tn.ValueKind == JsonValueKind.String ? tn.GetString() : null;
-                    bool prefab = typeName == "GameObject" || typeName == null && (typeof(Component).IsAssignableFrom(type) || type.IsAssignableFrom(typeof(GameObject))
-                        || j.TryGetProperty("components", out _) || j.TryGetProperty("children", out _) || j.TryGetProperty("$prefab", out _));
-                    if (prefab) return Serializer.LoadPrefab(j, name, file, go => Register(path, go));
-                    var t = typeName == null ? type : Serializer.FindType(typeName, typeof(Object));
+                    // An asset names its type; a prefab is a GameObject tree.
+                    if (!j.TryGetProperty("$type", out var tn)) return Serializer.LoadPrefab(j, name, file, go => Register(path, go));
+                    var typeName = tn.GetString();
+                    var t = Serializer.FindType(typeName, typeof(Object));
                     if (t == null || t.IsAbstract || typeof(Component).IsAssignableFrom(t)) { Serializer.Warn($"{file}: unknown asset type \"{typeName}\""); return null; }
                     if (!((typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : Serializer.New(t)) is Object asset)) return null;
                     asset.name = name;
@@ -95,14 +84,12 @@ namespace UnityEngine
 
         static Object Placeholder(Type type, string key)
         {
-            var t = type.IsAbstract ? type.Assembly.GetTypes().FirstOrDefault(x => type.IsAssignableFrom(x) && !x.IsAbstract && x.GetConstructor(Type.EmptyTypes) != null) : type;
-            if (t == null) return null;
             lock (gate)
             {
-                if (placeholders.TryGetValue((t, key), out var o)) return o;
-                if (!(Serializer.New(t) is Object p)) return null;
+                if (placeholders.TryGetValue((type, key), out var o)) return o;
+                if (!(Serializer.New(type) is Object p)) return null;
                 p.name = Path.GetFileName(key);
-                placeholders[(t, key)] = p;
+                placeholders[(type, key)] = p;
                 return p;
             }
         }

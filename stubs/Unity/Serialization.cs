@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using UnityEngine.Events;
+using UnityEngine.Localization;
 
 namespace UnityEngine
 {
@@ -59,7 +60,6 @@ namespace UnityEngine
         static bool IsFramework(Type t) { var n = t.Assembly.GetName().Name; return t.Assembly == typeof(object).Assembly || n.StartsWith("System") || n == "netstandard" || n == "mscorlib"; }
         internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-        static object Default(Type t) => t.IsValueType ? Activator.CreateInstance(t) : null;
 
         /// <summary>A new instance as Unity's deserializer makes it: the parameterless constructor when there is one (no messages).</summary>
         internal static object New(Type t)
@@ -112,14 +112,10 @@ namespace UnityEngine
             var (t, n) = k;
             var fields = CopiedFields(t);
             var f = fields.LastOrDefault(x => x.Name == n);
-            if (f == null && t.Assembly == EngineAsm)
-            {
-                var p = t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == n && x.GetIndexParameters().Length == 0 && x.GetSetMethod(true) != null);
-                if (p != null) return new Member { Type = p.PropertyType, P = p };
-                f = fields.LastOrDefault(x => x.Name == "m_" + n || x.Name == "_" + n || x.Name == "<" + n + ">k__BackingField");
-            }
-            return f == null ? null : new Member { Type = f.FieldType, F = f };
+            if (f != null) return new Member { Type = f.FieldType, F = f };
+            var p = t.Assembly != EngineAsm ? null : t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(x => x.Name == n && x.GetIndexParameters().Length == 0 && x.GetSetMethod(true) != null);
+            return p == null ? null : new Member { Type = p.PropertyType, P = p };
         });
 
         /// <summary>Per-file state: the objects and components named by "$id".</summary>
@@ -166,43 +162,30 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A JSON value as a value of type t (the asset format, which also reads JsonUtility's shapes).</summary>
+        /// <summary>A JSON value as a value of type t, in the one shape the data files and the game's saves give it:
+        /// vectors and colours as arrays, a rotation as Euler angles, a LocalizedString as "Table/Entry".</summary>
         internal static object Read(JsonElement e, Type t, object cur, Ctx c)
         {
-            var k = e.ValueKind;
-            if (t == typeof(string)) return k == JsonValueKind.String ? e.GetString() : k == JsonValueKind.Null ? null : e.GetRawText();
-            if (t == typeof(bool)) return k == JsonValueKind.True || k == JsonValueKind.Number && e.GetDouble() != 0 || k == JsonValueKind.String && e.GetString().ToLowerInvariant() is "true" or "1";
-            if (t.IsEnum)
+            if (t == typeof(string)) return e.GetString();
+            if (t == typeof(bool)) return e.GetBoolean();
+            if (t.IsEnum) return Enum.Parse(t, e.GetString(), true);
+            if (t.IsPrimitive) return System.Convert.ChangeType(e.GetDouble(), t, CultureInfo.InvariantCulture);
+            if (t == typeof(Vector2)) return new Vector2(F(e, 0), F(e, 1));
+            if (t == typeof(Vector3)) return new Vector3(F(e, 0), F(e, 1), F(e, 2));
+            if (t == typeof(Quaternion)) return Quaternion.Euler(F(e, 0), F(e, 1), F(e, 2));
+            if (t == typeof(Color)) return new Color(F(e, 0), F(e, 1), F(e, 2), F(e, 3));
+            if (t == typeof(LocalizedString))
             {
-                if (k == JsonValueKind.Number) return Enum.ToObject(t, Long(e));
-                return k == JsonValueKind.String && Enum.TryParse(t, e.GetString(), true, out var en) ? en : Skip;
-            }
-            if (t.IsPrimitive) return Number(e, t);
-            if (t == typeof(Vector2)) return new Vector2(F(e, 0, "x"), F(e, 1, "y"));
-            if (t == typeof(Vector3)) return new Vector3(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"));
-            if (t == typeof(Vector4)) return new Vector4(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"), F(e, 3, "w"));
-            if (t == typeof(Quaternion))
-                return k == JsonValueKind.Array && e.GetArrayLength() == 3 ? Quaternion.Euler(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"))
-                    : new Quaternion(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "z"), F(e, 3, "w", 1));
-            if (t == typeof(Color)) return k == JsonValueKind.String ? Hex(e.GetString()) : new Color(F(e, 0, "r"), F(e, 1, "g"), F(e, 2, "b"), F(e, 3, "a", 1));
-            if (t == typeof(Rect)) return new Rect(F(e, 0, "x"), F(e, 1, "y"), F(e, 2, "width"), F(e, 3, "height"));
-            if (t == typeof(Bounds))
-            {
-                if (k == JsonValueKind.Array) return new Bounds(new Vector3(F(e, 0, ""), F(e, 1, ""), F(e, 2, "")), new Vector3(F(e, 3, ""), F(e, 4, ""), F(e, 5, "")));
-                if (k != JsonValueKind.Object) return Skip;
-                var center = e.TryGetProperty("center", out var ce) || e.TryGetProperty("m_Center", out ce) ? (Vector3)Read(ce, typeof(Vector3), null, c) : Vector3.zero;
-                var size = e.TryGetProperty("size", out var se) ? (Vector3)Read(se, typeof(Vector3), null, c)
-                    : e.TryGetProperty("m_Extent", out se) ? (Vector3)Read(se, typeof(Vector3), null, c) * 2 : Vector3.zero;
-                return new Bounds(center, size);
+                var s = e.GetString();
+                int slash = s.IndexOf('/');
+                return new LocalizedString(s.Substring(0, slash), s.Substring(slash + 1));
             }
             if (typeof(Object).IsAssignableFrom(t)) return ReadRef(e, t, c);
             if (typeof(UnityEventBase).IsAssignableFrom(t)) return ReadEvent(e, t, cur, c);
             if (t.IsArray || IsList(t))
             {
                 var et = ElementType(t);
-                var items = new List<object>();
-                if (k == JsonValueKind.Array)
-                    foreach (var x in e.EnumerateArray()) { var v = Read(x, et, null, c); items.Add(v == Skip ? Default(et) : v); }
+                var items = e.EnumerateArray().Select(x => Read(x, et, null, c)).ToList();
                 if (t.IsArray)
                 {
                     var a = Array.CreateInstance(et, items.Count);
@@ -213,147 +196,45 @@ namespace UnityEngine
                 foreach (var v in items) list.Add(v);
                 return list;
             }
-            if (t == typeof(object)) return k == JsonValueKind.String ? e.GetString() : k == JsonValueKind.Number ? e.GetDouble() : k == JsonValueKind.True ? true : k == JsonValueKind.False ? false : Skip;
-            if (k == JsonValueKind.Null) return IsElement(t) ? New(t) : t.IsValueType ? Default(t) : null;
-            if (k == JsonValueKind.Object && !IsPair(e, t)) { var o = cur ?? New(t); Fill(o, e, c); return o ?? Skip; }
-            if (k == JsonValueKind.Array && t.IsValueType)
-            {
-                var o = New(t); var fs = CopiedFields(t); int i = 0;
-                foreach (var x in e.EnumerateArray()) { if (i >= fs.Length) break; var v = Read(x, fs[i].FieldType, null, c); if (v != Skip) fs[i].SetValue(o, v); i++; }
-                return o;
-            }
-            return FromScalar(e, t);
+            var o = cur ?? New(t);
+            Fill(o, e, c);
+            return o ?? Skip;
         }
 
-        static long Long(JsonElement e) => e.TryGetInt64(out var l) ? l : (long)Math.Round(e.GetDouble());
-
-        static object Number(JsonElement e, Type t)
-        {
-            double d;
-            if (e.ValueKind == JsonValueKind.Number) d = e.GetDouble();
-            else if (e.ValueKind == JsonValueKind.True || e.ValueKind == JsonValueKind.False) d = e.ValueKind == JsonValueKind.True ? 1 : 0;
-            else if (e.ValueKind == JsonValueKind.String && t == typeof(char)) return e.GetString().FirstOrDefault();
-            else if (e.ValueKind != JsonValueKind.String || !double.TryParse(e.GetString(), NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return Skip;
-            if (t == typeof(float)) return (float)d;
-            if (t == typeof(double)) return d;
-            if (t == typeof(char)) return (char)d;
-            if (t == typeof(ulong)) return e.ValueKind == JsonValueKind.Number && e.TryGetUInt64(out var u) ? u : (ulong)d;
-            var l = e.ValueKind == JsonValueKind.Number && e.TryGetInt64(out var n) ? n : (long)Math.Round(d);
-            return System.Convert.ChangeType(l, t, CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>Component i of an array, or the named property of an object, or a single number for all.</summary>
-        static float F(JsonElement e, int i, string name, float def = 0)
-        {
-            JsonElement x = e;
-            if (e.ValueKind == JsonValueKind.Array) { if (i >= e.GetArrayLength()) return def; x = e[i]; }
-            else if (e.ValueKind == JsonValueKind.Object && !e.TryGetProperty(name, out x)) return def;
-            return x.ValueKind == JsonValueKind.Number ? (float)x.GetDouble() : def;
-        }
-
-        static Color Hex(string s)
-        {
-            s = s.TrimStart('#');
-            float P(int i) => i + 2 <= s.Length && int.TryParse(s.Substring(i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v) ? v / 255f : 1f;
-            return new Color(P(0), P(2), P(4), P(6));
-        }
+        static float F(JsonElement e, int i) => (float)e[i].GetDouble();
 
         static string Str(JsonElement e, string name) =>
             e.ValueKind == JsonValueKind.Object && e.TryGetProperty(name, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
 
-        static bool IsPair(JsonElement e, Type t) => e.ValueKind == JsonValueKind.Object && e.TryGetProperty("table", out _) && FindMember(t, "table") == null;
-
-        /// <summary>A class from a plain value: an implicit conversion (TableReference from a string), a two-part
-        /// "Table/Entry" or {"table","entry"} (LocalizedString), a one-value constructor, or its "value" field.</summary>
-        static object FromScalar(JsonElement e, Type t)
-        {
-            var s = e.ValueKind == JsonValueKind.String ? e.GetString() : null;
-            if (s != null && Implicit(t, s) is var iv && iv != Skip) return iv;
-            if (IsPair(e, t) || s != null && s.Contains('/'))
-            {
-                string a = s == null ? Str(e, "table") : s.Substring(0, s.IndexOf('/')), b = s == null ? Str(e, "entry") : s.Substring(s.IndexOf('/') + 1);
-                foreach (var ctor in t.GetConstructors())
-                {
-                    var ps = ctor.GetParameters();
-                    if (ps.Length == 2 && FromString(a, ps[0].ParameterType) is var x && x != Skip && FromString(b, ps[1].ParameterType) is var y && y != Skip)
-                        return ctor.Invoke(new[] { x, y });
-                }
-                var o = New(t);
-                if (SetFromString(o, "TableReference", a) | SetFromString(o, "TableEntryReference", b)) return o;
-            }
-            if (e.ValueKind != JsonValueKind.Object && e.ValueKind != JsonValueKind.Array)
-                foreach (var ctor in t.GetConstructors())
-                {
-                    var ps = ctor.GetParameters();
-                    if (ps.Length == 0 || ps.Skip(1).Any(p => !p.HasDefaultValue) || !(ps[0].ParameterType.IsPrimitive || ps[0].ParameterType == typeof(string))) continue;
-                    var x = Read(e, ps[0].ParameterType, null, null);
-                    if (x == Skip) continue;
-                    return ctor.Invoke(ps.Select((p, i) => i == 0 ? x : p.DefaultValue).ToArray());
-                }
-            var d = New(t);
-            var m = d == null ? null : FindMember(t, "value");
-            if (m != null && Read(e, m.Type, null, null) is var mv && mv != Skip) m.Set(d, mv);
-            return d ?? Skip;
-        }
-
-        static bool SetFromString(object o, string member, string s)
-        {
-            var m = o == null ? null : FindMember(o.GetType(), member);
-            var v = m == null ? Skip : FromString(s, m.Type);
-            if (v != Skip) m.Set(o, v);
-            return v != Skip;
-        }
-
-        static object FromString(string s, Type t) => t == typeof(string) ? s : Implicit(t, s);
-
-        static object Implicit(Type t, object v)
-        {
-            var m = t.GetMethods(BindingFlags.Public | BindingFlags.Static)
-                .FirstOrDefault(x => x.Name == "op_Implicit" && x.ReturnType == t && x.GetParameters()[0].ParameterType == v.GetType());
-            return m == null ? Skip : m.Invoke(null, new[] { v });
-        }
-
-        /// <summary>An Object reference: "#id" in this file, an asset path or art name, JsonUtility's
-        /// {"instanceID":n}, or {"name":..,<fields>} for a placeholder with state (AudioClip length).</summary>
+        /// <summary>An Object reference: "#id" in this file, an asset path or art name, or {"name":..,<fields>} for a
+        /// placeholder with state (AudioClip length). JsonUtility's {"instanceID":n} reads as null.</summary>
         static object ReadRef(JsonElement e, Type t, Ctx c)
         {
-            if (e.ValueKind == JsonValueKind.String)
+            if (e.ValueKind == JsonValueKind.Object)
             {
-                var s = e.GetString();
-                if (s.Length == 0) return null;
-                if (s[0] != '#') return Resources.Resolve(s, t);
-                if (c != null && c.Ids.TryGetValue(s.Substring(1), out var o)) return Resources.Fit(o, t);
-                Warn($"no \"$id\":\"{s.Substring(1)}\" for a {t.Name} in {c?.File}");
-                return null;
+                var p = Resources.Resolve(Str(e, "name"), t);
+                Fill(p, e, c, "name");
+                return p;
             }
-            if (e.ValueKind != JsonValueKind.Object) return null;
-            if (e.TryGetProperty("instanceID", out var id) && id.ValueKind == JsonValueKind.Number) return Resources.Fit(JsonUtility.Find(id.GetInt32()), t);
-            var name = Str(e, "name");
-            if (name == null) return null;
-            var p = Resources.Resolve(name, t);
-            Fill(p, e, c, "name");
-            return p;
+            var s = e.GetString();
+            if (s[0] != '#') return Resources.Resolve(s, t);
+            if (c.Ids.TryGetValue(s.Substring(1), out var o)) return Resources.Fit(o, t);
+            Warn($"no \"$id\":\"{s.Substring(1)}\" for a {t.Name} in {c.File}");
+            return null;
         }
 
         /// <summary>Persistent calls: [{"target":"#id","method":"M","arg":value}], replacing those already there.</summary>
         static object ReadEvent(JsonElement e, Type t, object cur, Ctx c)
         {
             var ev = (UnityEventBase)(cur ?? New(t));
-            if (ev == null || e.ValueKind != JsonValueKind.Array) return ev ?? Skip;
             ev.persistentCalls.Clear();
             foreach (var call in e.EnumerateArray())
             {
-                var target = call.TryGetProperty("target", out var tj) ? ReadRef(tj, typeof(Object), c) as Object : null;
+                var target = ReadRef(call.GetProperty("target"), typeof(Object), c) as Object;
                 var method = Str(call, "method");
                 bool has = call.TryGetProperty("arg", out var aj);
-                object arg = null;
-                if (has)
-                {
-                    var pt = target == null ? null : ParameterType(target, method);
-                    arg = Read(aj, pt ?? typeof(object), null, c);
-                    if (arg == Skip) arg = null;
-                }
-                if (target == null) Warn($"persistent call \"{method}\" has no target ({c?.File})");
+                object arg = has && target != null ? Read(aj, ParameterType(target, method), null, c) : null;
+                if (target == null) Warn($"persistent call \"{method}\" has no target ({c.File})");
                 ev.persistentCalls.Add(new UnityEventBase.PersistentCall { target = target, method = method, arg = arg, hasArg = has });
             }
             return ev;
@@ -389,10 +270,7 @@ namespace UnityEngine
             {
                 using var doc = JsonDocument.Parse(File.ReadAllText(path), JsonOptions);
                 var c = new Ctx { File = path };
-                var root = doc.RootElement;
-                var objs = root.ValueKind == JsonValueKind.Array ? root : root.TryGetProperty("objects", out var o) ? o : default;
-                if (objs.ValueKind != JsonValueKind.Array) return roots;
-                var nodes = objs.EnumerateArray().Where(j => j.ValueKind == JsonValueKind.Object).Select(j => Build(j, null, c)).ToList();
+                var nodes = doc.RootElement.GetProperty("objects").EnumerateArray().Where(j => j.ValueKind == JsonValueKind.Object).Select(j => Build(j, null, c)).ToList();
                 foreach (var n in nodes) Apply(n, c);
                 roots.AddRange(nodes.Select(n => n.Go));
             }
@@ -420,7 +298,7 @@ namespace UnityEngine
             var prefabPath = Str(j, "$prefab");
             if (prefabPath != null)
             {
-                var prefab = Resources.Load(prefabPath, typeof(GameObject)) as GameObject;
+                var prefab = Resources.Resolve(prefabPath, typeof(GameObject)) as GameObject;
                 if (prefab == null) Warn($"no prefab \"{prefabPath}\" ({c.File})");
                 n.Go = prefab != null ? (GameObject)Clone(prefab) : GameObject.CreateDormant(Path.GetFileName(prefabPath));
                 n.Instance = true;
@@ -466,22 +344,12 @@ namespace UnityEngine
             }
             foreach (var (comp, cj) in n.Comps)
             {
-                if (cj.TryGetProperty("enabled", out var en) && (en.ValueKind == JsonValueKind.True || en.ValueKind == JsonValueKind.False))
-                    SetEnabled(comp, en.ValueKind == JsonValueKind.True);
+                if (cj.TryGetProperty("enabled", out var en)) ((Behaviour)comp).enabled = en.GetBoolean();
                 Fill(comp, cj, c, "enabled");
             }
             foreach (var k in n.Kids) Apply(k, c);
             if (j.TryGetProperty("active", out var act) && (act.ValueKind == JsonValueKind.True || act.ValueKind == JsonValueKind.False))
                 go.SetActive(act.ValueKind == JsonValueKind.True);
-        }
-
-        static PropertyInfo EnabledProperty(Type t) => t.GetProperties(BindingFlags.Instance | BindingFlags.Public)
-            .FirstOrDefault(p => p.Name == "enabled" && p.PropertyType == typeof(bool) && p.CanRead && p.CanWrite);
-
-        static void SetEnabled(Component comp, bool value)
-        {
-            if (comp is Behaviour b) b.enabled = value;
-            else EnabledProperty(comp.GetType())?.SetValue(comp, value);
         }
     }
 }

@@ -49,8 +49,8 @@ namespace UnityEngine
                 {
                     if (sc is Transform || !map.TryGetValue(sc, out var dc)) continue;
                     CopyFields(sc, dc, map, seen, 0);
+                    // A Behaviour's enabled state is not a field; the other components' is, and is copied with them.
                     if (sc is Behaviour sb) ((Behaviour)dc).enabled = sb.enabled;
-                    else if (EnabledProperty(sc.GetType()) is var ep && ep != null) ep.SetValue(dc, ep.GetValue(sc));
                 }
             }
             foreach (var (s, d) in pairs) d.SetActive(s.activeSelf);
@@ -80,7 +80,7 @@ namespace UnityEngine
         }
 
         /// <summary>A deep copy of a field value; Object references kept unless mapped into the copy; Skip for what
-        /// is not copied (delegates, framework classes other than lists and dictionaries).</summary>
+        /// is not copied (delegates, framework classes other than lists).</summary>
         static object CopyValue(object v, Dictionary<Object, Object> map, Dictionary<object, object> seen, int depth)
         {
             if (v == null) return null;
@@ -112,18 +112,6 @@ namespace UnityEngine
                     var y = CopyValue(x, map, seen, depth + 1);
                     if (y == Skip) return Skip;
                     r.Add(y);
-                }
-                return r;
-            }
-            if (v is IDictionary dict && t.IsGenericType && t.GetConstructor(Type.EmptyTypes) != null)
-            {
-                var r = (IDictionary)Activator.CreateInstance(t);
-                seen[v] = r;
-                foreach (DictionaryEntry x in dict)
-                {
-                    var key = CopyValue(x.Key, map, seen, depth + 1); var val = CopyValue(x.Value, map, seen, depth + 1);
-                    if (key == Skip || val == Skip) return Skip;
-                    r[key] = val;
                 }
                 return r;
             }
