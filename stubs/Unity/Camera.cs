@@ -47,7 +47,7 @@ namespace UnityEngine
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
+        Vector3 ViewportToWorldPoint(Vector3 position)
         {
             float h = HalfHeight, w = h * aspect, d = orthographic ? 1 : position.z;
             var local = new Vector3((position.x - 0.5f) * 2 * w * d, (position.y - 0.5f) * 2 * h * d, position.z);

@@ -304,9 +304,7 @@ namespace UnityEngine
             else if (wasActive && !nowActive) Engine.Deactivate(go);
         }
 
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-        public void Translate(Vector3 translation, Space relativeTo) =>
-            position += relativeTo == Space.World ? translation : rotation * translation;
+        public void Translate(Vector3 translation) => position += rotation * translation;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
         public void Rotate(Vector3 eulers, Space relativeTo)
@@ -316,10 +314,9 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 worldPosition)
+        public void LookAt(Transform target)
         {
-            var d = worldPosition - position;
+            var d = target.position - position;
             if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
         }
     }

@@ -25,8 +25,7 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public List<GameObject> hovered = new List<GameObject>();
-        public Vector2 delta;
-        public bool IsPointerMoving() => delta != Vector2.zero;
+        public bool IsPointerMoving() => false;
     }
 
     /// <summary>The event system with its UI input module (Input System): Enter submits to the selection, Left/Right
@@ -47,7 +46,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool alreadySelecting { get; private set; }
+        internal bool alreadySelecting { get; private set; }
         public GameObject currentSelectedGameObject => selected != null ? selected : null;
 
         public void SetSelectedGameObject(GameObject selectedObject)

@@ -79,7 +79,7 @@ namespace UnityEngine.InputSystem
     {
         public static Keyboard current { get; } = new Keyboard();
 
-        public event Action<char> onTextInput;
+        internal event Action<char> onTextInput;
 
         static readonly HashSet<string> controlNames = new HashSet<string>(
             ("space enter tab backquote quote semicolon comma period slash backslash leftbracket rightbracket minus equals " +

@@ -20,7 +20,6 @@ namespace UnityEngine.Localization.Tables
         [SerializeField] string m_TableCollectionName;
         public string TableCollectionName => m_TableCollectionName ?? "";
         public static implicit operator TableReference(string name) => new TableReference { m_TableCollectionName = name };
-        public override string ToString() => TableCollectionName;
     }
 
     [Serializable]
@@ -29,7 +28,6 @@ namespace UnityEngine.Localization.Tables
         [SerializeField] string m_Key;
         public string Key => m_Key ?? "";
         public static implicit operator TableEntryReference(string key) => new TableEntryReference { m_Key = key };
-        public override string ToString() => Key;
     }
 }
 
@@ -41,20 +39,17 @@ namespace UnityEngine.Localization
         [SerializeField] string m_Code;
         public LocaleIdentifier(string code) { m_Code = code; }
         public string Code => m_Code;
-        public override string ToString() => m_Code;
     }
 
     public class Locale : ScriptableObject
     {
         [SerializeField] LocaleIdentifier m_Identifier;
         public LocaleIdentifier Identifier { get => m_Identifier; set => m_Identifier = value; }
-        public string LocaleName { get => name; set => name = value; }
         internal Dictionary<string, Dictionary<string, string>> tables = new Dictionary<string, Dictionary<string, string>>();
         internal CultureInfo Culture
         {
             get { try { return CultureInfo.GetCultureInfo(m_Identifier.Code ?? ""); } catch (Exception) { return CultureInfo.InvariantCulture; } }
         }
-        public override string ToString() => LocaleName;
     }
 
     [Serializable]
@@ -66,15 +61,11 @@ namespace UnityEngine.Localization
         public LocalizedString() { }
         public LocalizedString(TableReference tableReference, TableEntryReference entryReference) { table = tableReference; entry = entryReference; }
 
-        public TableReference TableReference { get => table; set => table = value; }
-        public TableEntryReference TableEntryReference { get => entry; set => entry = value; }
         public IList<object> Arguments { get; set; }
         public bool IsEmpty => table.TableCollectionName.Length == 0 || entry.Key.Length == 0;
 
         public string GetLocalizedString() =>
             IsEmpty ? "" : LocalizationSettings.StringDatabase.GetLocalizedString(table, entry, Arguments);
-
-        public override string ToString() => $"{table}/{entry}";
     }
 }
 
@@ -95,7 +86,7 @@ namespace UnityEngine.Localization.Settings
 
         public static ILocalesProvider AvailableLocales => Load();
         public static LocalizedStringDatabase StringDatabase => database;
-        public static event Action<Locale> SelectedLocaleChanged;
+        internal static event Action<Locale> SelectedLocaleChanged;
 
         public static Locale SelectedLocale
         {

@@ -62,8 +62,7 @@ namespace UnityEngine
             foreach (var ps in Systems(withChildren))
                 if (!ps.playing && ps.gameObject.IsLive && ps.gameObject.activeInHierarchy) { ps.playing = true; ps.elapsed = 0; }
         }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { foreach (var ps in Systems(withChildren)) ps.playing = false; }
+        public void Stop() { foreach (var ps in Systems(true)) ps.playing = false; }
         ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 
         internal override void EngineOnEnable() { if (playOnAwake) Play(false); }
@@ -80,8 +79,6 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public float duration { get => ps.duration; set => ps.duration = value; }
-            public bool loop { get => ps.looping; set => ps.looping = value; }
-            public bool playOnAwake { get => ps.playOnAwake; set => ps.playOnAwake = value; }
             public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
             public float startSpeedMultiplier { get => ps.startSpeedMultiplier; set => ps.startSpeedMultiplier = value; }
         }
@@ -116,7 +113,6 @@ namespace UnityEngine.Rendering
                 foreach (var c in sharedProfile.components) if (c != null) instance.components.Add(Object.Instantiate(c));
                 return instance;
             }
-            set => instance = value;
         }
     }
 
@@ -135,34 +131,22 @@ namespace UnityEngine.Rendering
         }
     }
 
-    public class VolumeComponent : ScriptableObject
-    {
-        public bool active = true;
-    }
+    public class VolumeComponent : ScriptableObject { }
 
     [Serializable]
-    public abstract class VolumeParameter
-    {
-        protected bool m_OverrideState;
-        public virtual bool overrideState { get => m_OverrideState; set => m_OverrideState = value; }
-    }
-
-    [Serializable]
-    public class VolumeParameter<T> : VolumeParameter
+    public class VolumeParameter<T>
     {
         protected T m_Value;
-        public VolumeParameter() { }
-        protected VolumeParameter(T value, bool overrideState) { m_Value = value; m_OverrideState = overrideState; }
+        protected VolumeParameter(T value) { m_Value = value; }
         public virtual T value { get => m_Value; set => m_Value = value; }
         /// <summary>Sets value between from and to at t (non-numeric types switch at t > 0).</summary>
         public virtual void Interp(T from, T to, float t) => m_Value = t > 0f ? to : from;
-        public static implicit operator T(VolumeParameter<T> prop) => prop.m_Value;
     }
 
     [Serializable]
     public class FloatParameter : VolumeParameter<float>
     {
-        public FloatParameter(float value, bool overrideState = false) : base(value, overrideState) { }
+        public FloatParameter(float value) : base(value) { }
         public override void Interp(float from, float to, float t) => m_Value = from + (to - from) * t;
     }
 
@@ -170,7 +154,7 @@ namespace UnityEngine.Rendering
     public class MinFloatParameter : FloatParameter
     {
         public float min;
-        public MinFloatParameter(float value, float min, bool overrideState = false) : base(value, overrideState) { this.min = min; }
+        public MinFloatParameter(float value, float min) : base(value) { this.min = min; }
         public override float value { get => m_Value; set => m_Value = Mathf.Max(value, min); }
     }
 
@@ -178,16 +162,14 @@ namespace UnityEngine.Rendering
     public class ClampedFloatParameter : FloatParameter
     {
         public float min, max;
-        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState) { this.min = min; this.max = max; }
+        public ClampedFloatParameter(float value, float min, float max) : base(value) { this.min = min; this.max = max; }
         public override float value { get => m_Value; set => m_Value = Mathf.Clamp(value, min, max); }
     }
 
     [Serializable]
     public class ColorParameter : VolumeParameter<Color>
     {
-        public ColorParameter(Color value, bool overrideState = false) : base(value, overrideState) { }
-        public override void Interp(Color from, Color to, float t) =>
-            m_Value = new Color(from.r + (to.r - from.r) * t, from.g + (to.g - from.g) * t, from.b + (to.b - from.b) * t, from.a + (to.a - from.a) * t);
+        public ColorParameter(Color value) : base(value) { }
     }
 }
 

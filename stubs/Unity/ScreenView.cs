@@ -53,7 +53,7 @@ namespace UnityEngine.UI
                     if (!Visible(t) || t.GetComponentInParent<TMP_InputField>() != null || t.GetComponentInParent<TMP_Dropdown>() != null) return null;
                     return Clean(t.text);
                 case Slider s:
-                    return $"{s.name}: {s.value.ToString(s.wholeNumbers ? "0" : "0.00", CultureInfo.InvariantCulture)}";
+                    return $"{s.name}: {s.value.ToString("0.00", CultureInfo.InvariantCulture)}";
                 case TMP_Dropdown d:
                     return $"{d.name}: {(d.value >= 0 && d.value < d.options.Count ? Clean(d.options[d.value].text) : "")}";
                 case TMP_InputField f:

@@ -21,11 +21,8 @@ namespace TMPro
     /// <summary>Typing reaches the field while it is the selected, interactable object (selection is its focus here).</summary>
     public class TMP_InputField : Selectable, ISubmitHandler
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
         public string text = "";
         public int characterLimit;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public void ActivateInputField() { }
         public void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) ActivateInputField(); }
@@ -34,14 +31,12 @@ namespace TMPro
         {
             if (!IsActive() || !IsInteractable() || char.IsControl(c) || characterLimit > 0 && text.Length >= characterLimit) return;
             text += c;
-            onValueChanged.Invoke(text);
         }
 
         internal void Backspace()
         {
             if (!IsActive() || !IsInteractable() || string.IsNullOrEmpty(text)) return;
             text = text.Substring(0, text.Length - 1);
-            onValueChanged.Invoke(text);
         }
     }
 
@@ -59,7 +54,6 @@ namespace TMPro
         }
 
         public List<OptionData> options = new List<OptionData>();
-        public TMP_Text captionText;
         [SerializeField] int m_Value;
         public DropdownEvent onValueChanged = new DropdownEvent();
         [NonSerialized] internal int highlighted = -1;
@@ -73,7 +67,6 @@ namespace TMPro
                 if (gameObject == null || !gameObject.IsLive) { m_Value = value; return; }
                 if (value == m_Value || options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, options.Count - 1);
-                RefreshShownValue();
                 onValueChanged.Invoke(m_Value);
             }
         }
@@ -83,24 +76,17 @@ namespace TMPro
         public void AddOptions(List<string> optionList)
         {
             foreach (var s in optionList) options.Add(new OptionData(s));
-            RefreshShownValue();
         }
 
         public void ClearOptions()
         {
             options.Clear();
             m_Value = 0;
-            RefreshShownValue();
-        }
-
-        public void RefreshShownValue()
-        {
-            if (captionText != null) captionText.text = m_Value >= 0 && m_Value < options.Count ? options[m_Value].text ?? "" : "";
         }
 
         public void OnSubmit(BaseEventData eventData) => Show();
 
-        public void Show()
+        void Show()
         {
             var es = EventSystem.current;
             if (!IsActive() || !IsInteractable() || IsExpanded || es == null || options.Count == 0) return;
@@ -109,7 +95,7 @@ namespace TMPro
             es.openList = this;
         }
 
-        public void Hide()
+        internal void Hide()
         {
             highlighted = -1;
             var es = EventSystem.current;
@@ -125,7 +111,7 @@ namespace TMPro
             value = pick;
         }
 
-        internal override void EngineOnEnable() { m_Value = Mathf.Clamp(m_Value, 0, Mathf.Max(0, options.Count - 1)); RefreshShownValue(); }
+        internal override void EngineOnEnable() => m_Value = Mathf.Clamp(m_Value, 0, Mathf.Max(0, options.Count - 1));
         internal override void EngineOnDisable() => Hide();
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
         /// <summary>RGBA32, rows from the bottom up as in Unity.</summary>
         internal byte[] pixels;
 
-        public Texture2D() : this(1, 1) { }
         public Texture2D(int width, int height)
         {
             this.width = Math.Max(0, width);
@@ -30,20 +29,8 @@ namespace UnityEngine
             pixels = new byte[this.width * this.height * 4];
         }
 
-        /// <summary>Copies the source rectangle of RenderTexture.active (the screen when null) to (destX, destY).</summary>
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            var src = RenderTexture.active;
-            int sw = src != null ? src.width : Screen.width, sh = src != null ? src.height : Screen.height;
-            int x0 = (int)source.x, y0 = (int)source.y, w = (int)source.width, h = (int)source.height;
-            for (int y = 0; y < h; y++)
-                for (int x = 0; x < w; x++)
-                {
-                    int sx = x0 + x, sy = y0 + y, dx = destX + x, dy = destY + y;
-                    if (sx >= 0 && sy >= 0 && sx < sw && sy < sh && dx >= 0 && dy >= 0 && dx < width && dy < height)
-                        Array.Clear(pixels, (dy * width + dx) * 4, 4);
-                }
-        }
+        /// <summary>Reads from RenderTexture.active, which no camera draws into: the pixels stay blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
     }
 
     public class RenderTexture : Texture

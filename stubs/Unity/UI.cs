@@ -72,44 +72,37 @@ namespace UnityEngine.UI
 
         public RectTransform fillRect;
         public float minValue, maxValue = 1;
-        public bool wholeNumbers;
         [SerializeField] float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public virtual float value
         {
-            get => wholeNumbers ? Mathf.Round(m_Value) : m_Value;
-            set => Set(value, true);
-        }
-        public float normalizedValue => Mathf.Approximately(minValue, maxValue) ? 0 : Mathf.Clamp01((value - minValue) / (maxValue - minValue));
-
-        void Set(float input, bool sendCallback)
-        {
-            // Dormant objects (assets, layouts being read) keep the raw value, checked when enabled, and send nothing.
-            bool live = gameObject != null && gameObject.IsLive;
-            float v = live ? Clamp(input) : input;
-            if (m_Value == v) return;
-            m_Value = v;
-            UpdateFill();
-            if (sendCallback && live) onValueChanged.Invoke(v);
+            get => m_Value;
+            set
+            {
+                // Dormant objects (assets, layouts being read) keep the raw value, checked when enabled, and send nothing.
+                bool live = gameObject != null && gameObject.IsLive;
+                float v = live ? Clamp(value) : value;
+                if (m_Value == v) return;
+                m_Value = v;
+                UpdateFill();
+                if (live) onValueChanged.Invoke(v);
+            }
         }
 
-        float Clamp(float v)
-        {
-            v = Mathf.Clamp(v, Mathf.Min(minValue, maxValue), Mathf.Max(minValue, maxValue));
-            return wholeNumbers ? Mathf.Round(v) : v;
-        }
+        float Clamp(float v) => Mathf.Clamp(v, Mathf.Min(minValue, maxValue), Mathf.Max(minValue, maxValue));
 
         void UpdateFill()
         {
-            if (fillRect != null) { fillRect.anchorMin = Vector2.zero; fillRect.anchorMax = new Vector2(normalizedValue, 1); }
+            float normalized = Mathf.Approximately(minValue, maxValue) ? 0 : Mathf.Clamp01((value - minValue) / (maxValue - minValue));
+            if (fillRect != null) { fillRect.anchorMin = Vector2.zero; fillRect.anchorMax = new Vector2(normalized, 1); }
         }
 
         internal override void EngineOnEnable() { m_Value = Clamp(m_Value); UpdateFill(); }
 
         internal override void OnMoveHorizontal(int direction)
         {
-            if (IsActive() && IsInteractable()) value += direction * (wholeNumbers ? 1 : (maxValue - minValue) * 0.1f);
+            if (IsActive() && IsInteractable()) value += direction * (maxValue - minValue) * 0.1f;
         }
     }
 
