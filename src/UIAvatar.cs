@@ -10,11 +10,6 @@ public class UIAvatar : MonoBehaviour
 
     public void Initialize(Avatar avatar)
     {
-        if (avatarImage == null)
-        {
-            return;
-        }
-
         avatarImage.sprite = avatar != null ? avatar.Icon : null;
         avatarImage.enabled = avatar != null;
     }

@@ -26,9 +26,6 @@ public class UIAvatarItem : MonoBehaviour
     public void Initialize(Avatar avatar)
     {
         AvatarData = avatar;
-        if (avatarImage != null)
-        {
-            avatarImage.sprite = avatar != null ? avatar.Icon : null;
-        }
+        avatarImage.sprite = avatar != null ? avatar.Icon : null;
     }
 }

@@ -16,8 +16,8 @@ public class UIPartMainInfo : MonoBehaviour
 
     public void Fill(LocalizedString name, int level)
     {
-        SetName(name);
-        if (levelText != null) levelText.text = LevelLabel() + level;
+        nameText.text = name != null ? name.GetLocalizedString() : "";
+        levelText.text = LevelLabel() + level;
     }
 
     /// <summary>
@@ -25,29 +25,22 @@ public class UIPartMainInfo : MonoBehaviour
     /// </summary>
     public void Fill(LocalizedString name, int level1, int level2)
     {
-        SetName(name);
-        if (levelText != null)
-            levelText.text = LevelLabel() + (level1 == level2 ? level1.ToString() : level1 + " > " + level2);
+        Fill(name, level1);
+        if (level1 != level2) levelText.text += " > " + level2;
     }
 
     public void Clear()
     {
-        if (nameText != null) nameText.text = "";
-        if (levelText != null) levelText.text = "";
-    }
-
-    private void SetName(LocalizedString name)
-    {
-        if (nameText != null) nameText.text = name != null ? name.GetLocalizedString() : "";
+        nameText.text = "";
+        levelText.text = "";
     }
 
     /// <summary>
-    /// The localized level label and a space, or nothing when the label is missing or blank.
+    /// The localized level label and a space, or nothing when the label is blank.
     /// </summary>
-    private static string LevelLabel()
+    public static string LevelLabel()
     {
-        LocalizedString label = GameCore.StatsDictionary != null ? GameCore.StatsDictionary.StatLevel : null;
-        string text = label != null ? label.GetLocalizedString() : "";
+        string text = GameCore.StatsDictionary.StatLevel.GetLocalizedString();
         return string.IsNullOrWhiteSpace(text) ? "" : text + " ";
     }
 }

@@ -34,22 +34,15 @@ public class UIPilotLoadData : MonoBehaviour
     {
         RecordData = pilotData;
 
-        if (avatarImage != null)
-        {
-            // A missing avatar ID leaves the sprite null instead of throwing.
-            avatarImage.sprite = AvatarListDB.GetAvatarByID(pilotData.AvatarID)?.Icon;
-        }
+        // A missing avatar ID leaves the sprite null instead of throwing.
+        avatarImage.sprite = AvatarListDB.GetAvatarByID(pilotData.AvatarID)?.Icon;
+        pilotNameText.text = pilotData.Name;
 
-        if (pilotNameText != null) pilotNameText.text = pilotData.Name;
-
-        if (playTimeText != null)
-        {
-            TimeSpan playTime = TimeSpan.FromSeconds(pilotData.PlayTime);
-            playTimeText.text = $"{(int)playTime.TotalHours}:{playTime.Minutes:00}:{playTime.Seconds:00}";
-        }
+        TimeSpan playTime = TimeSpan.FromSeconds(pilotData.PlayTime);
+        playTimeText.text = $"{(int)playTime.TotalHours}:{playTime.Minutes:00}:{playTime.Seconds:00}";
 
         // Dates are stored in UTC and shown in local time.
-        if (creationDateText != null) creationDateText.text = pilotData.CreationTime?.AsDateTime().ToLocalTime().ToShortDateString();
-        if (lastLoadedDateText != null) lastLoadedDateText.text = pilotData.LastTimeLoaded?.AsDateTime().ToLocalTime().ToString();
+        creationDateText.text = pilotData.CreationTime?.AsDateTime().ToLocalTime().ToShortDateString();
+        lastLoadedDateText.text = pilotData.LastTimeLoaded?.AsDateTime().ToLocalTime().ToString();
     }
 }
