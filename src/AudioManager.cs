@@ -3,8 +3,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Plays the music and the sound effects at the volumes of the options, through one
-/// AudioSourceController for music and one for effects. It must be a root object. The first one is
-/// kept across scene loads; a copy in a scene loaded later removes itself.
+/// AudioSourceController for music and one for effects. Kept across scene loads as
+/// PersistentSingleton says.
 /// </summary>
 public class AudioManager : MonoBehaviour
 {
@@ -66,15 +66,9 @@ public class AudioManager : MonoBehaviour
 
     private void Awake()
     {
-        if (Instance != null && Instance != this)
-        {
-            gameObject.SetActive(false);
-            Destroy(gameObject);
-            return;
-        }
+        if (!PersistentSingleton.Keep(this, Instance)) return;
 
         Instance = this;
-        DontDestroyOnLoad(gameObject);
         GameCore.CurrentBGMVolumeChanged += ApplyBgmVolume;
         GameCore.CurrentSFXVolumeChanged += ApplySfxVolume;
         SceneManager.activeSceneChanged += SceneChanged;
@@ -107,7 +101,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void PlaySFX(AudioClip clip, float volume = 1)
     {
-        if (clip == null || sfxSource == null)
+        if (clip == null)
         {
             return;
         }
@@ -122,11 +116,6 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void PlayBGM(AudioClipData music)
     {
-        if (bgmSource == null)
-        {
-            return;
-        }
-
         StopFade();
         bgmLevel = 1;
         if (music != null && music == currentMusic && bgmSource.IsPlaying)
@@ -145,11 +134,6 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void FadeBGM(float target, float duration = 0.5f)
     {
-        if (bgmSource == null)
-        {
-            return;
-        }
-
         StopFade();
         bgmLevel = target;
         if (duration <= 0)
@@ -166,10 +150,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     public void SkipIntro()
     {
-        if (bgmSource != null)
-        {
-            bgmSource.SkipIntro();
-        }
+        bgmSource.SkipIntro();
     }
 
     private void StopFade()
@@ -183,20 +164,12 @@ public class AudioManager : MonoBehaviour
 
     private void ApplyBgmVolume()
     {
-        if (bgmSource == null)
-        {
-            return;
-        }
-
         StopFade();
         bgmSource.Volume = bgmLevel * GameCore.BgmVolume;
     }
 
     private void ApplySfxVolume()
     {
-        if (sfxSource != null)
-        {
-            sfxSource.Volume = sfxLevel * GameCore.SfxVolume;
-        }
+        sfxSource.Volume = sfxLevel * GameCore.SfxVolume;
     }
 }

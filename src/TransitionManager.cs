@@ -4,9 +4,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// Loads a scene by build index (the GameCore.Scenes order) behind a fade on unscaled time. It
-/// must be a root object. The first one is kept across scene loads; a copy in a scene loaded later
-/// removes itself.
+/// Loads a scene by build index (the GameCore.Scenes order) behind a fade on unscaled time. Kept
+/// across scene loads as PersistentSingleton says.
 /// </summary>
 public class TransitionManager : MonoBehaviour
 {
@@ -27,15 +26,9 @@ public class TransitionManager : MonoBehaviour
 
     private void Awake()
     {
-        if (Instance != null && Instance != this)
-        {
-            gameObject.SetActive(false);
-            Destroy(gameObject);
-            return;
-        }
+        if (!PersistentSingleton.Keep(this, Instance)) return;
 
         Instance = this;
-        DontDestroyOnLoad(gameObject);
         SetAlpha(0);
     }
 

@@ -26,17 +26,7 @@ public class UIAircraftStats : MonoBehaviour
             return;
         }
 
-        float?[] values = GetValues(data);
-        for (int i = 0; i < statSlots.Count; i++)
-        {
-            if (i >= StatCount)
-            {
-                statSlots[i].Hide();
-                continue;
-            }
-            GetStatInfo(i, out LocalizedString name, out float min, out float max, out int decimals, out bool greaterIsBetter);
-            statSlots[i].Fill(name, values[i] ?? 0, min, max, values[i] != null, decimals);
-        }
+        Fill(GetValues(data), null);
     }
 
     /// <summary>
@@ -51,8 +41,14 @@ public class UIAircraftStats : MonoBehaviour
             return;
         }
 
-        float?[] values_1 = GetValues(data_1);
-        float?[] values_2 = GetValues(data_2);
+        Fill(GetValues(data_1), GetValues(data_2));
+    }
+
+    /// <summary>
+    /// Shows values_1, or compares it with values_2 when there is one.
+    /// </summary>
+    private void Fill(float?[] values_1, float?[] values_2)
+    {
         for (int i = 0; i < statSlots.Count; i++)
         {
             if (i >= StatCount)
@@ -62,8 +58,8 @@ public class UIAircraftStats : MonoBehaviour
             }
             GetStatInfo(i, out LocalizedString name, out float min, out float max, out int decimals, out bool greaterIsBetter);
             // A rating neither aircraft has is greyed out rather than compared as 0 against 0.
-            if (values_1[i] == null && values_2[i] == null)
-                statSlots[i].Fill(name, 0, min, max, false, decimals);
+            if (values_2 == null || values_1[i] == null && values_2[i] == null)
+                statSlots[i].Fill(name, values_1[i] ?? 0, min, max, values_1[i] != null, decimals);
             else
                 statSlots[i].Fill(name, values_1[i], values_2[i], min, max, greaterIsBetter);
         }
@@ -110,24 +106,21 @@ public class UIAircraftStats : MonoBehaviour
         if (data == null) return v;
 
         AircraftBodyData body = data.Body;
-        AircraftWingsData wings = data.Wings;
-        AircraftWeaponData prim = data.PrimaryWeapon;
-        AircraftWeaponData sec = data.SecondaryWeapon;
-        AircraftShieldData shield = data.Shield;
-        SpecialActionData special = data.SpecialAction;
-
         if (body != null)
         {
             v[0] = data.TotalHealth;
             v[1] = data.TotalHealth / (1 - body.DamageReduction(data.BodyLevel));
             v[2] = body.Armament(data.BodyLevel);
         }
+        AircraftWingsData wings = data.Wings;
         if (wings != null)
         {
             v[3] = wings.MovementSpeed(data.WingsLevel);
             v[4] = wings.Evasion(data.WingsLevel);
         }
         // Fire power adds both weapons; reach and extras take the better one.
+        AircraftWeaponData prim = data.PrimaryWeapon;
+        AircraftWeaponData sec = data.SecondaryWeapon;
         if (prim != null || sec != null)
         {
             float power = 0, reach = 0, extras = 0;
@@ -147,12 +140,13 @@ public class UIAircraftStats : MonoBehaviour
             v[6] = reach;
             v[7] = extras;
         }
+        AircraftShieldData shield = data.Shield;
         if (shield != null)
         {
             v[8] = shield.Protection(data.ShieldLevel);
             v[9] = shield.Efficiency(data.ShieldLevel);
         }
-        if (special != null && data.SpecialChargeRate > 0) v[10] = 100 / data.SpecialChargeRate;
+        if (data.SpecialAction != null && data.SpecialChargeRate > 0) v[10] = 100 / data.SpecialChargeRate;
 
         return v;
     }

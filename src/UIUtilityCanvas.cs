@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The canvas of the overlays every scene shares: input prompts, messages, choices and options.
-/// It must be a root object. The first one is kept across scene loads; a copy in a scene loaded
-/// later removes itself.
+/// Kept across scene loads as PersistentSingleton says.
 /// </summary>
 public class UIUtilityCanvas : MonoBehaviour
 {
@@ -24,15 +23,6 @@ public class UIUtilityCanvas : MonoBehaviour
 
     private void Awake()
     {
-        if (Instance != null && Instance != this)
-        {
-            // Deactivated first so the copy's panels never start.
-            gameObject.SetActive(false);
-            Destroy(gameObject);
-            return;
-        }
-
-        Instance = this;
-        DontDestroyOnLoad(gameObject);
+        if (PersistentSingleton.Keep(this, Instance)) Instance = this;
     }
 }
