@@ -16,8 +16,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
-        internal EventSystem currentInputModule;
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     // No pointer is driven here; the type exists for the handlers the game implements.

@@ -91,12 +91,6 @@ namespace UnityEngine.InputSystem
             .Concat(Enumerable.Range(0, 10).SelectMany(d => new[] { d.ToString(), "numpad" + d }))
             .Concat(Enumerable.Range(1, 12).Select(f => "f" + f)));
 
-        static readonly Dictionary<string, string> aliases = new Dictionary<string, string>
-        {
-            ["return"] = "enter", ["esc"] = "escape", ["del"] = "delete", ["up"] = "uparrow", ["down"] = "downarrow",
-            ["left"] = "leftarrow", ["right"] = "rightarrow", ["shift"] = "leftshift", ["ctrl"] = "leftctrl", ["alt"] = "leftalt",
-        };
-
         class KeyState { public bool down; public int downUpdate = -1; }
 
         readonly Dictionary<string, KeyState> keys = new Dictionary<string, KeyState>();
@@ -153,9 +147,6 @@ namespace UnityEngine.InputSystem
         {
             if (string.IsNullOrWhiteSpace(control)) return null;
             string c = control.Trim().ToLowerInvariant();
-            if (c.StartsWith("<keyboard>/")) c = c.Substring("<keyboard>/".Length);
-            if (c.StartsWith("digit")) c = c.Substring("digit".Length);
-            if (aliases.TryGetValue(c, out var alias)) c = alias;
             if (controlNames.Contains(c)) return c;
             Debug.LogWarning($"Keyboard has no control named '{control}'.");
             return null;

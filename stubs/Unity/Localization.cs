@@ -2,10 +2,8 @@
 // String tables: Assets/Localization/<Table>.json = {"en":{"Key":"text",...},"es":{...}}; locales and the saved-locale key in Locales.json.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using TMPro;
@@ -46,10 +44,6 @@ namespace UnityEngine.Localization
         [SerializeField] LocaleIdentifier m_Identifier;
         public LocaleIdentifier Identifier { get => m_Identifier; set => m_Identifier = value; }
         internal Dictionary<string, Dictionary<string, string>> tables = new Dictionary<string, Dictionary<string, string>>();
-        internal CultureInfo Culture
-        {
-            get { try { return CultureInfo.GetCultureInfo(m_Identifier.Code ?? ""); } catch (Exception) { return CultureInfo.InvariantCulture; } }
-        }
     }
 
     [Serializable]
@@ -143,7 +137,7 @@ namespace UnityEngine.Localization.Settings
 
     public class LocalizedStringDatabase
     {
-        static readonly Regex placeholder = new Regex(@"\{([^{}:]+)(?::([^{}]*))?\}");
+        static readonly Regex placeholder = new Regex(@"\{(\d+)\}");
 
         public string GetLocalizedString(TableReference tableReference, TableEntryReference tableEntryReference, Locale locale = null) =>
             GetLocalizedString(tableReference, tableEntryReference, null, locale);
@@ -155,32 +149,9 @@ namespace UnityEngine.Localization.Settings
             string table = tableReference.TableCollectionName, key = tableEntryReference.Key;
             if (locale == null || !locale.tables.TryGetValue(table, out var entries) || !entries.TryGetValue(key, out var text) || text == null)
                 return $"No translation found for '{key}' in {table}";
-            return Format(text, arguments, locale.Culture);
-        }
-
-        // Smart strings: {0}, {0:N0}, {1.Name}, or {Name} (a member of the first argument). Unknown ones stay as written.
-        static string Format(string text, IList<object> args, CultureInfo culture)
-        {
-            if (args == null || args.Count == 0 || text.IndexOf('{') < 0) return text;
-            return placeholder.Replace(text, m =>
-            {
-                var path = m.Groups[1].Value.Trim().Split('.');
-                int start = int.TryParse(path[0], out int index) ? 1 : 0;
-                if (start == 1 && (index < 0 || index >= args.Count)) return m.Value;
-                object v = args[start == 1 ? index : 0];
-                for (int i = start; i < path.Length; i++)
-                {
-                    if (v == null) return m.Value;
-                    var t = v.GetType();
-                    const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance;
-                    var f = t.GetField(path[i], flags);
-                    var p = f == null ? t.GetProperty(path[i], flags) : null;
-                    if (f == null && (p == null || p.GetIndexParameters().Length > 0)) return m.Value;
-                    v = f != null ? f.GetValue(v) : p.GetValue(v);
-                }
-                var format = m.Groups[2].Success ? m.Groups[2].Value : null;
-                return v is IFormattable fm ? fm.ToString(format, culture) : v?.ToString() ?? "";
-            });
+            // Smart strings: {0}, {1}... from the arguments; one past them stays as written.
+            return arguments == null ? text : placeholder.Replace(text, m =>
+                int.Parse(m.Groups[1].Value) is int i && i < arguments.Count ? arguments[i]?.ToString() ?? "" : m.Value);
         }
     }
 }

@@ -5,29 +5,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Material : Object
-    {
-        public Material() { }
-        public Material(Material source) { if (source != null) name = source.name; }
-    }
+    public class Material : Object { }
 
     public class Renderer : Component
     {
         Material mat;
-        [NonSerialized] bool instanced;
 
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => mat; set { mat = value; instanced = false; } }
-        /// <summary>This renderer's own copy of its material, made on first read ("Name (Instance)"), as Unity does.</summary>
-        public Material material
-        {
-            get
-            {
-                if (!instanced && mat != null) { mat = new Material(mat) { name = mat.name + " (Instance)" }; instanced = true; }
-                return mat;
-            }
-            set { mat = value; instanced = false; }
-        }
+        public Material sharedMaterial { get => mat; set => mat = value; }
+        /// <summary>The game only sets it (Unity's getter would make the renderer's own copy).</summary>
+        public Material material { set => mat = value; }
     }
 
     public class MeshRenderer : Renderer { }

@@ -12,8 +12,6 @@ namespace UnityEngine.UI
     internal static class ScreenView
     {
         static readonly Regex spriteTag = new Regex(@"<sprite\b[^>]*?\bname=""?([^"">\s]+)""?[^>]*>", RegexOptions.IgnoreCase);
-        static readonly Regex otherSprite = new Regex(@"<sprite\b[^>]*>", RegexOptions.IgnoreCase);
-        static readonly Regex lineBreak = new Regex(@"<br\s*/?>", RegexOptions.IgnoreCase);
         static readonly Regex richTag = new Regex(@"</?[a-zA-Z#][^<>]*>");
         static readonly Regex spaces = new Regex(@"\s+");
 
@@ -82,8 +80,6 @@ namespace UnityEngine.UI
         {
             if (string.IsNullOrEmpty(text)) return "";
             text = spriteTag.Replace(text, m => "[" + m.Groups[1].Value.Substring(m.Groups[1].Value.IndexOf('_') + 1) + "]");
-            text = otherSprite.Replace(text, "[sprite]");
-            text = lineBreak.Replace(text, " ");
             text = richTag.Replace(text, "");
             return spaces.Replace(text, " ").Trim();
         }
