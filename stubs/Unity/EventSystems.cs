@@ -117,7 +117,6 @@ namespace UnityEngine.EventSystems
             if (kb.WasPressedThisFrame("enter")) Execute<ISubmitHandler>(go, h => h.OnSubmit(new BaseEventData(this)));
             int dx = (kb.WasPressedThisFrame("rightArrow") ? 1 : 0) - (kb.WasPressedThisFrame("leftArrow") ? 1 : 0);
             if (dx != 0) Execute<Selectable>(go, s => s.OnMoveHorizontal(dx));
-            if (kb.WasPressedThisFrame("backspace")) go.GetComponent<TMP_InputField>()?.Backspace();
         }
     }
 }

@@ -329,9 +329,7 @@ namespace UnityEngine.InputSystem
         static TValue Convert<TValue>(Vector2 v, float m) where TValue : struct
         {
             if (typeof(TValue) == typeof(Vector2)) return (TValue)(object)v;
-            if (typeof(TValue) == typeof(Vector3)) return (TValue)(object)(Vector3)v;
             if (typeof(TValue) == typeof(float)) return (TValue)(object)m;
-            if (typeof(TValue) == typeof(bool)) return (TValue)(object)(m >= PressPoint);
             return default;
         }
 

@@ -12,25 +12,13 @@ namespace UnityEngine
         static readonly object gate = new object();
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static readonly Dictionary<(Type, string), Object> placeholders = new Dictionary<(Type, string), Object>();
-        static string root;
 
-        /// <summary>The Assets folder: beside the build output, else the nearest one up from the current directory.</summary>
-        internal static string AssetsRoot
-        {
-            get
-            {
-                if (root != null) return root;
-                var beside = Path.Combine(AppContext.BaseDirectory, "Assets");
-                if (Directory.Exists(beside)) return root = beside;
-                for (var d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
-                    if (Directory.Exists(Path.Combine(d.FullName, "Assets", "Resources"))) return root = Path.Combine(d.FullName, "Assets");
-                return beside;
-            }
-        }
+        /// <summary>The Assets folder, which the game's build puts beside the output.</summary>
+        internal static string AssetsRoot => Path.Combine(AppContext.BaseDirectory, "Assets");
 
         internal static void ClearCache()
         {
-            lock (gate) { cache.Clear(); placeholders.Clear(); root = null; }
+            lock (gate) { cache.Clear(); placeholders.Clear(); }
         }
 
         public static T Load<T>(string path) where T : Object => Resolve(path, typeof(T)) as T;

@@ -33,11 +33,6 @@ namespace TMPro
             text += c;
         }
 
-        internal void Backspace()
-        {
-            if (!IsActive() || !IsInteractable() || string.IsNullOrEmpty(text)) return;
-            text = text.Substring(0, text.Length - 1);
-        }
     }
 
     /// <summary>Submit opens the list (no item objects are made): Up/Down move the highlight, Submit picks, Escape closes.</summary>
