@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>The pilot menu (scene 0), J1 to J6, played with keys.</summary>
 public class PilotMenuTests : GameTest
 {
-    static AudioSource Music => UnityEngine.Object.FindObjectOfType<AudioManager>().transform.Find("Music").GetComponent<AudioSource>();
+    static AudioSource Music => UnityEngine.Object.FindObjectOfType<AudioManager>().GetComponentsInChildren<AudioSource>().Single(a => a.name == "Music");
 
     JsonElement Prefs() => JsonDocument.Parse(File.ReadAllText(DataFile("playerprefs.json"))).RootElement;
 

@@ -25,9 +25,8 @@ namespace UnityEngine
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main => Engine.LiveComponents<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 
-        /// <summary>Set by the media stand-in: draws the camera into its targetTexture.</summary>
-        internal static Action<Camera> OnRender;
-        public void Render() => OnRender?.Invoke(this);
+        /// <summary>Draws nothing: the targetTexture's pixels stay blank.</summary>
+        public void Render() { }
 
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
@@ -48,7 +47,7 @@ namespace UnityEngine
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
+        Vector3 ViewportToWorldPoint(Vector3 position)
         {
             float h = HalfHeight, w = h * aspect, d = orthographic ? 1 : position.z;
             var local = new Vector3((position.x - 0.5f) * 2 * w * d, (position.y - 0.5f) * 2 * h * d, position.z);

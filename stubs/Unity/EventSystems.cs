@@ -16,8 +16,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
-        internal EventSystem currentInputModule;
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     // No pointer is driven here; the type exists for the handlers the game implements.
@@ -25,8 +24,7 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public List<GameObject> hovered = new List<GameObject>();
-        public Vector2 delta;
-        public bool IsPointerMoving() => delta != Vector2.zero;
+        public bool IsPointerMoving() => false;
     }
 
     /// <summary>The event system with its UI input module (Input System): Enter submits to the selection, Left/Right
@@ -47,7 +45,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool alreadySelecting { get; private set; }
+        internal bool alreadySelecting { get; private set; }
         public GameObject currentSelectedGameObject => selected != null ? selected : null;
 
         public void SetSelectedGameObject(GameObject selectedObject)
@@ -119,7 +117,6 @@ namespace UnityEngine.EventSystems
             if (kb.WasPressedThisFrame("enter")) Execute<ISubmitHandler>(go, h => h.OnSubmit(new BaseEventData(this)));
             int dx = (kb.WasPressedThisFrame("rightArrow") ? 1 : 0) - (kb.WasPressedThisFrame("leftArrow") ? 1 : 0);
             if (dx != 0) Execute<Selectable>(go, s => s.OnMoveHorizontal(dx));
-            if (kb.WasPressedThisFrame("backspace")) go.GetComponent<TMP_InputField>()?.Backspace();
         }
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine.UI
     internal static class ScreenView
     {
         static readonly Regex spriteTag = new Regex(@"<sprite\b[^>]*?\bname=""?([^"">\s]+)""?[^>]*>", RegexOptions.IgnoreCase);
-        static readonly Regex otherSprite = new Regex(@"<sprite\b[^>]*>", RegexOptions.IgnoreCase);
-        static readonly Regex lineBreak = new Regex(@"<br\s*/?>", RegexOptions.IgnoreCase);
         static readonly Regex richTag = new Regex(@"</?[a-zA-Z#][^<>]*>");
         static readonly Regex spaces = new Regex(@"\s+");
 
@@ -53,7 +51,7 @@ namespace UnityEngine.UI
                     if (!Visible(t) || t.GetComponentInParent<TMP_InputField>() != null || t.GetComponentInParent<TMP_Dropdown>() != null) return null;
                     return Clean(t.text);
                 case Slider s:
-                    return $"{s.name}: {s.value.ToString(s.wholeNumbers ? "0" : "0.00", CultureInfo.InvariantCulture)}";
+                    return $"{s.name}: {s.value.ToString("0.00", CultureInfo.InvariantCulture)}";
                 case TMP_Dropdown d:
                     return $"{d.name}: {(d.value >= 0 && d.value < d.options.Count ? Clean(d.options[d.value].text) : "")}";
                 case TMP_InputField f:
@@ -82,8 +80,6 @@ namespace UnityEngine.UI
         {
             if (string.IsNullOrEmpty(text)) return "";
             text = spriteTag.Replace(text, m => "[" + m.Groups[1].Value.Substring(m.Groups[1].Value.IndexOf('_') + 1) + "]");
-            text = otherSprite.Replace(text, "[sprite]");
-            text = lineBreak.Replace(text, " ");
             text = richTag.Replace(text, "");
             return spaces.Replace(text, " ").Trim();
         }
