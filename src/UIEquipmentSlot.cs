@@ -206,17 +206,8 @@ public class UIEquipmentSlot : MonoBehaviour
     private void Refresh()
     {
         AircraftPartMenuItem item = CurrentItem;
-        LocalizedString name = item == null ? null : item.ItemData != null ? item.ItemData.Name : GameCore.StatsDictionary?.Empty;
-        if (partNameText != null) partNameText.text = name != null ? name.GetLocalizedString() : "";
-
-        if (levelText == null) return;
-        if (item?.ItemData == null)
-        {
-            levelText.text = "";
-            return;
-        }
-        LocalizedString label = GameCore.StatsDictionary?.StatLevel;
-        string labelText = label != null ? label.GetLocalizedString() : "";
-        levelText.text = (string.IsNullOrWhiteSpace(labelText) ? "" : labelText + " ") + item.ItemLevel;
+        LocalizedString name = item == null ? null : item.ItemData != null ? item.ItemData.Name : GameCore.StatsDictionary.Empty;
+        partNameText.text = name != null ? name.GetLocalizedString() : "";
+        levelText.text = item?.ItemData == null ? "" : UIPartMainInfo.LevelLabel() + item.ItemLevel;
     }
 }

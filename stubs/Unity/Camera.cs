@@ -11,7 +11,6 @@ namespace UnityEngine
         public bool orthographic;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public RenderTexture targetTexture;
         [NonSerialized] float aspectValue = -1;
 
