@@ -64,6 +64,7 @@ public class OptionsPanel : MenuNavigator
         oldLocale = LocalizationSettings.SelectedLocale;
         oldQuality = QualitySettings.GetQualityLevel();
         oldControlScheme = GameCore.ActiveControlScheme;
+        oldResolution = Screen.currentResolution;
 
         bgmSlider.value = oldBgmVolume;
         sfxSlider.value = oldSfxVolume;
@@ -97,7 +98,7 @@ public class OptionsPanel : MenuNavigator
             if (resolution.width == Screen.currentResolution.width &&
                 resolution.height == Screen.currentResolution.height)
             {
-                // If no listed entry matches the current size, oldResolution stays at its default
+                // If no listed entry matches the current size, oldResolution keeps the current one
                 // and index 0 is selected.
                 oldResolution = resolution;
                 currentResolutionIndex = resolutions.Count - 1;

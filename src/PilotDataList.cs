@@ -47,11 +47,11 @@ public class PilotDataList
         if (existingPilot == null)
             return;
 
-        // PlayTime becomes the seconds since this pilot was last loaded and replaces the stored
-        // value rather than adding to it.
+        // PlayTime becomes the pilot's play time as loaded plus the seconds since this pilot was
+        // last loaded, so each session adds to the earlier ones.
         var elapsedTime = (DateTime.UtcNow - pilot.LastTimeLoaded.AsDateTime()).TotalSeconds;
 
-        existingPilot.PlayTime = (int)elapsedTime;
+        existingPilot.PlayTime = pilot.PlayTime + (int)elapsedTime;
         existingPilot.BestArcadeScore = pilot.BestArcadeScore;
         existingPilot.LastTimeLoaded = new DateAndTime(DateTime.UtcNow);
         existingPilot.AdventureData = pilot.AdventureData;

@@ -40,6 +40,11 @@ public class UIPromptPanel : MonoBehaviour
         Clear();
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.activeSceneChanged -= SceneChanged;
+    }
+
     private void SceneChanged(Scene arg0, Scene arg1)
     {
         Clear();
@@ -83,15 +88,16 @@ public class UIPromptPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Slides the bar over 0.2 s from its current y. Unscaled time keeps it moving while the game
-    /// is paused. Hidden means y = -height, for example -60 for a bar 60 high.
+    /// Slides the bar over 0.2 s from its current anchored y, in canvas units like its height.
+    /// Unscaled time keeps it moving while the game is paused. Hidden means y = -height, for
+    /// example -60 for a bar 60 high.
     /// </summary>
     private IEnumerator AnimatePrompt(bool visible)
     {
         float t = 0;
-        float startPosY = rect.position.y;
+        float startPosY = rect.anchoredPosition.y;
         float endPosY = visible ? 0 : -rect.sizeDelta.y;
-        Vector3 position = rect.position;
+        Vector2 position = rect.anchoredPosition;
 
         // The loop runs at least one frame. Lerp clamps t/0.2 at 1, so the last frame lands
         // exactly on endPosY.
@@ -99,7 +105,7 @@ public class UIPromptPanel : MonoBehaviour
         {
             t+= Time.unscaledDeltaTime;
             position.y = Mathf.Lerp(startPosY, endPosY, t / 0.2f);
-            rect.position = position;
+            rect.anchoredPosition = position;
             yield return null;
         } while (t < 0.2f);
     }

@@ -16,7 +16,7 @@ public class PilotMenuTests : GameTest
     {
         var list = PilotDataList.Load();
         for (int i = 0; i < names.Length; i++)
-            list.AddPilot(new PilotData { Name = names[i], AvatarID = 1, CreationTime = new DateAndTime(new DateTime(2020, 1, 1)), LastTimeLoaded = new DateAndTime(new DateTime(2020, 1, 1 + i)) });
+            list.AddPilot(new PilotData { Name = names[i], AvatarID = 1, CreationTime = new DateAndTime(new DateTime(2020, 1, 1)), LastTimeLoaded = new DateAndTime(new DateTime(2020, 1, 1 + i)), PlayTime = 3600 });
         PilotDataList.Save(list);
     }
 
@@ -50,6 +50,21 @@ public class PilotMenuTests : GameTest
         Wait(1.5f); // 5 s in: the full intro gives the menu at 16 s
         Press("downArrow");
         Assert.Contains("> Load Pilot", Screen);
+    }
+
+    [Fact]
+    public void J1_ThePromptBarSlidesInCanvasUnitsOnAScaledCanvas()
+    {
+        Boot();
+        var bar = (RectTransform)UnityEngine.Object.FindObjectOfType<UIPromptPanel>().transform;
+        bar.parent.localPosition = new Vector3(480, 270, 0); // an overlay canvas on a 960 x 540 screen
+        bar.parent.localScale = new Vector3(0.5f, 0.5f, 1);
+        Wait(1);
+        Assert.Equal(-60, bar.anchoredPosition.y); // hidden: its own height below
+        Wait(3); Press("enter"); Wait(1.5f);
+        Press("enter"); Wait(0.5f); // New Pilot: the name step shows its prompts
+        Assert.Contains("[escape]: Back to menu", Screen);
+        Assert.Equal(0, bar.anchoredPosition.y);
     }
 
     [Fact]
@@ -107,6 +122,7 @@ public class PilotMenuTests : GameTest
         Assert.Equal("Ada", GameCore.CurrentPilot.Name);
         var ada = PilotDataList.Load().List.Single(p => p.Name == "Ada");
         Assert.Equal(DateTime.UtcNow.Year, ada.LastTimeLoaded.year);
+        Assert.InRange(ada.PlayTime, 3600, 3660); // this session adds to the earlier ones
         Assert.Equal(2020, PilotDataList.Load().List.Single(p => p.Name == "Bob").LastTimeLoaded.year);
         Assert.Empty(EngineHost.Errors);
     }
@@ -177,6 +193,19 @@ public class PilotMenuTests : GameTest
         Restart(); // the saved language is the language at the next start
         BootToPilotMenu();
         Assert.Contains("Nuevo Piloto", Screen);
+    }
+
+    [Fact]
+    public void J5_RevertRestoresAScreenSizeTheListLeavesOut()
+    {
+        UnityEngine.Screen.SetResolution(1024, 768, true); // below the listed minimum
+        BootToPilotMenu();
+        ChooseInMenu("Options");
+        Pick("Resolution: 1920 x 1080", "downArrow");
+        Assert.Equal(1600, UnityEngine.Screen.width);
+        Press("escape");
+        Wait(0.5f);
+        Assert.Equal((1024, 768), (UnityEngine.Screen.width, UnityEngine.Screen.height));
     }
 
     [Fact]
