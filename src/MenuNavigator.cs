@@ -175,6 +175,7 @@ public class MenuNavigator : UIPanel
         if (memorizeLastSelected && lastSelected != null && selectables.Contains(lastSelected))
         {
             itemToSelect = lastSelected;
+            selectedIndex = selectables.IndexOf(lastSelected);
         }
         else
         {

@@ -26,7 +26,7 @@ public class PilotCreator : UIPanel
 
     /// <summary>
     /// Set when an avatar is confirmed so a second click cannot save the same pilot twice, and
-    /// cleared again if the save is rejected.
+    /// cleared again if the save is rejected or the panel is left.
     /// </summary>
     private bool creatingPilot = false;
     #endregion
@@ -144,6 +144,8 @@ public class PilotCreator : UIPanel
             AudioManager.Instance?.PlaySFX(AudioManager.Instance.ConfirmSFX);
 
             SavePilot();
+            // A rejected save clears the flag: Cancel goes back to name entry again.
+            if (!creatingPilot) GameCore.PlayerInput.Menu.Cancel.performed += BackToName;
         }
     }
 
@@ -249,6 +251,7 @@ public class PilotCreator : UIPanel
         // disabled.
         StopAllCoroutines();
         DestroyElementsInContent();
+        creatingPilot = false;
 
         // Every handler any step may have added is removed; removing one that was never added does
         // nothing.

@@ -29,6 +29,7 @@ public class PilotMenuHandler : MonoBehaviour
     private PilotDataList pilotDataList;
     private Button[] menuButtons;
     private int currentPilots;
+    private Coroutine introAnimation;
     /// <summary>
     /// Static so it survives scene reloads: once the intro has played or been skipped, a return to
     /// the menu uses the short version.
@@ -71,7 +72,7 @@ public class PilotMenuHandler : MonoBehaviour
     {
         if (!skipIntro)
         {
-            StartCoroutine(IntroAnimation());
+            introAnimation = StartCoroutine(IntroAnimation());
             //Load game resources
             GameCore.LoadResources();
         }
@@ -133,8 +134,9 @@ public class PilotMenuHandler : MonoBehaviour
         GameCore.PlayerInput.Menu.Confirm.performed -= IntroAnimationSkipped;
         skipIntro = true;
 
-        // Stops the full intro before the quick version starts, so they never run together.
-        StopAllCoroutines();
+        // Stops the full intro before the quick version starts, so they never run together; the
+        // pilot rows keep being built.
+        StopCoroutine(introAnimation);
         StartCoroutine(QuickIntroAnimation());
         AudioManager.Instance?.SkipIntro();
     }
