@@ -225,6 +225,9 @@ public class Screenshooter : MonoBehaviour
 
             //Reset render texture to null
             subCamera.targetTexture = null;
+            RenderTexture.active = null;
+            RenderTexture.ReleaseTemporary(renderTexture);
+            Destroy(image);
 
             //Go to the next item
             NextItem();

@@ -49,4 +49,13 @@ public class UISliderHealth : MonoBehaviour
         slider.value = health.HealthPercentage;
     }
 
+    //Unsubscribe to events
+    private void OnDestroy()
+    {
+        if (health != null)
+        {
+            health.HealthAltered -= HealthAltered;
+        }
+    }
+
 }

@@ -55,10 +55,9 @@ public class UISliderSecondaryFire : MonoBehaviour
             aircraft = player.gameObject.GetComponent<Aircraft>();
             yield return null;
 
-        } while (aircraft == null);
+        } while (aircraft == null || aircraft.Data == null);
 
-        // The null-conditional covers aircraft data not yet assigned; the subscription below still
-        // dereferences Data.
+        // The loop above also waits for the aircraft data, so Data is assigned from here on.
         if(aircraft.Data?.SecondaryWeapon != null)
         {
             IconComponent.sprite = WeaponSprite;
@@ -131,7 +130,7 @@ public class UISliderSecondaryFire : MonoBehaviour
     //Unsubscribe to events
     private void OnDestroy()
     {
-        if (aircraft != null)
+        if (aircraft?.Data != null)
         {
             aircraft.Data.SecWpnChanged -= WeaponChanged;
         }

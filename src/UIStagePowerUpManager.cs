@@ -86,4 +86,10 @@ public class UIStagePowerUpManager : MonoBehaviour
         GameCore.PlayerInput.Menu.Cancel.performed -= Cancel_performed;
     }
 
+    //Lets go of the input action when the panel is destroyed without a cancel
+    private void OnDestroy()
+    {
+        GameCore.PlayerInput.Menu.Cancel.performed -= Cancel_performed;
+    }
+
 }

@@ -37,6 +37,7 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture { width = width, height = height };
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public static class ImageConversion
