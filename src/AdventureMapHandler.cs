@@ -234,7 +234,7 @@ public class AdventureMapHandler : MonoBehaviour
         rewards = new StageReward[4];
 
         // Rewards are read in their list order, and the rank of the last reward the old best score
-        // passed becomes the previous rank. A reward is granted only when the old best is below
+        // passed becomes the previous rank. A reward is granted only when the old best is at most
         // its minimum and the new best is above it, so each reward is granted once across all
         // runs. Example: with minimums 1000 and 5000, an old best of 3000 and a new best of 6000,
         // the previous rank comes from the first reward, the new rank from the second, and only
@@ -247,7 +247,7 @@ public class AdventureMapHandler : MonoBehaviour
                 newRank = previousRank;
             }
 
-            if (previousBestScore < reward.MinimumScore && newBestScore > reward.MinimumScore)
+            if (previousBestScore <= reward.MinimumScore && newBestScore > reward.MinimumScore)
             {
                 newRank = reward.Rank.Rank;
                 rewards[rewardsCounter] = reward;
@@ -296,13 +296,13 @@ public class AdventureMapHandler : MonoBehaviour
                     newTotalScore += reward.Score;
                 }
             }
-
-            data.Score = newTotalScore;
-            playerInfo.Refresh();
-
-            data.StageStatuses.Find(x => x.StageID == stage.StageID).MaxScore = newBestScore;
-            stages[data.AreaIndex].List[data.StageIndex].Refresh();
         }
+
+        data.Score = newTotalScore;
+        playerInfo.Refresh();
+
+        data.StageStatuses.Find(x => x.StageID == stage.StageID).MaxScore = newBestScore;
+        stages[data.AreaIndex].List[data.StageIndex].Refresh();
 
         // Everything granted above is saved in one go, before the report opens.
         PilotDataList.Update(GameCore.CurrentPilot);

@@ -21,16 +21,15 @@ public class InfoPanelHandler : UIPanel
         if (stage == null) {
             return;
         }
-        // Status is null for a stage the pilot has never played; the score text is then left
-        // unchanged.
+        // Status is null for a stage the pilot has never played; the score text then shows 0.
         StageStatusData status = CurrentPilot.AdventureData.StageStatuses.Find(x => x.StageID == stage.StageID);
 
         if (stageNameText != null) {
             stageNameText.text = stage.StageName;
         }
 
-        if (maxScoreText != null && status != null) {
-            maxScoreText.text = status.MaxScore.ToString("N0");
+        if (maxScoreText != null) {
+            maxScoreText.text = (status?.MaxScore ?? 0).ToString("N0");
         }
 
         // Ranks other than C, B, A or S are ignored; a later reward of the same rank overwrites

@@ -60,6 +60,29 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
+    public void J28_AStageWithoutRewardsStillSavesItsBestAndFusionScore()
+    {
+        var data = EnterAdventureMap();
+        Resources.Load<LevelStats>("Stages/Adventure/Military1").Rewards.Clear();
+        PlayAdventureStage();
+        int best = Status(data, "adv-military-1").MaxScore;
+        Assert.True(best > 0 && data.Score > 0, $"best {best}, score {data.Score}");
+        Assert.Equal((data.Score, best), (Saved.AdventureData.Score, Status(Saved.AdventureData, "adv-military-1").MaxScore));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J28_ARewardWhoseMinimumEqualsTheOldBestIsGrantedOnABetterRun()
+    {
+        var data = EnterAdventureMap();
+        Status(data, "adv-military-1").MaxScore = 600; // an earlier run ended on the S reward's minimum
+        PlayAdventureStage();
+        Assert.Contains("A\n  S\n", Screen);
+        Assert.Contains("+250 points", Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J29_MovesBetweenUnlockedStagesAndAreas()
     {
         var data = EnterAdventureMap();
