@@ -16,16 +16,19 @@ public class UIAircraftEquipNavigator : MenuNavigator
     public event UIEquipmentSlot.EquipmentChangeDelegate EquipmentSet;
     public event UIEquipmentSlot.EquipmentChangeDelegate EquipmentUpgradeRequest;
 
+    // True while the slots' events are relayed: Fill and FillNew add the handlers only once, until
+    // OnDisable removes them.
+    private bool relaying;
+
     /// <summary>
     /// With allowCommands false no slot events are subscribed, so the slots are shown without
     /// relaying any commands.
     /// </summary>
     public void Fill(Aircraft aircraft, bool allowCommands = true)
     {
-        if(allowCommands)
+        if(allowCommands && !relaying)
         {
-            // Each call adds handlers again; repeated Fill calls while enabled relay each event
-            // more than once until OnDisable removes one copy per handler.
+            relaying = true;
             BodySlot.EquipmentChanged += OnEquipmentChanged;
             WingsSlot.EquipmentChanged += OnEquipmentChanged;
             PrimWpnSlot.EquipmentChanged += OnEquipmentChanged;
@@ -57,30 +60,34 @@ public class UIAircraftEquipNavigator : MenuNavigator
     }
 
     /// <summary>
-    /// Always subscribes, then fills the slots through FillNew instead of Fill.
+    /// Subscribes as Fill does, then fills the slots through FillNew instead of Fill.
     /// </summary>
     public void FillNew(Aircraft aircraft)
     {
-        BodySlot.EquipmentChanged += OnEquipmentChanged;
-        WingsSlot.EquipmentChanged += OnEquipmentChanged;
-        PrimWpnSlot.EquipmentChanged += OnEquipmentChanged;
-        SecWpnSlot.EquipmentChanged += OnEquipmentChanged;
-        ShieldSlot.EquipmentChanged += OnEquipmentChanged;
-        SpecialSlot.EquipmentChanged += OnEquipmentChanged;
+        if (!relaying)
+        {
+            relaying = true;
+            BodySlot.EquipmentChanged += OnEquipmentChanged;
+            WingsSlot.EquipmentChanged += OnEquipmentChanged;
+            PrimWpnSlot.EquipmentChanged += OnEquipmentChanged;
+            SecWpnSlot.EquipmentChanged += OnEquipmentChanged;
+            ShieldSlot.EquipmentChanged += OnEquipmentChanged;
+            SpecialSlot.EquipmentChanged += OnEquipmentChanged;
 
-        BodySlot.EquipmentSet += OnEquipmentSet;
-        WingsSlot.EquipmentSet += OnEquipmentSet;
-        PrimWpnSlot.EquipmentSet += OnEquipmentSet;
-        SecWpnSlot.EquipmentSet += OnEquipmentSet;
-        ShieldSlot.EquipmentSet += OnEquipmentSet;
-        SpecialSlot.EquipmentSet += OnEquipmentSet;
+            BodySlot.EquipmentSet += OnEquipmentSet;
+            WingsSlot.EquipmentSet += OnEquipmentSet;
+            PrimWpnSlot.EquipmentSet += OnEquipmentSet;
+            SecWpnSlot.EquipmentSet += OnEquipmentSet;
+            ShieldSlot.EquipmentSet += OnEquipmentSet;
+            SpecialSlot.EquipmentSet += OnEquipmentSet;
 
-        BodySlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
-        WingsSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
-        PrimWpnSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
-        SecWpnSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
-        ShieldSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
-        SpecialSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
+            BodySlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
+            WingsSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
+            PrimWpnSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
+            SecWpnSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
+            ShieldSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
+            SpecialSlot.EquipmentUpgradeRequest += OnEquipmentUpgradeRequest;
+        }
 
         BodySlot.FillNew(aircraft.Data);
         WingsSlot.FillNew(aircraft.Data);
@@ -125,6 +132,7 @@ public class UIAircraftEquipNavigator : MenuNavigator
     protected override void OnDisable()
     {
         base.OnDisable();
+        relaying = false;
 
         BodySlot.EquipmentChanged -= OnEquipmentChanged;
         WingsSlot.EquipmentChanged -= OnEquipmentChanged;

@@ -283,8 +283,6 @@ public class WorkshopHandler : AircraftsNavigator
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_ChangeEquip"), Restrictions.Horizontal);
 		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
-		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Cancel,
-			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Cancel"), Restrictions.None);
 		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Confirm,
 			UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UIStrings", "Act_Confirm"), Restrictions.None);
 		UIUtilityCanvas.Instance.PromptPanel.AddPrompt(GameCore.PlayerInput.Menu.Info,
@@ -594,18 +592,18 @@ public class WorkshopHandler : AircraftsNavigator
         }
         else if (slot.EquipSlot == GameCore.EquipmentSlot.SecondaryWeapon)
         {
-            ad.SecondaryWeapon = part.ItemData as AircraftWeaponData;
-            ad.SecondaryWeaponLevel = part.ItemLevel;
+            ad.SecondaryWeapon = part?.ItemData as AircraftWeaponData;
+            ad.SecondaryWeaponLevel = part?.ItemLevel ?? 0;
         }
         else if (slot.EquipSlot == GameCore.EquipmentSlot.Shield)
         {
-            ad.Shield = part.ItemData as AircraftShieldData;
-            ad.ShieldLevel = part.ItemLevel;
+            ad.Shield = part?.ItemData as AircraftShieldData;
+            ad.ShieldLevel = part?.ItemLevel ?? 0;
         }
         else if (slot.EquipSlot == GameCore.EquipmentSlot.SpecialAction)
         {
-            ad.SpecialAction = part.ItemData as SpecialActionData;
-            ad.SpecialActionLevel = part.ItemLevel;
+            ad.SpecialAction = part?.ItemData as SpecialActionData;
+            ad.SpecialActionLevel = part?.ItemLevel ?? 0;
         }
 
         // Update stats

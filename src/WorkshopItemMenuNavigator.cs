@@ -163,7 +163,7 @@ public class WorkshopItemMenuNavigator : MenuNavigator
     /// </summary>
     protected override void Navigate(bool playSound = true)
     {
-        base.Navigate();
+        base.Navigate(playSound);
 
         if (isBody)
         {

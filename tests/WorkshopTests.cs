@@ -202,6 +202,23 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
+    public void J36_AfterAnUpgradeTheEditorRelaysEachSlotEventOnce()
+    {
+        EnterWorkshopAfterAStage();
+        Press("enter"); Wait(0.5f);
+        MoveTo("Wings");
+        Press("i"); Wait(0.5f);
+        AnswerChoice(true);
+        int relayed = 0;
+        Object.FindObjectOfType<UIAircraftEquipNavigator>().EquipmentChanged += (slot, part) => relayed++;
+        Press("upArrow");
+        Press("rightArrow");
+        Assert.Contains("> Body\n> Falcon Fuselage\n", Screen);
+        Assert.Equal(1, relayed);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J37_BuildANewAircraftInASlotGainedThisRun()
     {
         var data = EnterWorkshopAfterAStage();
