@@ -237,7 +237,10 @@ public class Aircraft : MonoBehaviour
             // Body is only replaced when body data has a prefab; otherwise it keeps its earlier
             // value.
             Body = Instantiate(Data.Body.GameObject, transform)?.GetComponent<AircraftBody>();
-            Body.transform.localScale = Vector3.one * Data.ScaleMultiplier;
+            if (Body != null)
+            {
+                Body.transform.localScale = Vector3.one * Data.ScaleMultiplier;
+            }
         }
     }
 
@@ -377,20 +380,20 @@ public class Aircraft : MonoBehaviour
         AircraftBody body = GetComponentInChildren<AircraftBody>();
         bool isPlayer = GetComponent<PlayerInputHandler>() != null;
 
-        if (isPlayer)
+        if (isPlayer && body != null)
         {
             // A player's body is reset to upright and to its base scale so the death effect and
             // drop are placed from a clean pose.
             body.transform.rotation = Quaternion.identity;
             body.transform.localScale = Vector3.one * Data.ScaleMultiplier;
         }
-        else
+        else if (!isPlayer)
         {
             // Only non-player aircraft change the run score when they die.
             GameCore.CurrentRunData.AlterScore(Data.ScoreOnDeath, RunData.AlterationCause.Death);
         }
 
-        if (body.DeathParticles != null)
+        if (body != null && body.DeathParticles != null)
         {
             Instantiate(body.DeathParticles.gameObject, body.transform.position, body.transform.rotation);
         }
@@ -404,8 +407,8 @@ public class Aircraft : MonoBehaviour
             drop?.Instantiate(body.transform.position, Quaternion.Euler(0, body.transform.rotation.eulerAngles.y, 0));
         }
 
-        // The break-apart animation plays only for enemies; the player aircraft stays intact.
-        if (!isPlayer)
+        // The break-apart animation plays only for enemies with a body; the player stays intact.
+        if (!isPlayer && body != null)
         {
             StartCoroutine(DestroyAnimation());
         }

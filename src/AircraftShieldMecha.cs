@@ -39,8 +39,12 @@ public class AircraftShieldMecha : AircraftShield
 
     protected override void ActivateShield()
     {
-        // The action is set before the checks, so the last condition never blocks on its own.
-        body.CurrentAction = AircraftBodyMecha.MechaAction.Shielding;
+        // The action is set before the checks, only on a body with an animator, so the last
+        // condition never blocks on its own and no body is left Shielding without a shield.
+        if (body != null && animator != null)
+        {
+            body.CurrentAction = AircraftBodyMecha.MechaAction.Shielding;
+        }
 
         if (body == null || animator == null || body.CurrentAction != AircraftBodyMecha.MechaAction.Shielding)
         {
