@@ -16,7 +16,7 @@ public class ModifierEffect : BaseEffect
     private float time = 0;
     /// <summary>
     /// Every getter reads the current Level, so revert subtracts the values for the level at that
-    /// moment, not necessarily those added.
+    /// moment; Restart reverts before it changes Level.
     /// </summary>
     public float Duration => Data?.Duration(Level) ?? 1f;
     /// <summary>
@@ -177,15 +177,18 @@ public class ModifierEffect : BaseEffect
     }
 
     /// <summary>
-    /// Restarts the timer of a running effect at a new level; the stat offsets already added are
-    /// not re-applied.
+    /// Restarts a running effect at a new level: the stat offsets already added are taken back and
+    /// those of the new level applied, with the timer from zero.
     /// </summary>
     public void Restart(int level)
     {
         if (effectCoroutine != null)
         {
+            StopAllCoroutines();
+            RevertEffect();
             time = 0f;
             Level = level;
+            Activate();
         }
     }
 }
