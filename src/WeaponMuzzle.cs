@@ -57,14 +57,14 @@ public class WeaponMuzzle : MonoBehaviour
             shootFxInstance = Instantiate(shootFx.gameObject, transform).GetComponent<ParticleSystem>();
         }
 
+        // Captured in Awake, not Start, so the serialized local rotation is read before any view
+        // rotation runs: a view change can reach ViewChanged before Start.
+        baseRotation = transform.localRotation;
         GameCore.CurrentViewChanged += ViewChanged;
     }
 
     private void Start()
     {
-        // Captured in Start rather than Awake so the serialized local rotation is read after the
-        // prefab is set up, before any view rotation runs.
-        baseRotation = transform.localRotation;
         if (mustRotate)
         {
             ViewChanged();
@@ -337,8 +337,8 @@ public class WeaponMuzzle : MonoBehaviour
                 {
                     var sel = acraf.GetComponent<FactionSelector>();
 
-                    // Skips same-faction aircraft and those without a FactionSelector.
-                    if (sel == null || sel.Faction == faction) continue;
+                    // Skips aircraft not of the target faction and those without a FactionSelector.
+                    if (sel == null || sel.Faction != targetFaction) continue;
 
                     var ac = acraf.GetComponentInChildren<AircraftBody>();
                     Vector3 dist = ac.transform.position - weaponPos;
@@ -368,18 +368,17 @@ public class WeaponMuzzle : MonoBehaviour
         transform.LookAt(target);
 
         Vector3 eulerLocalOrientation = transform.localRotation.eulerAngles;
-        // The clamp is fed the raw quaternion x and y components of the rest rotation, not its
-        // Euler angles.
-        eulerLocalOrientation.x = ClampedRotation(baseRotation.x, eulerLocalOrientation.x);
-        eulerLocalOrientation.y = ClampedRotation(baseRotation.y, eulerLocalOrientation.y);
+        // The clamp is centred on the Euler angles of the rest rotation.
+        eulerLocalOrientation.x = ClampedRotation(baseRotation.eulerAngles.x, eulerLocalOrientation.x);
+        eulerLocalOrientation.y = ClampedRotation(baseRotation.eulerAngles.y, eulerLocalOrientation.y);
         transform.localRotation = Quaternion.Euler(eulerLocalOrientation);
     }
 
     private float ClampedRotation(float baseVal, float targetVal)
     {
         // Wraps the difference into -180..180 before clamping, so 350 against 10 gives -20, not
-        // 340.
-        float delta = Mathf.Clamp((targetVal - baseVal + 180) % 360 - 180, -RotationHalfRange, RotationHalfRange);
+        // 340, and 10 against 350 gives 20.
+        float delta = Mathf.Clamp((targetVal - baseVal + 540) % 360 - 180, -RotationHalfRange, RotationHalfRange);
         return (baseVal + delta) % 360;
     }
 
