@@ -75,6 +75,7 @@ public class AircraftBody : AircraftPart
 
     protected float evasionCooldownEndTime;
     protected float lastEvasionTime;
+    protected Collider[] evasionColliders;
 
     private const string WINGS_CONT_NAME = "Wings";
     private const string PRIM_WPN_CONT_NAME = "PrimaryWeapons";
@@ -231,6 +232,7 @@ public class AircraftBody : AircraftPart
     protected virtual IEnumerator EvadeInvincibility()
     {
         Collider[] colliders = GetComponentsInChildren<Collider>();
+        evasionColliders = colliders;
         foreach (Collider collider in colliders)
         {
             if (collider != null)
@@ -253,14 +255,24 @@ public class AircraftBody : AircraftPart
     }
 
     /// <summary>
-    /// Stopping coroutines can leave colliders disabled, but IsEvading is cleared here so the flag
-    /// cannot stay set.
+    /// Stopping coroutines would leave an evasion's colliders disabled, so they are enabled again
+    /// here, and IsEvading is cleared so the flag cannot stay set.
     /// </summary>
     protected virtual void OnDisable()
     {
         StopAllCoroutines();
         if (aircraft != null)
         {
+            if (aircraft.IsEvading)
+            {
+                foreach (Collider collider in evasionColliders)
+                {
+                    if (collider != null)
+                    {
+                        collider.enabled = true;
+                    }
+                }
+            }
             aircraft.IsEvading = false;
         }
     }
