@@ -27,9 +27,11 @@ public class ActiveCollision
     {
         string toString = "";
         toString += "Target: '" + (Target?.name ?? "NULL") + "'; Colliders: ";
+        string separator = "";
         foreach (Collider collider in Colliders)
         {
-            toString += ", '" + (collider?.name ?? "NULL") + "'";
+            toString += separator + "'" + (collider?.name ?? "NULL") + "'";
+            separator = ", ";
         }
         toString += "; Time: " + Time;
         return toString;

@@ -96,7 +96,8 @@ public class AircraftWeaponsController : AircraftPart
             faceNearestEnemy = aircraft.PrimaryWeaponFaceNearestEnemy;
             isMelee = aircraft.PrimaryWeaponIsMelee;
 
-            // Runs on every handler change, so each call adds another subscription.
+            // Runs on every handler change, so the earlier subscription is removed first.
+            aircraft.PrimaryWeaponsAmountChanged -= SetActiveWeapons;
             aircraft.PrimaryWeaponsAmountChanged += SetActiveWeapons;
         }
         else if (Slot == AircraftWeaponData.WeaponSlot.Secondary)
@@ -108,6 +109,7 @@ public class AircraftWeaponsController : AircraftPart
             faceNearestEnemy = aircraft.SecondaryWeaponFaceNearestEnemy;
             isMelee = aircraft.SecondaryWeaponIsMelee;
 
+            aircraft.SecondaryWeaponsAmountChanged -= SetActiveWeapons;
             aircraft.SecondaryWeaponsAmountChanged += SetActiveWeapons;
         }
 

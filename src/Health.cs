@@ -84,6 +84,7 @@ public class Health : MonoBehaviour
             mainTransform = transform;
         }
 
+        GameCore.CurrentViewChanged -= CameraViewChanged;
         GameCore.CurrentViewChanged += CameraViewChanged;
         // Reads the current view at once instead of waiting for the next change event.
         CameraViewChanged();

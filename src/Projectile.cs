@@ -128,8 +128,9 @@ public class Projectile : MonoBehaviour
 
         if(aircraft != null && aircraft.ProjectilesModifiers != null)
         {
-            // The handler is added on every call and never removed here, so calling this again on
-            // a reused shot subscribes UpdateScale again.
+            // The handler is removed before it is added, so calling this again on a reused shot
+            // keeps one subscription; OnDestroy removes it.
+            aircraft.ProjectilesModifiers.ScaleChanged -= UpdateScale;
             aircraft.ProjectilesModifiers.ScaleChanged += UpdateScale;
         }
 
@@ -688,7 +689,7 @@ public class Projectile : MonoBehaviour
         if(Physics.Raycast(transform.position, transform.forward, out var hit, Range) &&
             hit.collider.gameObject == other.gameObject)
         {
-            targetRange = System.Math.Abs(hit.point.z - transform.position.z);
+            targetRange = hit.distance;
         }
         else
         {
@@ -848,6 +849,12 @@ public class Projectile : MonoBehaviour
         Destroyed?.Invoke();
 
         audioSource?.Stop();
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if(aircraft != null && aircraft.ProjectilesModifiers != null)
+            aircraft.ProjectilesModifiers.ScaleChanged -= UpdateScale;
     }
 
     protected virtual void StartingUpdateScale()

@@ -89,6 +89,7 @@ public class Weapon : MonoBehaviour
         {
             controller.Fire -= WeaponFire;
             controller.CheckPersistentFire -= CheckPersistentFire;
+            controller.CheckUpdateSkin -= UpdateSkin;
         }
     }
 }
