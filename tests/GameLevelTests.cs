@@ -97,6 +97,47 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
+    public void AHomingMuzzleTurnedAtRestSwingsAtMost60DegreesFromThatRest()
+    {
+        // The missile muzzle rests turned 90 degrees to the left (yaw 270).
+        Resources.Load<GameObject>("Prefabs/Aircraft/Parts/MilitarySecondary1").transform.GetChild(0).localRotation = Quaternion.Euler(0, -90, 0);
+        StartStage();
+        Keyboard.Hold("leftArrow"); Wait(0.5f); Keyboard.Release("leftArrow"); // the nearest enemy is now ahead on the right
+        Keyboard.Hold("x"); Wait(1.5f); Keyboard.Release("x");
+        var muzzle = PlayerBody.SecondaryWeaponsContainer.GetComponentInChildren<WeaponMuzzle>().transform;
+        Assert.Equal(330, muzzle.localRotation.eulerAngles.y, 1); // turned toward it by the whole 60-degree swing
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void AModifierEffectAppliedAgainAtAnotherLevelTakesBackWhatItAdded()
+    {
+        StartStage();
+        var overdrive = Resources.Load<ModifierEffectData>("Effects/Overdrive"); // +2 primary levels at level 0, +3 at level 5
+        overdrive.Instantiate(PlayerBody.gameObject, 0, GameCore.Faction.Player);
+        overdrive.Instantiate(PlayerBody.gameObject, 5, GameCore.Faction.Player);
+        Wait(5);
+        Assert.Equal(0, PlayerAircraft.PrimaryWeaponLevelModifier);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void AnEvasionCutShortByDeathLeavesTheAircraftHittableOnceContinued()
+    {
+        StartStage();
+        PlayerAircraft.Data.Shield = null; // no shield: c evades
+        Wait(2); // past the evasion cooldown
+        Press("c");
+        Assert.True(PlayerAircraft.IsEvading);
+        PlayerHealth.AlterHealth(-5000, true, GameCore.Faction.Enemy);
+        Wait(2);
+        Press("enter");
+        Wait(1);
+        Assert.True(PlayerBody.GetComponent<Collider>().enabled);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J21_ShotsRammingAndObstaclesHurtEnemiesDieAndScoreAndAPickupHeals()
     {
         StartStage();
