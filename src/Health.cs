@@ -30,6 +30,7 @@ public class Health : MonoBehaviour
     private bool isInvulnerableByRespawn;
     private bool destroyed;
     private bool flashing;
+    private Collider[] disabledColliders;
 
     public bool IsInvulnerable => isInvulnerableByView
         || IsInvulnerableByEffect || isInvulnerableByRespawn
@@ -244,6 +245,8 @@ public class Health : MonoBehaviour
     {
         // Colliders go off at once so a dying unit takes no more hits.
         var cols = mainTransform.gameObject.GetComponentsInChildren<Collider>();
+        // Kept so that a revive enables again just these, once the object is inactive.
+        disabledColliders = System.Array.FindAll(cols, e => e.enabled);
         foreach (var e in cols)
         {
             e.enabled = false;
@@ -271,7 +274,7 @@ public class Health : MonoBehaviour
 
     public void EnableGraphics()
     {
-        var cols = GetComponentsInChildren<Collider>();
+        var cols = disabledColliders ?? GetComponentsInChildren<Collider>();
         foreach (var e in cols)
         {
             e.enabled = true;

@@ -188,6 +188,7 @@ public class GameLevelTests : GameTest
         Wait(0.5f);
         Assert.Equal(GameCore.StageStates.GameRunning, StageState);
         Assert.True(PlayerAircraft.gameObject.activeInHierarchy);
+        Assert.True(PlayerBody.GetComponent<Collider>().enabled); // hittable again
         Assert.Equal(1, PlayerHealth.HealthPercentage);
         Assert.Equal(1, Run.UsedCredits);
         Assert.Contains("Credits\n  4\n", Screen);
