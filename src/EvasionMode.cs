@@ -74,7 +74,7 @@ public class EvasionMode : ScriptableObject
         {
             while (true)
             {
-                // An empty Actions array makes this while loop spin without yielding and freezes
+                // The frame yielded after each round keeps an empty Actions array from freezing
                 // the frame.
                 foreach (var e in Actions)
                 {
@@ -93,6 +93,8 @@ public class EvasionMode : ScriptableObject
 
                     yield return new WaitForSeconds(e.WaitTime);
                 }
+
+                yield return null; // 一帧过去
             }
         }
     }

@@ -89,7 +89,7 @@ public abstract class FireMode : ScriptableObject // 设计为仅给子物件继
         {
             while (true)
             {
-                // An empty Actions array makes this while loop spin without yielding and freezes
+                // The frame yielded after each round keeps an empty Actions array from freezing
                 // the frame.
                 foreach (var e in Actions)
                 {
@@ -108,6 +108,8 @@ public abstract class FireMode : ScriptableObject // 设计为仅给子物件继
 
                     yield return new WaitForSeconds(e.WaitTime);
                 }
+
+                yield return null; // 一帧过去
             }
         }
 

@@ -55,15 +55,13 @@ public class MoveMode : ScriptableObject
                         {
                             // 如果转往时间为零，一帧转一次
                             yield return null;
+                            subTimer += Time.deltaTime;
                         }
                     }
                     else
                     {
                         timer += Time.deltaTime;
-                        if (MovementChangeTime != 0)
-                        {
-                            subTimer += Time.deltaTime;
-                        }
+                        subTimer += Time.deltaTime;
 
                         yield return null;
                     }
@@ -131,6 +129,7 @@ public class MoveMode : ScriptableObject
                 yield return ExecuteActions(inputHandler, Actions, enemyBody);
 
                 counter++;
+                yield return null; // 一帧过去
             }
 
             // EndingActions run once after the last repeat; null is treated as empty.

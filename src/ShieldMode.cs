@@ -78,7 +78,7 @@ public class ShieldMode : ScriptableObject
         {
             while (true)
             {
-                // An empty Actions array makes this while loop spin without yielding and freezes
+                // The frame yielded after each round keeps an empty Actions array from freezing
                 // the frame.
                 foreach (var e in Actions)
                 {
@@ -95,6 +95,8 @@ public class ShieldMode : ScriptableObject
 
                     yield return new WaitForSeconds(e.WaitTime);
                 }
+
+                yield return null; // 一帧过去
             }
         }
     }

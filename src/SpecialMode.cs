@@ -64,7 +64,7 @@ public class SpecialMode : ScriptableObject
                     }
                 }
 
-                // Keeps an empty Actions list from freezing the frame, unlike the other pattern
+                // Keeps an empty Actions list from freezing the frame, as in the other pattern
                 // loops.
                 yield return null; // 一帧过去
             }

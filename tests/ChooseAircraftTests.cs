@@ -76,6 +76,16 @@ public class ChooseAircraftTests : GameTest
     }
 
     [Fact]
+    public void J15_APreviewShieldPatternWithNoActionsDoesNotFreezeTheScene()
+    {
+        Resources.Load<ShieldMode>("AI/ShieldPattern").Actions = new ShieldAction[0];
+        EnterChooseAircraft();
+        Assert.True(System.Threading.Tasks.Task.Run(() => { Press("i"); Wait(3); }).Wait(60000), "the preview froze");
+        Assert.Contains("Stop preview", Screen);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J16_ConfirmADifficultyAndStartTheRun()
     {
         EnterChooseAircraft();

@@ -50,6 +50,21 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
+    public void J19_EnemiesWhosePatternsHaveNoActionsDoNotFreezeTheStage()
+    {
+        var wave = Resources.Load<StageEvent>("Stages/Events/S1_Wave1"); // its drones get every pattern emptied
+        Resources.Load<PrimaryFireMode>("AI/PrimaryFirePattern").Actions = new ShootAction[0];
+        (wave.SecondaryFire = Resources.Load<SecondaryFireMode>("AI/SecondaryFirePattern")).Actions = new ShootAction[0];
+        (wave.EvasionMode = Resources.Load<EvasionMode>("AI/EvasionPattern")).Actions = new EvadeAction[0];
+        var move = Resources.Load<MoveMode>("AI/MoveSway"); // repeated forever
+        move.Actions = new MoveAction[0];
+        foreach (var s in wave.SpawnList) s.EntityMovement = move;
+        Assert.True(System.Threading.Tasks.Task.Run(() => { StartStage(); Wait(8); }).Wait(60000), "the stage froze");
+        Assert.NotEmpty(GameCore.InstancedEnemies);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J20_ThePlayerMovesFiresTogglesAutoFireShieldsAndUsesTheSpecial()
     {
         StartStage();
