@@ -64,10 +64,8 @@ public class EnemyAreaController : MonoBehaviour
                 minZ = GameCore.PlayAreaZMin;
 
                 float zDistance = Mathf.Abs(maxZ - minZ);
-                // Midpoint of the depth span when minZ is zero or negative: with minZ -10 and maxZ
-                // 30, distance 40 gives 20 - 5 = 15... note for minZ -10 the true midpoint is 10,
-                // so the value equals (maxZ + minZ) / 2 only when minZ ≤ 0 holds as shown by abs.
-                float zCenter = zDistance / 2f - Mathf.Abs(minZ) / 2f;
+                // Midpoint of the depth span: with minZ -10 and maxZ 30 it is 10.
+                float zCenter = (maxZ + minZ) / 2f;
 
                 //Collider positions
                 topCollider.transform.position = new Vector3(0, maxY + offset, 0);

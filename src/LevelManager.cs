@@ -328,6 +328,7 @@ public class LevelManager : MonoBehaviour
                     GameCore.LevelBaseSpeed = Mathf.Lerp(originalSpeed, targetSpeed, timer / stageEvent.ChangeSpeedTime);
                     yield return null;
                 }
+                GameCore.LevelBaseSpeed = targetSpeed;
             }
             else if (stageEvent.Type == StageEvent.EventType.DisplayMessage)
             {
@@ -796,15 +797,15 @@ public class LevelManager : MonoBehaviour
 
         if (GameCore.CurrentFlightMode == GameCore.View.TopView)
         {
-            return new Vector3(playAreaCenterX + posRatioX, playAreaCenterY, GameCore.PlayAreaEnemyZSpawn);
+            return new Vector3(posRatioX, playAreaCenterY, GameCore.PlayAreaEnemyZSpawn);
         }
         else if (GameCore.CurrentFlightMode == GameCore.View.SideView)
         {
-            return new Vector3(playAreaCenterX, playAreaCenterY + posRatioY, GameCore.PlayAreaEnemyZSpawn);
+            return new Vector3(playAreaCenterX, posRatioY, GameCore.PlayAreaEnemyZSpawn);
         }
         else if (GameCore.CurrentFlightMode == GameCore.View.BackView)
         {
-            return new Vector3(playAreaCenterX + posRatioX, playAreaCenterY + posRatioY, GameCore.PlayAreaEnemyZSpawn);
+            return new Vector3(posRatioX, posRatioY, GameCore.PlayAreaEnemyZSpawn);
         }
         return Vector3.zero;
     }

@@ -65,6 +65,28 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
+    public void J19_ASpeedChangeWithNoChangeTimeIsInstant()
+    {
+        Resources.Load<StageEvent>("Stages/Events/S1_SpeedUp").ChangeSpeedTime = 0;
+        StartStage();
+        Assert.True(WaitUntil(() => GameCore.LevelBaseSpeed == 45, 40));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J19_TheEnemyAreaAndACentredSpawnSitOnThePlayAreasCentre()
+    {
+        StartStage();
+        var area = Object.FindObjectOfType<EnemyAreaController>();
+        foreach (var c in area.GetComponentsInChildren<BoxCollider>().Where(c => c.size.z > 1))
+            Assert.Equal((GameCore.PlayAreaZMin + GameCore.PlayAreaZMax) / 2, c.center.z); // -20..40 in top view
+        // The last wave's gunship spawns at the centre of the side view's -20..25 height.
+        Assert.True(WaitUntil(() => GameCore.CurrentFlightMode == GameCore.View.SideView && GameCore.InstancedEnemies.Any(e => e.name == "Gunship"), 60));
+        Assert.Equal(2.5f, GameCore.InstancedEnemies.First(e => e.name == "Gunship").transform.position.y);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J20_ThePlayerMovesFiresTogglesAutoFireShieldsAndUsesTheSpecial()
     {
         StartStage();
