@@ -42,6 +42,8 @@ public class DestroyEffect : BaseEffect
             {
                 projectile.StopAllCoroutines();
                 projectile.CancelInvoke();
+                // The effect leaves the projectile first, so it and its particles play on.
+                transform.SetParent(null, true);
                 // Deactivated rather than destroyed so a pooled projectile can be reused.
                 projectile.gameObject.SetActive(false);
             }

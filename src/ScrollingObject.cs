@@ -26,7 +26,7 @@ public class ScrollingObject : MovingObject
         // x and y are captured at Awake, and the reset only moves the object along z.
         resetPosition = new Vector3(transform.position.x, transform.position.y, resetZ);
         // The object jumps back by the gap between the two planes. With triggerZ -50 and resetZ
-        // 150 it moves back 200 units along local z.
+        // 150 it moves back 200 units along world z.
         resetDistance = System.Math.Abs(triggerZ - resetZ);
     }
 
@@ -38,9 +38,8 @@ public class ScrollingObject : MovingObject
 
         if (transform.position.z < triggerZ)
         {
-            // This translation is along local z, so it matches world z only when the object is not
-            // rotated.
-            transform.Translate(0, 0, -resetDistance);
+            // Moved back along world z, the axis the trigger plane is checked on.
+            transform.position += new Vector3(0, 0, resetDistance);
             StartCoroutine(Spawn());
             PositionReset?.Invoke();
         }

@@ -186,6 +186,7 @@ public abstract class TriggerableObject : MovingObject
 
     void DieFromHealth()
     {
+        isDead = true;
         StartCoroutine(Hit(DeathCauses.ZeroHealth));
     }
 
