@@ -41,6 +41,10 @@ public class AudioClipData : ScriptableObject
             // loopEnd to 5.
             if (loopStart > loopEnd)
                 loopEnd = loopStart;
+
+            // Lowering loopStart below clipStart pulls clipStart down to match.
+            if (loopStart < clipStart)
+                clipStart = loopStart;
         }
     }
 
@@ -51,9 +55,10 @@ public class AudioClipData : ScriptableObject
         {
             loopEnd = value;
 
-            // Lowering loopEnd below loopStart pulls loopStart down to match.
+            // Lowering loopEnd below loopStart pulls loopStart down to match, and with it
+            // clipStart.
             if (loopEnd < loopStart)
-                loopStart = loopEnd;
+                LoopStart = loopEnd;
         }
     }
 }

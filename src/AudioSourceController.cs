@@ -83,6 +83,7 @@ public class AudioSourceController : MonoBehaviour
             source.volume = Mathf.Lerp(startVolume, targetVolume, currentTime / fadeTime);
             yield return null;
         }
+        source.volume = targetVolume;
     }
 
     protected void Update()

@@ -56,7 +56,7 @@ public class CameraControl : MonoBehaviour
     {
         // Waits for a running transition to finish so two animations do not interpolate the same
         // values at once.
-        while (GameCore.CurrentFlightMode == GameCore.View.Transitioning && isTransitioning)
+        while (isTransitioning)
         {
             yield return null;
         }
