@@ -65,6 +65,20 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
+    public void J19_ARandomMoverWithNoChangeTimeTurnsEveryFrame()
+    {
+        var move = Resources.Load<MoveMode>("AI/MoveSway");
+        move.Mode = MoveMode.Modes.Random; // MovementChangeTime and MoveTime 0
+        foreach (var s in Resources.Load<StageEvent>("Stages/Events/S1_Wave1").SpawnList) s.EntityMovement = move;
+        StartStage();
+        var drone = GameCore.InstancedEnemies[0];
+        var seen = new HashSet<Vector3>();
+        for (int i = 0; i < 300; i++) { EngineHost.Frame(); seen.Add(drone.InputMovement); }
+        Assert.True(seen.Count > 2); // no input on the way in, then more than one direction
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J19_ASpeedChangeWithNoChangeTimeIsInstant()
     {
         Resources.Load<StageEvent>("Stages/Events/S1_SpeedUp").ChangeSpeedTime = 0;
