@@ -50,6 +50,57 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
+    public void J19_EnemiesWhosePatternsHaveNoActionsDoNotFreezeTheStage()
+    {
+        var wave = Resources.Load<StageEvent>("Stages/Events/S1_Wave1"); // its drones get every pattern emptied
+        Resources.Load<PrimaryFireMode>("AI/PrimaryFirePattern").Actions = new ShootAction[0];
+        (wave.SecondaryFire = Resources.Load<SecondaryFireMode>("AI/SecondaryFirePattern")).Actions = new ShootAction[0];
+        (wave.EvasionMode = Resources.Load<EvasionMode>("AI/EvasionPattern")).Actions = new EvadeAction[0];
+        var move = Resources.Load<MoveMode>("AI/MoveSway"); // repeated forever
+        move.Actions = new MoveAction[0];
+        foreach (var s in wave.SpawnList) s.EntityMovement = move;
+        Assert.True(System.Threading.Tasks.Task.Run(() => { StartStage(); Wait(8); }).Wait(60000), "the stage froze");
+        Assert.NotEmpty(GameCore.InstancedEnemies);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J19_ARandomMoverWithNoChangeTimeTurnsEveryFrame()
+    {
+        var move = Resources.Load<MoveMode>("AI/MoveSway");
+        move.Mode = MoveMode.Modes.Random; // MovementChangeTime and MoveTime 0
+        foreach (var s in Resources.Load<StageEvent>("Stages/Events/S1_Wave1").SpawnList) s.EntityMovement = move;
+        StartStage();
+        var drone = GameCore.InstancedEnemies[0];
+        var seen = new HashSet<Vector3>();
+        for (int i = 0; i < 300; i++) { EngineHost.Frame(); seen.Add(drone.InputMovement); }
+        Assert.True(seen.Count > 2); // no input on the way in, then more than one direction
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J19_ASpeedChangeWithNoChangeTimeIsInstant()
+    {
+        Resources.Load<StageEvent>("Stages/Events/S1_SpeedUp").ChangeSpeedTime = 0;
+        StartStage();
+        Assert.True(WaitUntil(() => GameCore.LevelBaseSpeed == 45, 40));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void J19_TheEnemyAreaAndACentredSpawnSitOnThePlayAreasCentre()
+    {
+        StartStage();
+        var area = Object.FindObjectOfType<EnemyAreaController>();
+        foreach (var c in area.GetComponentsInChildren<BoxCollider>().Where(c => c.size.z > 1))
+            Assert.Equal((GameCore.PlayAreaZMin + GameCore.PlayAreaZMax) / 2, c.center.z); // -20..40 in top view
+        // The last wave's gunship spawns at the centre of the side view's -20..25 height.
+        Assert.True(WaitUntil(() => GameCore.CurrentFlightMode == GameCore.View.SideView && GameCore.InstancedEnemies.Any(e => e.name == "Gunship"), 60));
+        Assert.Equal(2.5f, GameCore.InstancedEnemies.First(e => e.name == "Gunship").transform.position.y);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void J20_ThePlayerMovesFiresTogglesAutoFireShieldsAndUsesTheSpecial()
     {
         StartStage();
