@@ -14,6 +14,7 @@ public abstract class InputHandler : MonoBehaviour
     protected Vector3 currentMovement;
     protected Vector3 movementDirection;
     protected float lerpInputTime;
+    private Vector3 lastInputMovement;
 
     public delegate void GameViewDelegate(GameCore.View view);
     public delegate void MovementDelegate(GameCore.View view, Vector3 movement, bool checkBoundaries);
@@ -40,7 +41,8 @@ public abstract class InputHandler : MonoBehaviour
     {
         // The lerp timer restarts whenever the input changes and keeps building while it holds
         // still, so the movement reaches the new input about 0.2 s after a change.
-        lerpInputTime = Time.deltaTime + (currentMovement == inputMovement ? lerpInputTime : 0);
+        lerpInputTime = Time.deltaTime + (lastInputMovement == inputMovement ? lerpInputTime : 0);
+        lastInputMovement = inputMovement;
         currentMovement = Vector3.Lerp(currentMovement, inputMovement, lerpInputTime / 0.2f);
         // movementDirection is remapped for the current view; subclasses read it after calling
         // base.Update.

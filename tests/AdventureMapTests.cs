@@ -32,19 +32,19 @@ public class AdventureMapTests : GameTest
     public void J28_RewardsAfterAStageAreGrantedReportedAndSaved()
     {
         var data = EnterAdventureMap();
-        PlayAdventureStage("Bulwark Fuselage"); // score 618 (the fight and the no-retry bonus), 100 spent on a body level
+        PlayAdventureStage("Bulwark Fuselage"); // score 610 (the fight and the no-retry bonus), 100 spent on a body level
 
         var report = Screen;
-        foreach (var line in new[] { "Stage report", "0\n  618\n", "-\n  S\n", "Fusion gained\n  768\n", "Stage: Fortress Gate", "Body: Falcon Fuselage", "+1 Aircraft Slot", "+250 points" })
+        foreach (var line in new[] { "Stage report", "0\n  610\n", "-\n  S\n", "Fusion gained\n  760\n", "Stage: Fortress Gate", "Body: Falcon Fuselage", "+1 Aircraft Slot", "+250 points" })
             Assert.Contains(line, report);
-        Assert.Equal(618, Status(data, "adv-military-1").MaxScore);
+        Assert.Equal(610, Status(data, "adv-military-1").MaxScore);
         Assert.True(Status(data, "adv-military-2").Unlocked);
         Assert.Contains(data.InventoryItems, i => i.AircraftPartID == "mil-body-1" && i.Level == 0);
         Assert.Contains(data.InventoryItems, i => i.AircraftPartID == "mil-body-2" && i.Level == 1);
         Assert.Equal(2, data.Aircrafts.Count);
-        Assert.Equal(518 + 250, data.Score);
+        Assert.Equal(510 + 250, data.Score);
         var saved = Saved.AdventureData;
-        Assert.Equal((768, 2, 618, true), (saved.Score, saved.Aircrafts.Count, Status(saved, "adv-military-1").MaxScore, Status(saved, "adv-military-2").Unlocked));
+        Assert.Equal((760, 2, 610, true), (saved.Score, saved.Aircrafts.Count, Status(saved, "adv-military-1").MaxScore, Status(saved, "adv-military-2").Unlocked));
         Assert.Contains(saved.InventoryItems, i => i.AircraftPartID == "mil-body-1");
 
         Press("enter"); Wait(1);
@@ -52,7 +52,7 @@ public class AdventureMapTests : GameTest
         Assert.Contains("New part!\n  Falcon Fuselage\n  Level 0\n", Screen);
         Press("enter"); Wait(1);
         Assert.DoesNotContain("New part!", Screen);
-        Assert.Contains("Best score\n  618\n", Screen);
+        Assert.Contains("Best score\n  610\n", Screen);
         Assert.Contains("▲", Screen);
         Assert.Contains(MapPrompt, Screen);
         Assert.False(GameCore.CurrentRunData.IsValid);
