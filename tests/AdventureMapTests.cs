@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The adventure map (J11, J27-J31), reached through the menus as a player does.</summary>
+/// <summary>The adventure map, reached through the menus as a player does.</summary>
 public class AdventureMapTests : GameTest
 {
     static StageStatusData Status(AdventureData data, string id) => data.StageStatuses.Single(s => s.StageID == id);
 
     [Fact]
-    public void J27_FirstVisitOffersTheHelpTourOnce()
+    public void FirstVisitOffersTheHelpTourOnce()
     {
         StartAdventure();
         TakeHelpTour(GameCore.ChoiceDictionary.AdventureHelpRequest, GameCore.PilotEventKeyHelpAdventure);
@@ -29,7 +29,7 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
-    public void J28_RewardsAfterAStageAreGrantedReportedAndSaved()
+    public void RewardsAfterAStageAreGrantedReportedAndSaved()
     {
         var data = EnterAdventureMap();
         PlayAdventureStage("Bulwark Fuselage"); // score 610 (the fight and the no-retry bonus), 100 spent on a body level
@@ -60,7 +60,7 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
-    public void J28_AStageWithoutRewardsStillSavesItsBestAndFusionScore()
+    public void AStageWithoutRewardsStillSavesItsBestAndFusionScore()
     {
         var data = EnterAdventureMap();
         Resources.Load<LevelStats>("Stages/Adventure/Military1").Rewards.Clear();
@@ -72,7 +72,7 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
-    public void J28_ARewardWhoseMinimumEqualsTheOldBestIsGrantedOnABetterRun()
+    public void ARewardWhoseMinimumEqualsTheOldBestIsGrantedOnABetterRun()
     {
         var data = EnterAdventureMap();
         Status(data, "adv-military-1").MaxScore = 600; // an earlier run ended on the S reward's minimum
@@ -83,7 +83,7 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
-    public void J29_MovesBetweenUnlockedStagesAndAreas()
+    public void MovesBetweenUnlockedStagesAndAreas()
     {
         var data = EnterAdventureMap();
         Assert.True(Saved.CheckKey(GameCore.PilotEventKeyHelpAdventure)); // No saves the key too
@@ -113,7 +113,7 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
-    public void J30_ConfirmStartsTheSelectedStageWithTheStoredDifficulty()
+    public void ConfirmStartsTheSelectedStageWithTheStoredDifficulty()
     {
         var data = EnterAdventureMap(difficulty: 1);
         Status(data, "adv-military-2").Unlocked = true;
@@ -137,7 +137,7 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
-    public void J31_PauseMenu()
+    public void PauseMenu()
     {
         var data = EnterAdventureMap();
         OpenAdventurePauseMenu();
@@ -155,7 +155,7 @@ public class AdventureMapTests : GameTest
     }
 
     [Fact]
-    public void J11_ContinueAdventureLandsOnThePilotsAreaAndStage()
+    public void ContinueAdventureLandsOnThePilotsAreaAndStage()
     {
         var data = EnterAdventureMap(aircraft: 1); // Nova: the Space family starts in area 1
         Assert.Equal(1, data.AreaIndex);

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The aircraft choice (scene 3, J14-J18), reached from the main menu.</summary>
+/// <summary>The aircraft choice (scene 3), reached from the main menu.</summary>
 public class ChooseAircraftTests : GameTest
 {
     static readonly Vector3 CameraOffset = new Vector3(0, 4, -14); // the layout's cameraPositionOffset
@@ -17,7 +17,7 @@ public class ChooseAircraftTests : GameTest
     }
 
     [Fact]
-    public void J14_BrowseTheAircraftAndTurnTheStatPages()
+    public void BrowseTheAircraftAndTurnTheStatPages()
     {
         EnterChooseAircraft();
         Assert.True(Saved.EventKeys[1]); // the declined help is not offered again
@@ -50,7 +50,7 @@ public class ChooseAircraftTests : GameTest
     }
 
     [Fact]
-    public void J15_PreviewFlightMovesAndFires()
+    public void PreviewFlightMovesAndFires()
     {
         EnterChooseAircraft();
         var aircraft = Find("Hornet");
@@ -76,7 +76,7 @@ public class ChooseAircraftTests : GameTest
     }
 
     [Fact]
-    public void J15_APreviewShieldPatternWithNoActionsDoesNotFreezeTheScene()
+    public void APreviewShieldPatternWithNoActionsDoesNotFreezeTheScene()
     {
         Resources.Load<ShieldMode>("AI/ShieldPattern").Actions = new ShieldAction[0];
         EnterChooseAircraft();
@@ -86,7 +86,7 @@ public class ChooseAircraftTests : GameTest
     }
 
     [Fact]
-    public void J16_ConfirmADifficultyAndStartTheRun()
+    public void ConfirmADifficultyAndStartTheRun()
     {
         EnterChooseAircraft();
         PickAircraftAndDifficulty(1, 1); // Nova on Hard
@@ -131,7 +131,7 @@ public class ChooseAircraftTests : GameTest
     }
 
     [Fact]
-    public void J17_HelpTourWalksTheFiveFamilies()
+    public void HelpTourWalksTheFiveFamilies()
     {
         EnterChooseAircraft(takeTour: true);
         PressEnterUntilShown("Welcome to the hangar! This is where you choose the aircraft you will fly.");
@@ -159,7 +159,7 @@ public class ChooseAircraftTests : GameTest
     }
 
     [Fact]
-    public void J18_CancelReturnsToTheMainMenu()
+    public void CancelReturnsToTheMainMenu()
     {
         EnterChooseAircraft();
         Press("escape"); Wait(1);

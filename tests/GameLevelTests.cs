@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Playing the arcade stages in GameLevel (J19-J26), from a run picked in ChooseAircraft.</summary>
+/// <summary>Playing the arcade stages in GameLevel, from a run picked in ChooseAircraft.</summary>
 public class GameLevelTests : GameTest
 {
     static UnityEngine.InputSystem.Keyboard Keyboard => UnityEngine.InputSystem.Keyboard.current;
@@ -15,7 +15,7 @@ public class GameLevelTests : GameTest
         Find(container)?.GetComponentsInChildren<Projectile>().Count(p => p.gameObject.activeInHierarchy) ?? 0;
 
     [Fact]
-    public void J19_TheStageLoadsThePlayerFliesInAndTheWavesRunToTheEnd()
+    public void TheStageLoadsThePlayerFliesInAndTheWavesRunToTheEnd()
     {
         StartArcadeRun();
         Assert.Equal("Desert Run", Run.GetCurrentStage().StageName);
@@ -50,7 +50,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J19_EnemiesWhosePatternsHaveNoActionsDoNotFreezeTheStage()
+    public void EnemiesWhosePatternsHaveNoActionsDoNotFreezeTheStage()
     {
         var wave = Resources.Load<StageEvent>("Stages/Events/S1_Wave1"); // its drones get every pattern emptied
         Resources.Load<PrimaryFireMode>("AI/PrimaryFirePattern").Actions = new ShootAction[0];
@@ -65,7 +65,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J19_ARandomMoverWithNoChangeTimeTurnsEveryFrame()
+    public void ARandomMoverWithNoChangeTimeTurnsEveryFrame()
     {
         var move = Resources.Load<MoveMode>("AI/MoveSway");
         move.Mode = MoveMode.Modes.Random; // MovementChangeTime and MoveTime 0
@@ -79,7 +79,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J19_ASpeedChangeWithNoChangeTimeIsInstant()
+    public void ASpeedChangeWithNoChangeTimeIsInstant()
     {
         Resources.Load<StageEvent>("Stages/Events/S1_SpeedUp").ChangeSpeedTime = 0;
         StartStage();
@@ -88,7 +88,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J19_TheEnemyAreaAndACentredSpawnSitOnThePlayAreasCentre()
+    public void TheEnemyAreaAndACentredSpawnSitOnThePlayAreasCentre()
     {
         StartStage();
         var area = Object.FindObjectOfType<EnemyAreaController>();
@@ -101,7 +101,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J20_ThePlayerMovesFiresTogglesAutoFireShieldsAndUsesTheSpecial()
+    public void ThePlayerMovesFiresTogglesAutoFireShieldsAndUsesTheSpecial()
     {
         StartStage();
         var body = PlayerBody;
@@ -189,7 +189,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J21_ShotsRammingAndObstaclesHurtEnemiesDieAndScoreAndAPickupHeals()
+    public void ShotsRammingAndObstaclesHurtEnemiesDieAndScoreAndAPickupHeals()
     {
         StartStage();
         var playerHits = new List<int>();
@@ -226,7 +226,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J22_AtZeroHealthConfirmSpendsACreditToContinueOtherwiseTheGameIsOver()
+    public void AtZeroHealthConfirmSpendsACreditToContinueOtherwiseTheGameIsOver()
     {
         StartStage();
         PlayerHealth.AlterHealth(-5000, true, GameCore.Faction.Enemy);
@@ -262,7 +262,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J23_EscapePausesAndThePauseMenuResumesRestartsAfterAskingAndLeaves()
+    public void EscapePausesAndThePauseMenuResumesRestartsAfterAskingAndLeaves()
     {
         StartStage();
         Press("escape");
@@ -311,7 +311,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J24_AfterTheLastWaveTheTallyShowsTimeScoreBonusesAndRank()
+    public void AfterTheLastWaveTheTallyShowsTimeScoreBonusesAndRank()
     {
         StartStage();
         Assert.True(WaitUntil(() => StageState == GameCore.StageStates.LevelCompleted, 60));
@@ -335,7 +335,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J25_BetweenStagesACardRaisesThatPartsLevelForTheScoreAndIsRefusedWhenTooDear()
+    public void BetweenStagesACardRaisesThatPartsLevelForTheScoreAndIsRefusedWhenTooDear()
     {
         StartStage(1); // Hard: each hit taken costs more score
         FinishStage();
@@ -361,7 +361,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J26_NextStagePlaysWithTheBoughtLevelsAndTheRunEndsInTheRecordAndTheRanking()
+    public void NextStagePlaysWithTheBoughtLevelsAndTheRunEndsInTheRecordAndTheRanking()
     {
         PlayFirstStageAndGoOn("Falcon Fuselage");
         Assert.Equal("Ocean Strike", Run.GetCurrentStage().StageName);
@@ -392,7 +392,7 @@ public class GameLevelTests : GameTest
     }
 
     [Fact]
-    public void J26_ARunLostInStageTwoRecordsTheBankedScoreAndOneStage()
+    public void ARunLostInStageTwoRecordsTheBankedScoreAndOneStage()
     {
         PlayFirstStageAndGoOn();
         int banked = (int)Run.CumulativeScore;

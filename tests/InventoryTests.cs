@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The inventory (scene 7, J39), reached from the adventure map's pause menu.</summary>
+/// <summary>The inventory (scene 7), reached from the adventure map's pause menu.</summary>
 public class InventoryTests : GameTest
 {
     static string UpgradeRequest => GameCore.ChoiceDictionary.UpgradePartRequest.GetLocalizedString();
@@ -20,7 +20,7 @@ public class InventoryTests : GameTest
     }
 
     [Fact]
-    public void J39_BrowseOwnedPartsAndUpgradeOne()
+    public void BrowseOwnedPartsAndUpgradeOne()
     {
         var data = GoToInventory(); // a new adventure: the Bulwark's six parts at level 0, no score yet
         AssertCameraOnItem(0);

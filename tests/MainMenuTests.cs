@@ -4,11 +4,11 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The main menu (J7, J9-J13) and the arcade ranking, reached from the pilot menu.</summary>
+/// <summary>The main menu and the arcade ranking, reached from the pilot menu.</summary>
 public class MainMenuTests : GameTest
 {
     [Fact]
-    public void J7_FirstStartWelcomesANewPilotOnce()
+    public void FirstStartWelcomesANewPilotOnce()
     {
         CreatePilot("Ace");
         Wait(1.6f);
@@ -30,7 +30,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void J9_ArcadeModeGoesToChooseAircraft()
+    public void ArcadeModeGoesToChooseAircraft()
     {
         EnterMainMenu();
         GameCore.ChooseAircraftMode = GameCore.ChooseAircraftModes.Adventure;
@@ -41,9 +41,9 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void J10_NewAdventureGoesToChooseAircraftAskingBeforeOverwriting()
+    public void NewAdventureGoesToChooseAircraftAskingBeforeOverwriting()
     {
-        EnterAdventureMap(); // a new adventure (J10 with nothing to overwrite, then J16)
+        EnterAdventureMap(); // a new adventure (with nothing to overwrite, then the aircraft choice)
         ChooseInAdventurePauseMenu("Main menu");
         ChooseInMenu("New Adventure");
         Assert.Contains(GameCore.ChoiceDictionary.OverwriteAdventureDataRequest.GetLocalizedString(), Screen);
@@ -58,7 +58,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void J11_ContinueAdventureOnlyWithAdventureData()
+    public void ContinueAdventureOnlyWithAdventureData()
     {
         EnterMainMenu();
         RelaunchAndLoadPilot(); // a saved pilot without an adventure
@@ -69,7 +69,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void J12_RankingListsTheRecordsOfAnEarlierRunBestFirst()
+    public void RankingListsTheRecordsOfAnEarlierRunBestFirst()
     {
         EnterMainMenu();
         ChooseInMenu("Ranking");
@@ -104,7 +104,7 @@ public class MainMenuTests : GameTest
     }
 
     [Fact]
-    public void J13_ChangePilotGoesBackToThePilotMenuWithTheQuickIntro()
+    public void ChangePilotGoesBackToThePilotMenuWithTheQuickIntro()
     {
         EnterMainMenu();
         ChooseInMenu("Change Pilot");

@@ -5,7 +5,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The pilot menu (scene 0), J1 to J6, played with keys.</summary>
+/// <summary>The pilot menu (scene 0), played with keys.</summary>
 public class PilotMenuTests : GameTest
 {
     static AudioSource Music => UnityEngine.Object.FindObjectOfType<AudioManager>().GetComponentsInChildren<AudioSource>().Single(a => a.name == "Music");
@@ -21,7 +21,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J1_BootLoadsResourcesWritesPrefsAndGivesTheMenu()
+    public void BootLoadsResourcesWritesPrefsAndGivesTheMenu()
     {
         Boot();
         Wait(2);
@@ -42,7 +42,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J1_ConfirmSkipsToTheQuickIntro()
+    public void ConfirmSkipsToTheQuickIntro()
     {
         Boot();
         Wait(3.5f);
@@ -53,7 +53,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J1_ThePromptBarSlidesInCanvasUnitsOnAScaledCanvas()
+    public void ThePromptBarSlidesInCanvasUnitsOnAScaledCanvas()
     {
         Boot();
         var bar = (RectTransform)UnityEngine.Object.FindObjectOfType<UIPromptPanel>().transform;
@@ -68,7 +68,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J2_CreatesPilotsAfterRefusingAnEmptyName()
+    public void CreatesPilotsAfterRefusingAnEmptyName()
     {
         BootToPilotMenu();
         Press("enter");
@@ -106,7 +106,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J3_LoadsAPilotAndUpdatesIt()
+    public void LoadsAPilotAndUpdatesIt()
     {
         SavePilots("Ada", "Bob");
         BootToPilotMenu();
@@ -128,7 +128,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J4_DeletesAPilotOnlyOnYes()
+    public void DeletesAPilotOnlyOnYes()
     {
         SavePilots("Ada", "Bob");
         BootToPilotMenu();
@@ -168,7 +168,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J5_OptionsApplySaveAndRevert()
+    public void OptionsApplySaveAndRevert()
     {
         BootToPilotMenu();
         ChooseInMenu("Options");
@@ -196,7 +196,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J5_RevertRestoresAScreenSizeTheListLeavesOut()
+    public void RevertRestoresAScreenSizeTheListLeavesOut()
     {
         UnityEngine.Screen.SetResolution(1024, 768, true); // below the listed minimum
         BootToPilotMenu();
@@ -232,7 +232,7 @@ public class PilotMenuTests : GameTest
     }
 
     [Fact]
-    public void J6_ExitFadesTheMusicAndQuits()
+    public void ExitFadesTheMusicAndQuits()
     {
         BootToPilotMenu();
         Press("upArrow");

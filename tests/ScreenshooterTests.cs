@@ -4,11 +4,11 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The part-preview tool (J40), its own scene loaded by name.</summary>
+/// <summary>The part-preview tool, its own scene loaded by name.</summary>
 public class ScreenshooterTests : GameTest
 {
     [Fact]
-    public void J40_WritesOnePngPerPartNamedByItsAsset()
+    public void WritesOnePngPerPartNamedByItsAsset()
     {
         var log = new StringWriter();
         var stderr = Console.Error;

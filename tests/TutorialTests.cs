@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The tutorial (J8): offered to a new pilot on the first start (J7) and on the main menu's Tutorial button.</summary>
+/// <summary>The tutorial: offered to a new pilot on the first start and on the main menu's Tutorial button.</summary>
 public class TutorialTests : GameTest
 {
     static ArrowAnimator[] Arrows => Object.FindObjectsOfType<ArrowAnimator>();
@@ -26,7 +26,7 @@ public class TutorialTests : GameTest
     }
 
     [Fact]
-    public void J8_TheTutorialLeadsANewPilotThroughMovingAndFiringAndReturnsToTheMainMenu()
+    public void TheTutorialLeadsANewPilotThroughMovingAndFiringAndReturnsToTheMainMenu()
     {
         EnterMainMenu(tutorial: true);
         Assert.True(WaitUntil(() => Scene == 4, 3));

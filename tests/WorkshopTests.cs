@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The workshop (scene 6, J32-J38), reached from the adventure map's pause menu as a player does.</summary>
+/// <summary>The workshop (scene 6), reached from the adventure map's pause menu as a player does.</summary>
 public class WorkshopTests : GameTest
 {
     const string HangarPrompt = "[escape]: Exit workshop";
@@ -53,7 +53,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J32_FirstVisitOffersTheHelpTourOnce()
+    public void FirstVisitOffersTheHelpTourOnce()
     {
         GoToWorkshop();
         TakeHelpTour(GameCore.ChoiceDictionary.WorkshopHelpRequest, GameCore.PilotEventKeyHelpWorkshop);
@@ -77,7 +77,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J33_BrowseTheHangarPreviewAndLeave()
+    public void BrowseTheHangarPreviewAndLeave()
     {
         EnterWorkshopAfterAStage();
         var cam = Camera.main.transform;
@@ -113,7 +113,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J34_SetActiveMakesTheSelectedBuildTheActiveOne()
+    public void SetActiveMakesTheSelectedBuildTheActiveOne()
     {
         var data = EnterWorkshopAfterAStage();
         BuildInSecondSlot();
@@ -132,7 +132,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J35_EditorBrowsesOwnedPartsComparesAndEquips()
+    public void EditorBrowsesOwnedPartsComparesAndEquips()
     {
         var data = EnterWorkshopAfterAStage();
         Press("enter"); Wait(0.5f);
@@ -165,7 +165,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J36_UpgradeAPartWithTheFusionScore()
+    public void UpgradeAPartWithTheFusionScore()
     {
         var data = EnterWorkshopAfterAStage();
         int score = data.Score;
@@ -202,7 +202,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J36_AfterAnUpgradeTheEditorRelaysEachSlotEventOnce()
+    public void AfterAnUpgradeTheEditorRelaysEachSlotEventOnce()
     {
         EnterWorkshopAfterAStage();
         Press("enter"); Wait(0.5f);
@@ -219,7 +219,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J37_BuildANewAircraftInASlotGainedThisRun()
+    public void BuildANewAircraftInASlotGainedThisRun()
     {
         var data = EnterWorkshopAfterAStage();
         Press("rightArrow"); Wait(0.6f);
@@ -248,7 +248,7 @@ public class WorkshopTests : GameTest
     }
 
     [Fact]
-    public void J38_DeleteABuildButNotTheActiveOne()
+    public void DeleteABuildButNotTheActiveOne()
     {
         var data = EnterWorkshopAfterAStage();
         BuildInSecondSlot();
@@ -272,7 +272,7 @@ public class WorkshopTests : GameTest
         Assert.Equal(Bulwark, Ids(data.Aircrafts[0]));
         Assert.Contains(HangarPrompt, Screen);
 
-        BuildInSecondSlot(); // the freed slot, built again in the same run (J37)
+        BuildInSecondSlot(); // the freed slot, built again in the same run
         Assert.Equal("mil-body-1,mil-wings-2,mil-prim-2,,,", Ids(data.Aircrafts[1]));
         Assert.Empty(EngineHost.Errors);
     }
