@@ -22,7 +22,7 @@ public class AdventureMapTests : GameTest
         ChooseInAdventurePauseMenu("Main menu");
         ChooseInMenu("Continue Adventure");
         Wait(1);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         Assert.DoesNotContain("Yes", Screen);
         Assert.Contains(MapPrompt, Screen);
         Assert.Empty(EngineHost.Errors);
@@ -119,7 +119,7 @@ public class AdventureMapTests : GameTest
         Status(data, "adv-military-2").Unlocked = true;
         Press("upArrow"); Wait(0.8f);
         Press("enter"); Wait(1);
-        Assert.Equal(4, Scene);
+        Assert.Equal(GameCore.Scenes.GameLevel, Scene);
         var run = GameCore.CurrentRunData;
         Assert.Equal(("hard", RunData.RunModes.Adventure, "adv-military-2", 1), (run.Difficulty.ID, run.RunMode, run.GetCurrentStage().StageID, run.RemainingCredits));
         Assert.Equal(("mil-body-2", GameCore.Scenes.AdventureMap), (run.PlayerAircraft.BodyID, run.ParentScene));
@@ -128,7 +128,7 @@ public class AdventureMapTests : GameTest
         Press("escape"); Wait(0.3f); // leaving a paused stage: back on the map, no rewards
         ChooseInMenu("Main menu");
         Wait(0.5f);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         Assert.DoesNotContain("Stage report", Screen);
         Assert.Contains("Fortress Gate", Screen);
         Assert.Equal(0, Status(data, "adv-military-2").MaxScore);
@@ -162,12 +162,12 @@ public class AdventureMapTests : GameTest
         Status(data, "adv-space-2").Unlocked = true;
         Press("upArrow"); Wait(0.8f);
         ChooseInAdventurePauseMenu("Main menu");
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
 
         RelaunchAndLoadPilot();
         ChooseInMenu("Continue Adventure");
         Wait(0.5f);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         data = GameCore.CurrentPilot.AdventureData;
         Assert.Equal((1, 1), (data.AreaIndex, data.StageIndex));
         Assert.Contains("Star Foundry", Screen);

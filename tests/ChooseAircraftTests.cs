@@ -91,7 +91,7 @@ public class ChooseAircraftTests : GameTest
         EnterChooseAircraft();
         PickAircraftAndDifficulty(1, 1); // Nova on Hard
         Wait(1);
-        Assert.Equal(4, Scene);
+        Assert.Equal(GameCore.Scenes.GameLevel, Scene);
         var hard = GameCore.GameDifficultiesDB.List[1];
         var run = GameCore.CurrentRunData;
         Assert.True(run.IsValid);
@@ -114,7 +114,7 @@ public class ChooseAircraftTests : GameTest
         Assert.DoesNotContain("Easy", Screen);
         PickAircraftAndDifficulty(0, 0);
         Wait(1);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         var a = GameCore.AdventureAircraftsDB.Aircrafts[0];
         var data = Saved.AdventureData;
         var build = data.Aircrafts.Single();
@@ -163,7 +163,7 @@ public class ChooseAircraftTests : GameTest
     {
         EnterChooseAircraft();
         Press("escape"); Wait(1);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         Assert.Contains("> Arcade Mode", Screen);
         Assert.Empty(EngineHost.Errors);
     }

@@ -283,7 +283,7 @@ public class GameLevelTests : GameTest
 
         Press("escape");
         ChooseInMenu("Main menu");
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         Assert.False(Run.IsValid);
         Assert.False(File.Exists(DataFile("recorddata.json"))); // a stage left unfinished is no record
         Assert.Empty(EngineHost.Errors);
@@ -379,14 +379,14 @@ public class GameLevelTests : GameTest
         Assert.Empty(All<UIPowerUpCard>());
         int total = (int)(banked + Run.StageScore);
         ChooseInMenu("Main menu");
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         Assert.True(File.Exists(DataFile("recorddata.json")));
         var record = RecordDataList.Load().List.Single();
         Assert.Equal(("Ace", "Hornet", total, 2), (record.Pilot.Name, record.AicraftName, record.Score, record.LevelCompleted));
         Assert.Equal(total, Saved.BestArcadeScore);
 
         ChooseInMenu("Ranking");
-        Assert.Equal(2, Scene);
+        Assert.Equal(GameCore.Scenes.ArcadeRanking, Scene);
         Assert.Matches(new Regex($"Ace\n  Hornet\n  2\n(.*\n)*  {total}\n"), Screen);
         Assert.Empty(EngineHost.Errors);
     }

@@ -12,7 +12,7 @@ public abstract partial class GameTest
     protected static AdventureData EnterAdventureMap(int aircraft = 0, int difficulty = 0)
     {
         var data = StartAdventure(aircraft, difficulty);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         PressEnterUntilShown(GameCore.ChoiceDictionary.AdventureHelpRequest.GetLocalizedString());
         AnswerChoice(false);
         Wait(0.5f);
@@ -36,14 +36,14 @@ public abstract partial class GameTest
     }
 
     /// <summary>To the Workshop (6) through the map's pause menu; from a fresh boot (new adventure) unless already on the map.</summary>
-    protected static AdventureData GoToWorkshop() => LeaveMapFor("Workshop", 6);
+    protected static AdventureData GoToWorkshop() => LeaveMapFor("Workshop", GameCore.Scenes.Workshop);
 
     /// <summary>To the Inventory (7) through the map's pause menu; from a fresh boot (new adventure) unless already on the map.</summary>
-    protected static AdventureData GoToInventory() => LeaveMapFor("Inventory", 7);
+    protected static AdventureData GoToInventory() => LeaveMapFor("Inventory", GameCore.Scenes.Inventory);
 
-    static AdventureData LeaveMapFor(string label, int scene)
+    static AdventureData LeaveMapFor(string label, GameCore.Scenes scene)
     {
-        if (Scene != 5) EnterAdventureMap();
+        if (Scene != GameCore.Scenes.AdventureMap) EnterAdventureMap();
         ChooseInAdventurePauseMenu(label);
         Assert.Equal(scene, Scene);
         return GameCore.CurrentPilot.AdventureData;
@@ -56,13 +56,13 @@ public abstract partial class GameTest
     {
         Press("enter");
         Wait(1);
-        Assert.Equal(4, Scene);
+        Assert.Equal(GameCore.Scenes.GameLevel, Scene);
         WaitForControl();
         UnityEngine.InputSystem.Keyboard.current.Hold("space");
         FinishStage();
         UnityEngine.InputSystem.Keyboard.current.Release("space");
         BuyCardsAndGoOn(buy);
         Wait(0.5f);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
     }
 }

@@ -58,7 +58,7 @@ public abstract partial class GameTest
     {
         EnterMainMenu(pilot);
         ChooseInMenu(adventure ? "New Adventure" : "Arcade Mode");
-        Assert.Equal(3, Scene);
+        Assert.Equal(GameCore.Scenes.ChooseAircraft, Scene);
         if (takeTour) return;
         PressEnterUntilShown(GameCore.ChoiceDictionary.ChooseAircraftHelpRequest.GetLocalizedString());
         AnswerChoice(false);

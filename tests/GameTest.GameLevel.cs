@@ -24,7 +24,7 @@ public abstract partial class GameTest
     protected static void StartStage(int difficulty = 0)
     {
         StartArcadeRun(0, difficulty);
-        Assert.Equal(4, Scene);
+        Assert.Equal(GameCore.Scenes.GameLevel, Scene);
         WaitForControl();
     }
 

@@ -85,7 +85,7 @@ public abstract partial class GameTest : IDisposable
 
     protected static string Screen => EngineHost.Screen();
 
-    protected static int Scene => SceneManager.GetActiveScene().buildIndex;
+    protected static GameCore.Scenes Scene => (GameCore.Scenes)SceneManager.GetActiveScene().buildIndex;
 
     /// <summary>The pilot as saved in pilotdata.json, the only one.</summary>
     protected static PilotData Saved => PilotDataList.Load().List.Single();
@@ -95,7 +95,7 @@ public abstract partial class GameTest : IDisposable
     /// <summary>Loads scene 0 and skips the intro (or waits out the quick one): the pilot menu takes input, "New Pilot" selected.</summary>
     protected static void BootToPilotMenu()
     {
-        Boot(0);
+        Boot();
         Wait(4);
         if (UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject == null) Press("enter");
         Wait(1.5f);
@@ -125,6 +125,6 @@ public abstract partial class GameTest : IDisposable
         BootToPilotMenu();
         Press("downArrow"); Press("enter"); Wait(0.5f);
         Press("enter"); Wait(1.5f);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
     }
 }

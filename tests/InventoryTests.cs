@@ -28,7 +28,7 @@ public class InventoryTests : GameTest
         Press("enter"); Wait(0.5f);
         Assert.DoesNotContain(UpgradeRequest, Screen); // the cost is above the score
         Press("escape"); Wait(1);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
 
         PlayAdventureStage(); // its rewards: score and a new body, Falcon Fuselage (first in the part list)
         PressEnterUntilShown(MapPrompt);
@@ -69,9 +69,9 @@ public class InventoryTests : GameTest
         Assert.Equal((score, level), (data.Score, falcon.Level));
 
         Press("escape"); Wait(1);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         ChooseInAdventurePauseMenu("Main menu"); // GoToMain saves the pilot
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         var saved = Saved.AdventureData;
         Assert.Equal(score, saved.Score);
         Assert.Equal(level, saved.InventoryItems.Single(i => i.AircraftPartID == "mil-body-1").Level);

@@ -36,7 +36,7 @@ public class MainMenuTests : GameTest
         GameCore.ChooseAircraftMode = GameCore.ChooseAircraftModes.Adventure;
         ChooseInMenu("Arcade Mode");
         Assert.Equal(GameCore.ChooseAircraftModes.Arcade, GameCore.ChooseAircraftMode);
-        Assert.Equal(3, Scene);
+        Assert.Equal(GameCore.Scenes.ChooseAircraft, Scene);
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -48,12 +48,12 @@ public class MainMenuTests : GameTest
         ChooseInMenu("New Adventure");
         Assert.Contains(GameCore.ChoiceDictionary.OverwriteAdventureDataRequest.GetLocalizedString(), Screen);
         AnswerChoice(false);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         GameCore.ChooseAircraftMode = GameCore.ChooseAircraftModes.Arcade;
         ChooseInMenu("New Adventure");
         AnswerChoice(true);
         Wait(0.5f);
-        Assert.Equal((3, GameCore.ChooseAircraftModes.Adventure), (Scene, GameCore.ChooseAircraftMode));
+        Assert.Equal((GameCore.Scenes.ChooseAircraft, GameCore.ChooseAircraftModes.Adventure), (Scene, GameCore.ChooseAircraftMode));
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -64,7 +64,7 @@ public class MainMenuTests : GameTest
         RelaunchAndLoadPilot(); // a saved pilot without an adventure
         ChooseInMenu("Continue Adventure");
         Assert.Empty(EngineHost.Errors);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         Assert.Contains("> Continue Adventure", Screen); // the menu still takes input
     }
 
@@ -73,10 +73,10 @@ public class MainMenuTests : GameTest
     {
         EnterMainMenu();
         ChooseInMenu("Ranking");
-        Assert.Equal(2, Scene);
+        Assert.Equal(GameCore.Scenes.ArcadeRanking, Scene);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIRecordData>()); // no recorddata.json
         Press("escape"); Wait(1);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
 
         var difficulties = GameCore.GameDifficultiesDB.List;
         var avatars = GameCore.AvatarListDB.Avatars;
@@ -100,7 +100,7 @@ public class MainMenuTests : GameTest
         Keyboard.current.Release("downArrow");
         Assert.True(content.anchoredPosition.y > 0);
         Press("escape"); Wait(1);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
     }
 
     [Fact]
@@ -108,7 +108,7 @@ public class MainMenuTests : GameTest
     {
         EnterMainMenu();
         ChooseInMenu("Change Pilot");
-        Assert.Equal(0, Scene);
+        Assert.Equal(GameCore.Scenes.PilotMenu, Scene);
         Wait(0.5f);
         Assert.Contains("> New Pilot", Screen);
     }

@@ -94,12 +94,12 @@ public class PilotMenuTests : GameTest
         Assert.Contains("> [Avatar_Wolf]", Screen);
         Press("enter");
         Wait(1);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         Assert.Equal("Ada", GameCore.CurrentPilot.Name);
         Assert.Equal(2, Saved.AvatarID);
 
         var bob = CreatePilot("Bob");
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         Assert.Equal(new[] { "Ada", "Bob" }, PilotDataList.Load().List.Select(p => p.Name).OrderBy(n => n));
         Assert.Equal(bob.ID, PilotDataList.Load().List.Single(p => p.Name == "Bob").ID);
         Assert.Empty(EngineHost.Errors);
@@ -118,7 +118,7 @@ public class PilotMenuTests : GameTest
         Press("downArrow");
         Press("enter");
         Wait(1);
-        Assert.Equal(1, Scene);
+        Assert.Equal(GameCore.Scenes.MainMenu, Scene);
         Assert.Equal("Ada", GameCore.CurrentPilot.Name);
         var ada = PilotDataList.Load().List.Single(p => p.Name == "Ada");
         Assert.Equal(DateTime.UtcNow.Year, ada.LastTimeLoaded.year);

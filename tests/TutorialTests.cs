@@ -29,7 +29,7 @@ public class TutorialTests : GameTest
     public void TheTutorialLeadsANewPilotThroughMovingAndFiringAndReturnsToTheMainMenu()
     {
         EnterMainMenu(tutorial: true);
-        Assert.True(WaitUntil(() => Scene == 4, 3));
+        Assert.True(WaitUntil(() => Scene == GameCore.Scenes.GameLevel, 3));
         Assert.Equal(RunData.RunModes.Tutorial, Run.RunMode);
         Assert.Equal("Flight Training", Run.GetCurrentStage().StageName);
 
@@ -85,7 +85,7 @@ public class TutorialTests : GameTest
 
         FinishStage();
         ChooseInMenu("Next stage");
-        Assert.True(WaitUntil(() => Scene == 1, 3));
+        Assert.True(WaitUntil(() => Scene == GameCore.Scenes.MainMenu, 3));
         Wait(1);
         Assert.Contains("> Arcade Mode", Screen);
         Assert.False(File.Exists(DataFile("recorddata.json")));
@@ -98,7 +98,7 @@ public class TutorialTests : GameTest
     {
         EnterMainMenu();
         ChooseInMenu("Tutorial");
-        Assert.Equal((4, RunData.RunModes.Tutorial), (Scene, Run.RunMode));
+        Assert.Equal((GameCore.Scenes.GameLevel, RunData.RunModes.Tutorial), (Scene, Run.RunMode));
         Read("Soraku", "Welcome to flight training! Nothing can shoot you down here, so relax and follow my lead.");
         Assert.Empty(EngineHost.Errors);
     }

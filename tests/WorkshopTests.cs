@@ -67,7 +67,7 @@ public class WorkshopTests : GameTest
         Assert.Contains(HangarPrompt, Screen);
 
         Press("escape"); Wait(1.5f);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         GoToWorkshop();
         Wait(2);
         Assert.DoesNotContain("Soraku", Screen);
@@ -108,7 +108,7 @@ public class WorkshopTests : GameTest
         Assert.Contains(HangarPrompt, Screen);
 
         Press("escape"); Wait(1.5f);
-        Assert.Equal(5, Scene);
+        Assert.Equal(GameCore.Scenes.AdventureMap, Scene);
         Assert.Empty(EngineHost.Errors);
     }
 
