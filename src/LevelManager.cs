@@ -1353,7 +1353,7 @@ public class LevelManager : MonoBehaviour
             // SetNextStage runs before SavePowerUps, and the upgrade levels are copied into the
             // run's aircraft data before the scene loads.
             SavePowerUps();
-            TransitionManager.Instance?.SetNewScene(4);
+            TransitionManager.Instance?.SetNewScene((int)GameCore.Scenes.GameLevel);
         }
         else
         {
@@ -1456,7 +1456,7 @@ public class LevelManager : MonoBehaviour
         if (response == 0) // Yes
         {
             ResetGame(true);
-            TransitionManager.Instance?.SetNewScene(4);
+            TransitionManager.Instance?.SetNewScene((int)GameCore.Scenes.GameLevel);
         }
         else
         {
