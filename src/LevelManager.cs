@@ -134,7 +134,7 @@ public class LevelManager : MonoBehaviour
 
         GameCore.InstancedAircrafts.Add(playerAircraft);
 
-        playerAircraft.MovementSpeedMultiplier = 2;
+        playerAircraft.MovementSpeedMultiplier = GameCore.AircraftLevelAnimationMovementSpeedMultiplier;
         Coroutine forceForward = StartCoroutine(playerControl.ForceDirection(Vector3.forward, 10));
 
         while (playerBody.transform.position.z < 0)
@@ -438,7 +438,7 @@ public class LevelManager : MonoBehaviour
             }
             else if (stageEvent.Type == StageEvent.EventType.ResetPlayerPosition)
             {
-                yield return StartCoroutine(SetPlayerPosition(Vector3.zero, 0.5f));
+                yield return StartCoroutine(SetPlayerPosition(Vector3.zero, GameCore.MoveToOriginTime));
             }
             else if (stageEvent.Type == StageEvent.EventType.GivePlayerImmortality)
             {
@@ -1125,10 +1125,10 @@ public class LevelManager : MonoBehaviour
         GameCore.CurrentFlightMode = GameCore.View.TopView;
         // The aircraft flies forward at double speed for 4.5 s with its input handler off, and the
         // panel opens when that is done.
-        playerAircraft.MovementSpeedMultiplier = 2f;
+        playerAircraft.MovementSpeedMultiplier = GameCore.AircraftLevelAnimationMovementSpeedMultiplier;
         playerControl.enabled = false;
         StartCoroutine(playerControl.ForceDirection(Vector3.forward, 4.5f));
-        cameraControl.AlterView(GameCore.EndView, 1.5f);
+        cameraControl.AlterView(GameCore.EndView, GameCore.LevelEndCameraTransitionDuration);
         yield return new WaitForSeconds(4.5f);
         OpenPanel(levelCompletedPanel);
 
