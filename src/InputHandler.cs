@@ -43,7 +43,7 @@ public abstract class InputHandler : MonoBehaviour
         // still, so the movement reaches the new input about 0.2 s after a change.
         lerpInputTime = Time.deltaTime + (lastInputMovement == inputMovement ? lerpInputTime : 0);
         lastInputMovement = inputMovement;
-        currentMovement = Vector3.Lerp(currentMovement, inputMovement, lerpInputTime / 0.2f);
+        currentMovement = Vector3.Lerp(currentMovement, inputMovement, lerpInputTime / GameCore.MovementInputSmoothTime);
         // movementDirection is remapped for the current view; subclasses read it after calling
         // base.Update.
         movementDirection = GameCore.V3BasedOnView(currentMovement);
