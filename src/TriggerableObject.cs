@@ -62,7 +62,7 @@ public abstract class TriggerableObject : MovingObject
 
         // An object that never enters the view within 10 seconds dies as out of screen. Once it
         // has been seen, it dies one second after leaving the view.
-        while (time < 10 && !IsInView(gameObject))
+        while (time < GameCore.TriggerableObjectsInViewMaxTime && !IsInView(gameObject))
         {
             time += Time.deltaTime;
             yield return null;
@@ -91,7 +91,7 @@ public abstract class TriggerableObject : MovingObject
 
         time = 0;
 
-        while (time < 1)
+        while (time < GameCore.TriggerableObjectsDestroyOffsetTime)
         {
             time += Time.deltaTime;
 
@@ -211,10 +211,10 @@ public abstract class TriggerableObject : MovingObject
         do
         {
             time += Time.deltaTime;
-            transform.localScale = Vector3.Lerp(currentScale, Vector3.zero, time / 0.2f);
+            transform.localScale = Vector3.Lerp(currentScale, Vector3.zero, time / GameCore.TriggerableObjectsShrinkDuration);
             yield return null;
         }
-        while (time < 0.2f);
+        while (time < GameCore.TriggerableObjectsShrinkDuration);
     }
 
     protected virtual void Die(DeathCauses deathCause)
