@@ -33,25 +33,25 @@ public static class StageEventScript {
     public static void Run(Scripts script) {
         switch (script) {
             case Scripts.DisplayTutorialArrow_Health:
-                DisplayTutorialArrow_Health("Player1_Health", ArrowPositions.Right);
+                DisplayTutorialArrow("Player1_Health", ArrowPositions.Right);
                 break;
             case Scripts.DisplayTutorialArrow_Coins:
-                DisplayTutorialArrow_Health("Player1_Coins", ArrowPositions.Bottom);
+                DisplayTutorialArrow("Player1_Coins", ArrowPositions.Bottom);
                 break;
             case Scripts.DisplayTutorialArrow_Score:
-                DisplayTutorialArrow_Health("Player1_Score", ArrowPositions.Bottom);
+                DisplayTutorialArrow("Player1_Score", ArrowPositions.Bottom);
                 break;
             case Scripts.DisplayTutorialArrow_Multiplier:
-                DisplayTutorialArrow_Health("Player1_Multiplier", ArrowPositions.RightBottom);
+                DisplayTutorialArrow("Player1_Multiplier", ArrowPositions.RightBottom);
                 break;
             case Scripts.DisplayTutorialArrow_Weapon:
-                DisplayTutorialArrow_Health("Player1_Weapon", ArrowPositions.Right);
+                DisplayTutorialArrow("Player1_Weapon", ArrowPositions.Right);
                 break;
             case Scripts.DisplayTutorialArrow_Evasion:
-                DisplayTutorialArrow_Health("Player1_Evasion", ArrowPositions.Right);
+                DisplayTutorialArrow("Player1_Evasion", ArrowPositions.Right);
                 break;
             case Scripts.DisplayTutorialArrow_Special:
-                DisplayTutorialArrow_Health("Player1_Special", ArrowPositions.Right);
+                DisplayTutorialArrow("Player1_Special", ArrowPositions.Right);
                 break;
             case Scripts.HideArrow:
                 HideTutorialArrow();
@@ -68,10 +68,10 @@ public static class StageEventScript {
     }
 
     /// <summary>
-    /// Despite its name, this places the tutorial arrow beside any HUD element found by tag,
+    /// Places the tutorial arrow beside any HUD element found by tag,
     /// replacing any arrow already shown.
     /// </summary>
-    static void DisplayTutorialArrow_Health(string tag, ArrowPositions arrowPos) {
+    static void DisplayTutorialArrow(string tag, ArrowPositions arrowPos) {
         Canvas canvas = GameObject.FindGameObjectWithTag("MainCanvas").GetComponent<Canvas>();
         GameObject arrowObj = GameObject.FindGameObjectWithTag("TutorialArrow");
         // Throws if no object carries the tag, so each tag used in Run must exist in the scene.
