@@ -160,8 +160,6 @@ public class RunData : ScriptableObject
     /// <param name="value">The value to add or remove.</param>
     public void AlterScore(float value, AlterationCause alterationCause)
     {
-        var currentValue = StageScore;
-
         if (alterationCause == AlterationCause.OtherDamaged)
             value /= Difficulty.EnemyHealthMultiplier;
         else if (alterationCause == AlterationCause.PlayerDamaged)
@@ -181,8 +179,6 @@ public class RunData : ScriptableObject
     /// <param name="value">The value to add or remove.</param>
     public void AlterMultiplier(float value)
     {
-        var currentValue = MultiplierGauge;
-
         var valueToAdd = (value * 0.1f);
 
         if (value > 0)
