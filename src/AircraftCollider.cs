@@ -12,7 +12,7 @@ public class AircraftCollider : MonoBehaviour
     public void Initialize()
     {
         FactionSelector selector = gameObject.GetComponentInParent<FactionSelector>();
-        faction = selector != null ? (GameCore.Faction) selector.Faction : GameCore.Faction.None;
+        faction = selector != null ? selector.Faction : GameCore.Faction.None;
         // A kinematic rigidbody is needed for trigger events without physics pushing the aircraft.
         gameObject.AddComponent<Rigidbody>().isKinematic = true;
     }
@@ -44,7 +44,7 @@ public class AircraftCollider : MonoBehaviour
     protected bool IsValidCollider(Collider other)
     {
         FactionSelector otherSelector = other.gameObject.GetComponentInParent<FactionSelector>();
-        GameCore.Faction otherFaction = otherSelector != null ? (GameCore.Faction) otherSelector.Faction : GameCore.Faction.None;
+        GameCore.Faction otherFaction = otherSelector != null ? otherSelector.Faction : GameCore.Faction.None;
         // Shields, objects without health and non-aircraft colliders are ignored; two
         // player-faction aircraft never ram each other.
         return other.enabled && other.gameObject.activeInHierarchy
