@@ -24,6 +24,6 @@ public class FloatParameter
     {
         // Not rounded or clamped here; the part getters clamp the result. For example base 1,
         // linear 0.5 and quad 0.1 at level 3 give 1 + 1.5 + 0.9 = 3.4.
-        return baseValue + ((float)level * growthFactor) + ((float)(level * level) * growthQuadFactor);
+        return baseValue + (level * growthFactor) + ((level * level) * growthQuadFactor);
     }
 }

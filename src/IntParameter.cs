@@ -22,6 +22,6 @@ public class IntParameter
     {
         // Rounded to the nearest int after the float sum; for example base 10, linear 1.5 and quad
         // 0.25 at level 2 give 10 + 3 + 1 = 14.
-        return Mathf.RoundToInt(baseValue + ((float)level * growthFactor) + ((float)(level * level) * growthQuadFactor) );
+        return Mathf.RoundToInt(baseValue + (level * growthFactor) + ((level * level) * growthQuadFactor) );
     }
 }
