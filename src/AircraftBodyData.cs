@@ -29,19 +29,19 @@ public class AircraftBodyData : AircraftPartData
     /// Health stays within 1 to 5000 whatever the parameter gives, so it is never zero.
     /// </summary>
     public float TotalHealth(int level)
-    { return Mathf.Clamp(totalHealth.ValueAtLevel(level), 1, 5000f); }
+    { return Mathf.Clamp(totalHealth.ValueAtLevel(level), GameCore.MinTotalHealth, GameCore.MaxTotalHealth); }
 
     /// <summary>
     /// Capped at 0.5 so that the 1 - reduction divisor in Resistance is never below 0.5.
     /// </summary>
     public float DamageReduction(int level)
-    { return Mathf.Clamp(damageReduction.ValueAtLevel(level), 0, 0.5f); }
+    { return Mathf.Clamp(damageReduction.ValueAtLevel(level), GameCore.MinDamageReduction, GameCore.MaxDamageReduction); }
 
     public int PrimWpnAmount(int level)
-    { return Mathf.Clamp(primWpnAmount.ValueAtLevel(level), 1, 4); }
+    { return Mathf.Clamp(primWpnAmount.ValueAtLevel(level), GameCore.MinWeaponAmount, GameCore.MaxWeaponAmount); }
 
     public int SecWpnAmount(int level)
-    { return Mathf.Clamp(secWpnAmount.ValueAtLevel(level), 1, 4); }
+    { return Mathf.Clamp(secWpnAmount.ValueAtLevel(level), GameCore.MinWeaponAmount, GameCore.MaxWeaponAmount); }
 
     /// <summary>
     /// Effective health. For example, 1000 health at 0.2 reduction gives 1000 / 0.8 = 1250.

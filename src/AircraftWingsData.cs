@@ -32,10 +32,10 @@ public class AircraftWingsData : AircraftPartData
 
     #region ParameterFunctions
     // Helper functions for min and max values
-    public float MovementSpeed(int level) { return Mathf.Clamp(movementSpeed.ValueAtLevel(level), 20, 65); } // 20=Min, 65=Max
-    public float EvasionCooldown(int level) { return Mathf.Clamp(evasionCooldown.ValueAtLevel(level), 1f, 2f); } // 1=Min, 2=Max
-    public float EvasionInvincibilityTime(int level) { return Mathf.Clamp(evasionInvincibilityTime.ValueAtLevel(level), 0.5f, 1f); } // 0.5=Min, 1=Max
-    public float EvasionSpeedMultiplier(int level) { return Mathf.Clamp(evasionSpeedMultiplier.ValueAtLevel(level), 1f, 3f); } // 1=Min, 3=Max
+    public float MovementSpeed(int level) { return Mathf.Clamp(movementSpeed.ValueAtLevel(level), GameCore.MinMovementSpeed, GameCore.MaxMovementSpeed); } // 20=Min, 65=Max
+    public float EvasionCooldown(int level) { return Mathf.Clamp(evasionCooldown.ValueAtLevel(level), GameCore.MinEvasionCooldown, GameCore.MaxEvasionCooldown); } // 1=Min, 2=Max
+    public float EvasionInvincibilityTime(int level) { return Mathf.Clamp(evasionInvincibilityTime.ValueAtLevel(level), GameCore.MinEvasionInvincibility, GameCore.MaxEvasionInvincibility); } // 0.5=Min, 1=Max
+    public float EvasionSpeedMultiplier(int level) { return Mathf.Clamp(evasionSpeedMultiplier.ValueAtLevel(level), GameCore.MinEvasionSpeedMultiplier, GameCore.MaxEvasionSpeedMultiplier); } // 1=Min, 3=Max
 
     // Evasion is a function of:
     // 1) Player Speed (20 to 65 m/s) +[1.2, 3.2]
