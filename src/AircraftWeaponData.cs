@@ -95,14 +95,14 @@ public class AircraftWeaponData : AircraftPartData
 
     #region ParameterFunctions
     // Helper functions for min and max values
-    public float Cooldown(int level) { return Mathf.Clamp(cooldown.ValueAtLevel(level), 0.05f, 3f); } // 0.05=Min (20FPS), 3=Max
-    public float Threshold(int level) { return Mathf.Clamp(threshold.ValueAtLevel(level), 0, 180f); } // 0=Min, 180=Max
-    public float Offset(int level) { return Mathf.Clamp(offset.ValueAtLevel(level), 0f, 3f); } // 0=Min, 3=Max
+    public float Cooldown(int level) { return Mathf.Clamp(cooldown.ValueAtLevel(level), GameCore.MinWeaponCooldown, GameCore.MaxWeaponCooldown); } // 0.05=Min (20FPS), 3=Max
+    public float Threshold(int level) { return Mathf.Clamp(threshold.ValueAtLevel(level), GameCore.MinWeaponThreshold, GameCore.MaxWeaponThreshold); } // 0=Min, 180=Max
+    public float Offset(int level) { return Mathf.Clamp(offset.ValueAtLevel(level), GameCore.MinWeaponOffset, GameCore.MaxWeaponOffset); } // 0=Min, 3=Max
     /// <summary>
     /// At least 1 bullet, so Power never divides by zero.
     /// </summary>
-    public int Bullets(int level) { return Mathf.Clamp(bullets.ValueAtLevel(level), 1, 100); } // 1=Min, 100=Max
-    public float ReloadExtraTime(int level) { return Mathf.Clamp(reloadExtraTime.ValueAtLevel(level), 0, 3f); }// 0=Min, 3=Max
+    public int Bullets(int level) { return Mathf.Clamp(bullets.ValueAtLevel(level), GameCore.MinWeaponBullets, GameCore.MaxWeaponBullets); } // 1=Min, 100=Max
+    public float ReloadExtraTime(int level) { return Mathf.Clamp(reloadExtraTime.ValueAtLevel(level), GameCore.MinWeaponReloadTime, GameCore.MaxWeaponReloadTime); }// 0=Min, 3=Max
 
     // Power is a function of
     // 1) Dmg (=Attack Speed x Dmg)
@@ -142,12 +142,12 @@ public class AircraftWeaponData : AircraftPartData
     public float Extras(int level)
     {
         // Parameters that are scaleable only and work properly
-        float fromExplosionTime = ((Projectile?.ExplosionTime(level) ?? 0) - 0) / 3f; // This multiplies the explosion scale (max = 3)
-        float fromExplosionScale = ((Projectile?.ExplosionScale(level) ?? 0) - 0) / 10f; // max = 10
-        float fromFindRange = ((Projectile?.FindRange(level) ?? 0) - 0) / 50f; // m to unit (max = 50)
-        float fromRotation = ((Projectile?.RotationSpeed(level) ?? 0) - 0) / 30f; // degress per second  (max = 30)
-        float fromSelfEffect = ((Projectile?.SelfEffectChance(level) ?? 0) - 0) / 1f; // probability (max =1)
-        float fromTargetEffect = ((Projectile?.TargetEffectChance(level) ?? 0) - 0) / 1f; // Probability (max = 1)
+        float fromExplosionTime = ((Projectile?.ExplosionTime(level) ?? 0) - GameCore.MinProjectileExplosionTime) / GameCore.MaxProjectileExplosionTime; // This multiplies the explosion scale (max = 3)
+        float fromExplosionScale = ((Projectile?.ExplosionScale(level) ?? 0) - GameCore.MinProjectileExplosionScale) / GameCore.MaxProjectileExplosionScale; // max = 10
+        float fromFindRange = ((Projectile?.FindRange(level) ?? 0) - GameCore.MinProjectileFindRange) / GameCore.MaxProjectileFindRange; // m to unit (max = 50)
+        float fromRotation = ((Projectile?.RotationSpeed(level) ?? 0) - GameCore.MinProjectileRotationSpeed) / GameCore.MaxProjectileRotationSpeed; // degress per second  (max = 30)
+        float fromSelfEffect = ((Projectile?.SelfEffectChance(level) ?? 0) - GameCore.MinEffectChance) / GameCore.MaxEffectChance; // probability (max =1)
+        float fromTargetEffect = ((Projectile?.TargetEffectChance(level) ?? 0) - GameCore.MinEffectChance) / GameCore.MaxEffectChance; // Probability (max = 1)
 
         // Booleans converted to int, will cap the stat at 6 for the formula
         int boolParameters = (Projectile?.IgnoreResistance ?? false ? 1 : 0) + (Projectile?.Piercing ?? false ? 1 : 0);
@@ -189,11 +189,11 @@ public class AircraftWeaponData : AircraftPartData
     {
         // The ranges here match the clamps in Cooldown, Threshold and ReloadExtraTime, so the
         // displayed bars fit their values.
-        CooldownPar = new EquipFloatParameter(GameCore.StatsDictionary.StatWeaponFireCooldown, true, true, 0.05f, 3, 2, "s");
-        ThresholdPar = new EquipFloatParameter(GameCore.StatsDictionary.StatWeaponThreshold, true, true, 0, 180, 2, "");
-        ReloadExtraTimePar = new EquipFloatParameter(GameCore.StatsDictionary.StatWeaponReloadTime, true, true, 0, 3, 2, "s");
-        PowerPar = new EquipFloatParameter(GameCore.StatsDictionary.StatFirePower, false, false, 0, 2000, 0, "");
+        CooldownPar = new EquipFloatParameter(GameCore.StatsDictionary.StatWeaponFireCooldown, true, true, GameCore.MinWeaponCooldown, GameCore.MaxWeaponCooldown, 2, "s");
+        ThresholdPar = new EquipFloatParameter(GameCore.StatsDictionary.StatWeaponThreshold, true, true, GameCore.MinWeaponThreshold, GameCore.MaxWeaponThreshold, 2, "");
+        ReloadExtraTimePar = new EquipFloatParameter(GameCore.StatsDictionary.StatWeaponReloadTime, true, true, GameCore.MinWeaponReloadTime, GameCore.MaxWeaponReloadTime, 2, "s");
+        PowerPar = new EquipFloatParameter(GameCore.StatsDictionary.StatFirePower, false, false, GameCore.MinPower, GameCore.MaxPower, 0, "");
         ReachPar = new EquipFloatParameter(GameCore.StatsDictionary.StatReach, false, false, GameCore.MinReach, GameCore.MaxReach, 0, "");
-        ExtrasPar = new EquipFloatParameter(GameCore.StatsDictionary.StatExtras, false, false, 0, 6, 0, "");
+        ExtrasPar = new EquipFloatParameter(GameCore.StatsDictionary.StatExtras, false, false, GameCore.MinExtras, GameCore.MaxExtras, 0, "");
     }
 }

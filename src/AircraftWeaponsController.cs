@@ -147,7 +147,7 @@ public class AircraftWeaponsController : AircraftPart
         {
             return aircraft.SecondaryWeaponCooldown + (bulletsLeft == 0 && aircraft.SecondaryWeaponMustReload ? aircraft.SecondaryWeaponReloadExtraTime : 0);
         }
-        return 0.05f;
+        return GameCore.MinWeaponCooldown;
     }
     public float GetProjectileSpawnOffset()
     {
