@@ -38,7 +38,7 @@ public class AircraftShield : AircraftPart
         EnableColliders(aircraft?.ShieldType == AircraftShieldData.ShieldTypes.Passive);
 
         // A shield health of zero, or no aircraft, falls back to a maximum of 100.
-        shieldValueMax = aircraft == null || aircraft.ShieldHealth == 0 ? 100 : aircraft.ShieldHealth;
+        shieldValueMax = aircraft == null || aircraft.ShieldHealth == 0 ? GameCore.ShieldChargeValueMax : aircraft.ShieldHealth;
         shieldChargeValue = shieldValueMax;
     }
 
@@ -199,10 +199,10 @@ public class AircraftShield : AircraftPart
         do
         {
             t += Time.deltaTime;
-            shieldAnimationTarget.localScale = Vector3.Lerp(currentScale, targetSize, t / 0.1f);
+            shieldAnimationTarget.localScale = Vector3.Lerp(currentScale, targetSize, t / GameCore.ShieldAnimationTime);
             yield return null;
         }
-        while(t < 0.1f);
+        while(t < GameCore.ShieldAnimationTime);
 
         // A state changed during the animation is left as it is.
         if(shieldState == ShieldState.Deactivating)

@@ -71,13 +71,13 @@ public class AircraftShieldData : AircraftPartData
 
     #region ParameterFunctions
     // Helper functions for min and max values
-    public float Size(int level) { return Mathf.Clamp(size.ValueAtLevel(level), 0.2f, 3f); } // o.2=Min, 3=Max
-    public float ChargeRate(int level) { return Mathf.Clamp(chargeRate.ValueAtLevel(level), 0f, 400f); } // o=Min, 400=Max
-    public float ConsumeRate(int level) { return Mathf.Clamp(consumeRate.ValueAtLevel(level), 0f, 400f); } // o=Min, 400=Max
-    public float Health(int level) { return Mathf.Clamp(health.ValueAtLevel(level), 1000f, 10000f); } // 1000=Min, 10000=Max
-    public float Cooldown(int level) { return Mathf.Clamp(cooldown.ValueAtLevel(level), 0f, 3f); } // o=min, 3=Max
-    public float SpeedMultiplier(int level) { return Mathf.Clamp(speedMultiplier.ValueAtLevel(level), 0f, 3f); } // 0=Min, 3=max
-    public float EffectChance(int level) { return Mathf.Clamp(effectChance.ValueAtLevel(level), 0.0f, 1.0f); } // 0=min, 1=Max
+    public float Size(int level) { return Mathf.Clamp(size.ValueAtLevel(level), GameCore.MinShieldSize, GameCore.MaxShieldSize); } // o.2=Min, 3=Max
+    public float ChargeRate(int level) { return Mathf.Clamp(chargeRate.ValueAtLevel(level), GameCore.MinShieldChargeRate, GameCore.MaxShieldChargeRate); } // o=Min, 400=Max
+    public float ConsumeRate(int level) { return Mathf.Clamp(consumeRate.ValueAtLevel(level), GameCore.MinShieldConsumeRate, GameCore.MaxShieldConsumeRate); } // o=Min, 400=Max
+    public float Health(int level) { return Mathf.Clamp(health.ValueAtLevel(level), GameCore.MinShieldHealth, GameCore.MaxShieldHealth); } // 1000=Min, 10000=Max
+    public float Cooldown(int level) { return Mathf.Clamp(cooldown.ValueAtLevel(level), GameCore.MinShieldCooldown, GameCore.MaxShieldCooldown); } // o=min, 3=Max
+    public float SpeedMultiplier(int level) { return Mathf.Clamp(speedMultiplier.ValueAtLevel(level), GameCore.MinShieldSpeedMultiplier, GameCore.MaxShieldSpeedMultiplier); } // 0=Min, 3=max
+    public float EffectChance(int level) { return Mathf.Clamp(effectChance.ValueAtLevel(level), GameCore.MinEffectChance, GameCore.MaxEffectChance); } // 0=min, 1=Max
 
     // Protection is a funcion of:
     // 1) Size +[0.5, 1.5]
@@ -88,16 +88,16 @@ public class AircraftShieldData : AircraftPartData
     {
         float fromSize = Size(level);
         // An unrecognised cover type, including None, adds 0.1 rather than 0.
-        float fromCover = 0.1f;
-        float fromHealth = (Health(level) - 1000.0f) / (10000.0f-1000.0f);
-        float fromSpeed = (SpeedMultiplier(level) - 0) / (3-0);
+        float fromCover = GameCore.ShieldCoverMultiplierNone;
+        float fromHealth = (Health(level) - GameCore.MinShieldHealth) / (GameCore.MaxShieldHealth-GameCore.MinShieldHealth);
+        float fromSpeed = (SpeedMultiplier(level) - GameCore.MinShieldSpeedMultiplier) / (GameCore.MaxShieldSpeedMultiplier-GameCore.MinShieldSpeedMultiplier);
 
         // We will consider here that the size of 1 is equivalent to 2 for the calculations (1/0.2)
-        if (fromSize < 1) fromSize = (1.0f/fromSize); fromSize = (fromSize - 1) / (3-1);
+        if (fromSize < 1) fromSize = (1.0f/fromSize); fromSize = (fromSize - 1) / (GameCore.MaxShieldSize-1);
 
-        if (coverType == CoverTypes.Front) fromCover = 0.25f;
-        else if (coverType == CoverTypes.Semi) fromCover = 0.5f;
-        else if (coverType == CoverTypes.Full) fromCover = 1.0f;
+        if (coverType == CoverTypes.Front) fromCover = GameCore.ShieldCoverMultiplierFront;
+        else if (coverType == CoverTypes.Semi) fromCover = GameCore.ShieldCoverMultiplierSemi;
+        else if (coverType == CoverTypes.Full) fromCover = GameCore.ShieldCoverMultiplierFull;
 
         return fromSize + fromHealth + fromSpeed + fromCover;
     }
@@ -109,9 +109,9 @@ public class AircraftShieldData : AircraftPartData
     public float Efficiency(int level)
     {
         // Each term is normalized by its clamp maximum, so the result lies between -2 and 1.
-        float fromCharge = (ChargeRate(level) - 0) / (400 - 0);
-        float fromConsume = (ConsumeRate(level) - 0) / (400 - 0);
-        float fromCooldown = (Cooldown(level) - 0) / (3 - 0);
+        float fromCharge = (ChargeRate(level) - GameCore.MinShieldChargeRate) / (GameCore.MaxShieldChargeRate - GameCore.MinShieldChargeRate);
+        float fromConsume = (ConsumeRate(level) - GameCore.MinShieldConsumeRate) / (GameCore.MaxShieldConsumeRate - GameCore.MinShieldConsumeRate);
+        float fromCooldown = (Cooldown(level) - GameCore.MinShieldCooldown) / (GameCore.MaxShieldCooldown - GameCore.MinShieldCooldown);
 
         return fromCharge - fromConsume - fromCooldown;
     }
