@@ -361,7 +361,7 @@ public class Projectile : MonoBehaviour
             // offset. Otherwise the spread keeps turning the shot every frame, 100 degrees per
             // second per unit of threshold.
             if(!fixedThresholdCalculated)
-                transform.Rotate(thresholdVector * 100 * Time.deltaTime, Space.World);
+                transform.Rotate(thresholdVector * GameCore.ThresholdRotationSpeed * Time.deltaTime, Space.World);
 
             transform.Translate(moveDirection * Speed * Time.deltaTime);
 

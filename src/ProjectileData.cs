@@ -132,24 +132,24 @@ public class ProjectileData : AircraftPartData
     /// <summary>
     /// Chances are clamped to 0..1, so a curve value of 1.4 acts as a certain trigger.
     /// </summary>
-    public float SelfEffectChance(int level) => Mathf.Clamp(selfEffectChance.ValueAtLevel(level), 0, 1);
-    public float TargetEffectChance(int level) => Mathf.Clamp(targetEffectChance.ValueAtLevel(level), 0, 1);
+    public float SelfEffectChance(int level) => Mathf.Clamp(selfEffectChance.ValueAtLevel(level), GameCore.MinEffectChance, GameCore.MaxEffectChance);
+    public float TargetEffectChance(int level) => Mathf.Clamp(targetEffectChance.ValueAtLevel(level), GameCore.MinEffectChance, GameCore.MaxEffectChance);
     /// <summary>
     /// Damage is capped at 1000; a negative curve value becomes 0 rather than healing.
     /// </summary>
-    public float Damage(int level) => Mathf.Clamp(damage.ValueAtLevel(level), 0, 1000);
-    public float ScaleMultiplier(int level) => Mathf.Clamp(scaleMultiplier.ValueAtLevel(level), 0, 20);
+    public float Damage(int level) => Mathf.Clamp(damage.ValueAtLevel(level), GameCore.MinProjectileDamage, GameCore.MaxProjectileDamage);
+    public float ScaleMultiplier(int level) => Mathf.Clamp(scaleMultiplier.ValueAtLevel(level), GameCore.MinProjectileScaleMultiplier, GameCore.MaxProjectileScaleMultiplier);
     /// <summary>
     /// Speed is clamped to 0..120, so a level returning 150 moves at 120.
     /// </summary>
-    public float Speed(int level) => Mathf.Clamp(speed.ValueAtLevel(level), 0, 120);
-    public float Duration(int level) => Mathf.Clamp(duration.ValueAtLevel(level), 0, 10);
-    public float Range(int level) => Mathf.Clamp(range.ValueAtLevel(level), 0, 200);
+    public float Speed(int level) => Mathf.Clamp(speed.ValueAtLevel(level), GameCore.MinProjectileSpeed, GameCore.MaxProjectileSpeed);
+    public float Duration(int level) => Mathf.Clamp(duration.ValueAtLevel(level), GameCore.MinProjectileDuration, GameCore.MaxProjectileDuration);
+    public float Range(int level) => Mathf.Clamp(range.ValueAtLevel(level), GameCore.MinProjectileRange, GameCore.MaxProjectileRange);
     /// <summary>
     /// Explosion time is limited to 0..3 seconds.
     /// </summary>
-    public float ExplosionTime(int level) => Mathf.Clamp(explosionTime.ValueAtLevel(level), 0, 3);
-    public float ExplosionScale(int level) => Mathf.Clamp(explosionScaleMultiplier.ValueAtLevel(level), 0, 10);
-    public float FindRange(int level) => Mathf.Clamp(findRange.ValueAtLevel(level), 0, 50);
-    public float RotationSpeed(int level) => Mathf.Clamp(rotationSpeed.ValueAtLevel(level), 0, 30);
+    public float ExplosionTime(int level) => Mathf.Clamp(explosionTime.ValueAtLevel(level), GameCore.MinProjectileExplosionTime, GameCore.MaxProjectileExplosionTime);
+    public float ExplosionScale(int level) => Mathf.Clamp(explosionScaleMultiplier.ValueAtLevel(level), GameCore.MinProjectileExplosionScale, GameCore.MaxProjectileExplosionScale);
+    public float FindRange(int level) => Mathf.Clamp(findRange.ValueAtLevel(level), GameCore.MinProjectileFindRange, GameCore.MaxProjectileFindRange);
+    public float RotationSpeed(int level) => Mathf.Clamp(rotationSpeed.ValueAtLevel(level), GameCore.MinProjectileRotationSpeed, GameCore.MaxProjectileRotationSpeed);
 }
