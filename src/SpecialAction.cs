@@ -6,7 +6,7 @@ using UnityEngine;
 public abstract class SpecialAction : AircraftPart
 {
     protected float specialChargeValue = 0;
-    public float SpecialCharge => specialChargeValue / 100;
+    public float SpecialCharge => specialChargeValue / GameCore.SpecialActionChargeValueMax;
 
     protected ParticleSystem particles;
 
@@ -21,7 +21,7 @@ public abstract class SpecialAction : AircraftPart
 
         if(aircraft != null && aircraft.Data.SpecialAction.StartCharged)
         {
-            specialChargeValue = 100;
+            specialChargeValue = GameCore.SpecialActionChargeValueMax;
         }
     }
 
@@ -35,13 +35,13 @@ public abstract class SpecialAction : AircraftPart
         // Charge grows by SpecialChargeRate per second and is capped at 100; with a rate of 20 a
         // full charge takes 5 seconds.
         specialChargeValue += aircraft.SpecialChargeRate * Time.deltaTime;
-        if(specialChargeValue > 100)
+        if(specialChargeValue > GameCore.SpecialActionChargeValueMax)
         {
-            specialChargeValue = 100;
+            specialChargeValue = GameCore.SpecialActionChargeValueMax;
         }
 
         // Exact equality with 100 holds because the clamp above sets the value to exactly 100.
-        if(specialChargeValue == 100 && particles != null && ! particles.isPlaying && (inputHandler != null && ! inputHandler.IgnoreSpecialActionCharge))
+        if(specialChargeValue == GameCore.SpecialActionChargeValueMax && particles != null && ! particles.isPlaying && (inputHandler != null && ! inputHandler.IgnoreSpecialActionCharge))
         {
             particles.Play();
         }
@@ -69,7 +69,7 @@ public abstract class SpecialAction : AircraftPart
     {
         // A full charge is required unless the input handler ignores charge; a Transitioning view or a
         // special already running also blocks activation.
-        if((!inputHandler.IgnoreSpecialActionCharge && specialChargeValue < 100) || view == GameCore.View.Transitioning || isActive)
+        if((!inputHandler.IgnoreSpecialActionCharge && specialChargeValue < GameCore.SpecialActionChargeValueMax) || view == GameCore.View.Transitioning || isActive)
         {
             return;
         }

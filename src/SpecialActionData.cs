@@ -21,5 +21,5 @@ public abstract class SpecialActionData : AircraftPartData
     /// <summary>
     /// Charge rate always lies in 1.5..6.6, so even a zero curve value yields 1.5.
     /// </summary>
-    public float ChargeRate(int level) => Mathf.Clamp(chargeRate.ValueAtLevel(level), 1.5f, 6.6f);
+    public float ChargeRate(int level) => Mathf.Clamp(chargeRate.ValueAtLevel(level), GameCore.MinSpecialChargeRate, GameCore.MaxSpecialChargeRate);
 }

@@ -34,10 +34,10 @@ public class SpecialFireFrenzyData : SpecialActionData
     /// <summary>
     /// At least 10 and at most 60 projectiles are fired, whatever the curve returns.
     /// </summary>
-    public int ProjectilesCount(int level) => Mathf.Clamp(projectilesCount.ValueAtLevel(level), 10, 60);
-    public float FireCooldown(int level) => Mathf.Clamp(fireCooldown.ValueAtLevel(level), 0.05f, 0.5f);
+    public int ProjectilesCount(int level) => Mathf.Clamp(projectilesCount.ValueAtLevel(level), GameCore.MinSpecialFireProjectilesCount, GameCore.MaxSpecialFireProjectilesCount);
+    public float FireCooldown(int level) => Mathf.Clamp(fireCooldown.ValueAtLevel(level), GameCore.MinSpecialFireCooldown, GameCore.MaxSpecialFireCooldown);
     /// <summary>
     /// Area of effect is clamped to 0..360, matching a full circle.
     /// </summary>
-    public int AreaOfEffect(int level) => Mathf.Clamp(areaOfEffect.ValueAtLevel(level), 0, 360);
+    public int AreaOfEffect(int level) => Mathf.Clamp(areaOfEffect.ValueAtLevel(level), GameCore.MinSpecialFireAreaOfEffect, GameCore.MaxSpecialFireAreaOfEffect);
 }

@@ -31,9 +31,9 @@ public class SpecialInvincibilityData : SpecialActionData
         if (newGameObject == null || newGameObject.GetComponent<SpecialInvincibility>())
             gameObject = newGameObject;
     }
-    public float Duration(int level) => Mathf.Clamp(duration.ValueAtLevel(level), 1f, 5f);
+    public float Duration(int level) => Mathf.Clamp(duration.ValueAtLevel(level), GameCore.MinSpecialInvincibilityDuration, GameCore.MaxSpecialInvincibilityDuration);
     /// <summary>
     /// Heal value is never below 1, so the ability always heals something.
     /// </summary>
-    public int HealValue(int level) => Mathf.Clamp(healValue.ValueAtLevel(level), 1, 5000);
+    public int HealValue(int level) => Mathf.Clamp(healValue.ValueAtLevel(level), GameCore.MinSpecialInvincibilityHealValue, GameCore.MaxSpecialInvincibilityHealValue);
 }

@@ -57,9 +57,9 @@ public class SpecialSummonData : SpecialActionData
     /// <summary>
     /// Duration stays within 1..6 seconds, so a zero curve value still summons for 1 second.
     /// </summary>
-    public float Duration(int level) => Mathf.Clamp(duration.ValueAtLevel(level), 1, 6);
+    public float Duration(int level) => Mathf.Clamp(duration.ValueAtLevel(level), GameCore.MinSpecialSummonDuration, GameCore.MaxSpecialSummonDuration);
     /// <summary>
     /// Support level is limited to 0..5 regardless of the summoner's level.
     /// </summary>
-    public int SupportLevel(int level) => Mathf.Clamp(supportLevel.ValueAtLevel(level), 0, 5);
+    public int SupportLevel(int level) => Mathf.Clamp(supportLevel.ValueAtLevel(level), GameCore.MinSpecialSummonLevel, GameCore.MaxSpecialSummonLevel);
 }
