@@ -51,13 +51,13 @@ public class HealthAlterEffectData : BaseEffectData
     /// <summary>
     /// Ticks are clamped to 1..100, so the effect always fires at least once.
     /// </summary>
-    public int Times(int level) => Mathf.Clamp(times.ValueAtLevel(level), 1, 100);
+    public int Times(int level) => Mathf.Clamp(times.ValueAtLevel(level), GameCore.MinHealthAlterEffectTimes, GameCore.MaxHealthAlterEffectTimes);
     /// <summary>
     /// A negative value is allowed; the range is -999..999.
     /// </summary>
-    public float HealthAlteration(int level) => Mathf.Clamp(healthAlteration.ValueAtLevel(level),-999f, 999f);
+    public float HealthAlteration(int level) => Mathf.Clamp(healthAlteration.ValueAtLevel(level),GameCore.MinHealthAlterEffectAlteration, GameCore.MaxHealthAlterEffectAlteration);
     /// <summary>
     /// The interval floor of 0.001 keeps it from being zero.
     /// </summary>
-    public float Interval(int level) => Mathf.Clamp(interval.ValueAtLevel(level), 0.001f, 10f);
+    public float Interval(int level) => Mathf.Clamp(interval.ValueAtLevel(level), GameCore.MinHealthAlterEffectInterval, GameCore.MaxHealthAlterEffectInterval);
 }

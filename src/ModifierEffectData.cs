@@ -104,56 +104,56 @@ public class ModifierEffectData : BaseEffectData
     {
         // Always between 1 and 60 seconds, whatever the level curve gives, so an effect can never
         // be instant or permanent.
-        return Mathf.Clamp(duration.ValueAtLevel(level), 1f, 60f);
+        return Mathf.Clamp(duration.ValueAtLevel(level), GameCore.MinModifierEffectDuration, GameCore.MaxModifierEffectDuration);
     }
 
     /// <summary>
     /// Level modifiers are capped to plus or minus 5; for example a curve value of 8 becomes 5 and
     /// -7 becomes -5.
     /// </summary>
-    public int BodyLevelModifier(int level) => Mathf.Clamp(bodyLevelModifier.ValueAtLevel(level), -5, 5);
-    public int WingsLevelModifier(int level) => Mathf.Clamp(wingsLevelModifier.ValueAtLevel(level), -5, 5);
+    public int BodyLevelModifier(int level) => Mathf.Clamp(bodyLevelModifier.ValueAtLevel(level), GameCore.MinModifierEffectLevelModifier, GameCore.MaxModifierEffectLevelModifier);
+    public int WingsLevelModifier(int level) => Mathf.Clamp(wingsLevelModifier.ValueAtLevel(level), GameCore.MinModifierEffectLevelModifier, GameCore.MaxModifierEffectLevelModifier);
 
-    public int PrimaryWeaponLevelModifier(int level) => Mathf.Clamp(primaryWeaponLevelModifier.ValueAtLevel(level), -5, 5);
-    public int SecondaryWeaponLevelModifier(int level) => Mathf.Clamp(secondaryWeaponLevelModifier.ValueAtLevel(level), -5, 5);
+    public int PrimaryWeaponLevelModifier(int level) => Mathf.Clamp(primaryWeaponLevelModifier.ValueAtLevel(level), GameCore.MinModifierEffectLevelModifier, GameCore.MaxModifierEffectLevelModifier);
+    public int SecondaryWeaponLevelModifier(int level) => Mathf.Clamp(secondaryWeaponLevelModifier.ValueAtLevel(level), GameCore.MinModifierEffectLevelModifier, GameCore.MaxModifierEffectLevelModifier);
 
-    public int ShieldLevelModifier(int level) => Mathf.Clamp(shieldLevelModifier.ValueAtLevel(level), -5, 5);
+    public int ShieldLevelModifier(int level) => Mathf.Clamp(shieldLevelModifier.ValueAtLevel(level), GameCore.MinModifierEffectLevelModifier, GameCore.MaxModifierEffectLevelModifier);
 
-    public int SpecialActionLevelModifier(int level) => Mathf.Clamp(specialActionLevelModifier.ValueAtLevel(level), -5, 5);
+    public int SpecialActionLevelModifier(int level) => Mathf.Clamp(specialActionLevelModifier.ValueAtLevel(level), GameCore.MinModifierEffectLevelModifier, GameCore.MaxModifierEffectLevelModifier);
 
     // 玩家的可变参数
-    public float DamageReductionMultiplier(int level) => Mathf.Clamp(damageReductionMultiplier.ValueAtLevel(level), -3f, 3f);
+    public float DamageReductionMultiplier(int level) => Mathf.Clamp(damageReductionMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
 
-    public float MovementSpeedMultiplier(int level) => Mathf.Clamp(movementSpeedMultiplier.ValueAtLevel(level), -3f, 3f);
+    public float MovementSpeedMultiplier(int level) => Mathf.Clamp(movementSpeedMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
 
-    public float EvasionInvincibilityTimeMultiplier(int level) => Mathf.Clamp(evasionInvincibilityTimeMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float EvasionCooldownMultiplier(int level) => Mathf.Clamp(evasionCooldownMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float EvasionSpeedMultiplierMultiplier(int level) => Mathf.Clamp(evasionSpeedMultiplierMultiplier.ValueAtLevel(level), -3f, 3f);
+    public float EvasionInvincibilityTimeMultiplier(int level) => Mathf.Clamp(evasionInvincibilityTimeMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float EvasionCooldownMultiplier(int level) => Mathf.Clamp(evasionCooldownMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float EvasionSpeedMultiplierMultiplier(int level) => Mathf.Clamp(evasionSpeedMultiplierMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
 
-    public float ShieldSizeMultiplier(int level) => Mathf.Clamp(shieldSizeMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ShieldChargeRateMultiplier(int level) => Mathf.Clamp(shieldChargeRateMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ShieldConsumeRateMultiplier(int level) => Mathf.Clamp(shieldConsumeRateMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ShieldCooldownMultiplier(int level) => Mathf.Clamp(shieldCooldownMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ShieldSpeedMultiplierMultiplier(int level) => Mathf.Clamp(shieldSpeedMultiplierMultiplier.ValueAtLevel(level), -3f, 3f);
+    public float ShieldSizeMultiplier(int level) => Mathf.Clamp(shieldSizeMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ShieldChargeRateMultiplier(int level) => Mathf.Clamp(shieldChargeRateMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ShieldConsumeRateMultiplier(int level) => Mathf.Clamp(shieldConsumeRateMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ShieldCooldownMultiplier(int level) => Mathf.Clamp(shieldCooldownMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ShieldSpeedMultiplierMultiplier(int level) => Mathf.Clamp(shieldSpeedMultiplierMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
 
 
-    public float WeaponsBulletsMultiplier(int level) => Mathf.Clamp(weaponsBulletsMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float WeaponsCooldownMultiplier(int level) => Mathf.Clamp(weaponsCooldownMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float WeaponsThresholdMultiplier(int level) => Mathf.Clamp(weaponsThresholdMultiplier.ValueAtLevel(level), -3f, 3f);
+    public float WeaponsBulletsMultiplier(int level) => Mathf.Clamp(weaponsBulletsMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float WeaponsCooldownMultiplier(int level) => Mathf.Clamp(weaponsCooldownMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float WeaponsThresholdMultiplier(int level) => Mathf.Clamp(weaponsThresholdMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
 
     // 子弹或弹道的可变参数
-    public float ProjectilesDamageMultiplier(int level) => Mathf.Clamp(projectilesDamageMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesScaleMultiplier(int level) => Mathf.Clamp(projectilesScaleMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesSpeedMultiplier(int level) => Mathf.Clamp(projectilesSpeedMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesDurationMultiplier(int level) => Mathf.Clamp(projectilesDurationMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesRangeMultiplier(int level) => Mathf.Clamp(projectilesRangeMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesExplosionScaleMultiplier(int level) => Mathf.Clamp(projectilesExplosionScaleMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesExplosionTimeMultiplier(int level) => Mathf.Clamp(projectilesExplosionTimeMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesFindRangeMultiplier(int level) => Mathf.Clamp(projectilesFindRangeMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesRotationSpeedMultiplier(int level) => Mathf.Clamp(projectilesRotationSpeedMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesSelfEffectChanceMultiplier(int level) => Mathf.Clamp(projectilesSelfEffectChanceMultiplier.ValueAtLevel(level), -3f, 3f);
-    public float ProjectilesTargetEffectChanceMultiplier(int level) => Mathf.Clamp(projectilesTargetEffectChanceMultiplier.ValueAtLevel(level), -3f, 3f);
+    public float ProjectilesDamageMultiplier(int level) => Mathf.Clamp(projectilesDamageMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesScaleMultiplier(int level) => Mathf.Clamp(projectilesScaleMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesSpeedMultiplier(int level) => Mathf.Clamp(projectilesSpeedMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesDurationMultiplier(int level) => Mathf.Clamp(projectilesDurationMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesRangeMultiplier(int level) => Mathf.Clamp(projectilesRangeMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesExplosionScaleMultiplier(int level) => Mathf.Clamp(projectilesExplosionScaleMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesExplosionTimeMultiplier(int level) => Mathf.Clamp(projectilesExplosionTimeMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesFindRangeMultiplier(int level) => Mathf.Clamp(projectilesFindRangeMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesRotationSpeedMultiplier(int level) => Mathf.Clamp(projectilesRotationSpeedMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesSelfEffectChanceMultiplier(int level) => Mathf.Clamp(projectilesSelfEffectChanceMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
+    public float ProjectilesTargetEffectChanceMultiplier(int level) => Mathf.Clamp(projectilesTargetEffectChanceMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
 
     // 标记行动的可变参数
-    public float SpecialChargeRateMultiplier(int level) => Mathf.Clamp(specialChargeRateMultiplier.ValueAtLevel(level), -3f, 3f);
+    public float SpecialChargeRateMultiplier(int level) => Mathf.Clamp(specialChargeRateMultiplier.ValueAtLevel(level), GameCore.MinModifierEffectMultiplier, GameCore.MaxModifierEffectMultiplier);
 }
