@@ -17,9 +17,9 @@ public class HealthAlterEffect : BaseEffect
     /// Without Data these fall back to one heavy hit almost immediately; the loop below still reads
     /// Data.Particles.
     /// </summary>
-    public int Times => Data?.Times(Level) ?? 1;
-    public float HealthAlteration => Data?.HealthAlteration(Level) ?? -999f;
-    public float Interval => Data?.Interval(Level) ?? 0.001f;
+    public int Times => Data?.Times(Level) ?? GameCore.MinHealthAlterEffectTimes;
+    public float HealthAlteration => Data?.HealthAlteration(Level) ?? GameCore.MinHealthAlterEffectAlteration;
+    public float Interval => Data?.Interval(Level) ?? GameCore.MinHealthAlterEffectInterval;
 
     private int timesLeft = 0;
 

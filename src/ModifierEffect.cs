@@ -18,41 +18,41 @@ public class ModifierEffect : BaseEffect
     /// Every getter reads the current Level, so revert subtracts the values for the level at that
     /// moment; Restart reverts before it changes Level.
     /// </summary>
-    public float Duration => Data?.Duration(Level) ?? 1f;
+    public float Duration => Data?.Duration(Level) ?? GameCore.MinModifierEffectDuration;
     /// <summary>
     /// Without Data the fallbacks are penalties: levels drop by 5 and multipliers by 3.
     /// </summary>
-    public int BodyLevelModifier => Data?.BodyLevelModifier(Level) ?? -5;
-    public int WingsLevelModifier => Data?.WingsLevelModifier(Level) ?? -5;
-    public int PrimaryWeaponLevelModifier => Data?.PrimaryWeaponLevelModifier(Level) ?? -5;
-    public int SecondaryWeaponLevelModifier => Data?.SecondaryWeaponLevelModifier(Level) ?? -5;
-    public int ShieldLevelModifier => Data?.ShieldLevelModifier(Level) ?? -5;
-    public int SpecialActionLevelModifier => Data?.SpecialActionLevelModifier(Level) ?? -5;
-    public float DamageReductionMultiplier => Data?.DamageReductionMultiplier(Level) ?? -3f;
-    public float MovementSpeedMultiplier => Data?.MovementSpeedMultiplier(Level) ?? -3f;
-    public float EvasionInvincibilityTimeMultiplier => Data?.EvasionInvincibilityTimeMultiplier(Level) ?? -3f;
-    public float EvasionCooldownMultiplier => Data?.EvasionCooldownMultiplier(Level) ?? -3f;
-    public float EvasionSpeedMultiplierMultiplier => Data?.EvasionSpeedMultiplierMultiplier(Level) ?? -3f;
-    public float ShieldSizeMultiplier => Data?.ShieldSizeMultiplier(Level) ?? -3f;
-    public float ShieldChargeRateMultiplier => Data?.ShieldChargeRateMultiplier(Level) ?? -3f;
-    public float ShieldConsumeRateMultiplier => Data?.ShieldConsumeRateMultiplier(Level) ?? -3f;
-    public float ShieldCooldownMultiplier => Data?.ShieldCooldownMultiplier(Level) ?? -3f;
-    public float ShieldSpeedMultiplierMultiplier => Data?.ShieldSpeedMultiplierMultiplier(Level) ?? -3f;
-    public float WeaponsBulletsMultiplier => Data?.WeaponsBulletsMultiplier(Level) ?? -3f;
-    public float WeaponsCooldownMultiplier => Data?.WeaponsCooldownMultiplier(Level) ?? -3f;
-    public float WeaponsThresholdMultiplier => Data?.WeaponsThresholdMultiplier(Level) ?? -3f;
-    public float ProjectilesDamageMultiplier => Data?.ProjectilesDamageMultiplier(Level) ?? -3f;
-    public float ProjectilesScaleMultiplier => Data?.ProjectilesScaleMultiplier(Level) ?? -3f;
-    public float ProjectilesSpeedMultiplier => Data?.ProjectilesSpeedMultiplier(Level) ?? -3f;
-    public float ProjectilesDurationMultiplier => Data?.ProjectilesDurationMultiplier(Level) ?? -3f;
-    public float ProjectilesRangeMultiplier => Data?.ProjectilesRangeMultiplier(Level) ?? -3f;
-    public float ProjectilesExplosionScaleMultiplier => Data?.ProjectilesExplosionScaleMultiplier(Level) ?? -3f;
-    public float ProjectilesExplosionTimeMultiplier => Data?.ProjectilesExplosionTimeMultiplier(Level) ?? -3f;
-    public float ProjectilesFindRangeMultiplier => Data?.ProjectilesFindRangeMultiplier(Level) ?? -3f;
-    public float ProjectilesRotationSpeedMultiplier => Data?.ProjectilesRotationSpeedMultiplier(Level) ?? -3f;
-    public float ProjectilesSelfEffectChanceMultiplier => Data?.ProjectilesSelfEffectChanceMultiplier(Level) ?? -3f;
-    public float ProjectilesTargetEffectChanceMultiplier => Data?.ProjectilesTargetEffectChanceMultiplier(Level) ?? -3f;
-    public float SpecialChargeRateMultiplier => Data?.SpecialChargeRateMultiplier(Level) ?? -3f;
+    public int BodyLevelModifier => Data?.BodyLevelModifier(Level) ?? GameCore.MinModifierEffectLevelModifier;
+    public int WingsLevelModifier => Data?.WingsLevelModifier(Level) ?? GameCore.MinModifierEffectLevelModifier;
+    public int PrimaryWeaponLevelModifier => Data?.PrimaryWeaponLevelModifier(Level) ?? GameCore.MinModifierEffectLevelModifier;
+    public int SecondaryWeaponLevelModifier => Data?.SecondaryWeaponLevelModifier(Level) ?? GameCore.MinModifierEffectLevelModifier;
+    public int ShieldLevelModifier => Data?.ShieldLevelModifier(Level) ?? GameCore.MinModifierEffectLevelModifier;
+    public int SpecialActionLevelModifier => Data?.SpecialActionLevelModifier(Level) ?? GameCore.MinModifierEffectLevelModifier;
+    public float DamageReductionMultiplier => Data?.DamageReductionMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float MovementSpeedMultiplier => Data?.MovementSpeedMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float EvasionInvincibilityTimeMultiplier => Data?.EvasionInvincibilityTimeMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float EvasionCooldownMultiplier => Data?.EvasionCooldownMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float EvasionSpeedMultiplierMultiplier => Data?.EvasionSpeedMultiplierMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ShieldSizeMultiplier => Data?.ShieldSizeMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ShieldChargeRateMultiplier => Data?.ShieldChargeRateMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ShieldConsumeRateMultiplier => Data?.ShieldConsumeRateMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ShieldCooldownMultiplier => Data?.ShieldCooldownMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ShieldSpeedMultiplierMultiplier => Data?.ShieldSpeedMultiplierMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float WeaponsBulletsMultiplier => Data?.WeaponsBulletsMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float WeaponsCooldownMultiplier => Data?.WeaponsCooldownMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float WeaponsThresholdMultiplier => Data?.WeaponsThresholdMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesDamageMultiplier => Data?.ProjectilesDamageMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesScaleMultiplier => Data?.ProjectilesScaleMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesSpeedMultiplier => Data?.ProjectilesSpeedMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesDurationMultiplier => Data?.ProjectilesDurationMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesRangeMultiplier => Data?.ProjectilesRangeMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesExplosionScaleMultiplier => Data?.ProjectilesExplosionScaleMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesExplosionTimeMultiplier => Data?.ProjectilesExplosionTimeMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesFindRangeMultiplier => Data?.ProjectilesFindRangeMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesRotationSpeedMultiplier => Data?.ProjectilesRotationSpeedMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesSelfEffectChanceMultiplier => Data?.ProjectilesSelfEffectChanceMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float ProjectilesTargetEffectChanceMultiplier => Data?.ProjectilesTargetEffectChanceMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
+    public float SpecialChargeRateMultiplier => Data?.SpecialChargeRateMultiplier(Level) ?? GameCore.MinModifierEffectMultiplier;
 
     private void Awake()
     {
