@@ -76,16 +76,16 @@ public class Aircraft : MonoBehaviour
     /// <summary>
     /// With no body data the base health is 1, so TotalHealthMultiplier alone sets the result.
     /// </summary>
-    public float TotalHealth => (Data?.Body?.TotalHealth(BodyLevel) ?? 1) * TotalHealthMultiplier;
-    public float DamageReduction => (Data?.Body?.DamageReduction(BodyLevel) ?? 0) + DamageReductionModifier;
-    public int PrimaryWeaponsAmount => Data?.Body?.PrimWpnAmount(BodyLevel) ?? 1;
-    public int SecondaryWeaponsAmount => Data?.Body?.SecWpnAmount(BodyLevel) ?? 1;
+    public float TotalHealth => (Data?.Body?.TotalHealth(BodyLevel) ?? GameCore.MinTotalHealth) * TotalHealthMultiplier;
+    public float DamageReduction => (Data?.Body?.DamageReduction(BodyLevel) ?? GameCore.MinDamageReduction) + DamageReductionModifier;
+    public int PrimaryWeaponsAmount => Data?.Body?.PrimWpnAmount(BodyLevel) ?? GameCore.MinWeaponAmount;
+    public int SecondaryWeaponsAmount => Data?.Body?.SecWpnAmount(BodyLevel) ?? GameCore.MinWeaponAmount;
 
     /// <summary>
     /// Evasion and shield multipliers apply only while those states are on. With no wings data the
     /// base is 20; with multiplier 1.5 and evading at 2, it gives 60.
     /// </summary>
-    public float MovementSpeed => (Data?.Wings?.MovementSpeed(WingsLevel) ?? 20) * MovementSpeedMultiplier 
+    public float MovementSpeed => (Data?.Wings?.MovementSpeed(WingsLevel) ?? GameCore.MinMovementSpeed) * MovementSpeedMultiplier 
                                                                                 * (IsEvading ? EvasionSpeedMultiplier : 1)
                                                                                 * (IsShielding ? ShieldSpeedMultiplier : 1);
     public float MovementSpeedMultiplier
@@ -98,23 +98,23 @@ public class Aircraft : MonoBehaviour
         }
     }
 
-    public float EvasionInvincibilityTime => (Data?.Wings?.EvasionInvincibilityTime(WingsLevel) ?? 0.5f) * EvasionInvincibilityTimeMultiplier;
-    public float EvasionCooldown => (Data?.Wings?.EvasionCooldown(WingsLevel) ?? 1) * EvasionCooldownMultiplier;
-    public float EvasionSpeedMultiplier => (Data?.Wings?.EvasionSpeedMultiplier(WingsLevel) ?? 1) * EvasionSpeedMultiplierMultiplier;
+    public float EvasionInvincibilityTime => (Data?.Wings?.EvasionInvincibilityTime(WingsLevel) ?? GameCore.MinEvasionInvincibility) * EvasionInvincibilityTimeMultiplier;
+    public float EvasionCooldown => (Data?.Wings?.EvasionCooldown(WingsLevel) ?? GameCore.MinEvasionCooldown) * EvasionCooldownMultiplier;
+    public float EvasionSpeedMultiplier => (Data?.Wings?.EvasionSpeedMultiplier(WingsLevel) ?? GameCore.MinEvasionSpeedMultiplier) * EvasionSpeedMultiplierMultiplier;
 
-    public float ShieldSize => (Data?.Shield?.Size(ShieldLevel) ?? 0.2f) * ShieldSizeMultiplier;
+    public float ShieldSize => (Data?.Shield?.Size(ShieldLevel) ?? GameCore.MinShieldSize) * ShieldSizeMultiplier;
     /// <summary>
     /// Shield health has no multiplier, unlike the other shield stats.
     /// </summary>
-    public float ShieldHealth => Data?.Shield?.Health(ShieldLevel) ?? 1000;
-    public float ShieldChargeRate => (Data?.Shield?.ChargeRate(ShieldLevel) ?? 0) * ShieldChargeRateMultiplier;
-    public float ShieldConsumeRate => (Data?.Shield?.ConsumeRate(ShieldLevel) ?? 0) * ShieldConsumeRateMultiplier;
-    public float ShieldCooldown => (Data?.Shield?.Cooldown(ShieldLevel) ?? 0) * ShieldCooldownMultiplier;
+    public float ShieldHealth => Data?.Shield?.Health(ShieldLevel) ?? GameCore.MinShieldHealth;
+    public float ShieldChargeRate => (Data?.Shield?.ChargeRate(ShieldLevel) ?? GameCore.MinShieldChargeRate) * ShieldChargeRateMultiplier;
+    public float ShieldConsumeRate => (Data?.Shield?.ConsumeRate(ShieldLevel) ?? GameCore.MinShieldConsumeRate) * ShieldConsumeRateMultiplier;
+    public float ShieldCooldown => (Data?.Shield?.Cooldown(ShieldLevel) ?? GameCore.MinShieldCooldown) * ShieldCooldownMultiplier;
     /// <summary>
     /// With no shield data this falls back to 0, so shielding without data stops movement entirely.
     /// </summary>
-    public float ShieldSpeedMultiplier => (Data?.Shield?.SpeedMultiplier(ShieldLevel) ?? 0) * ShieldSpeedMultiplierMultiplier;
-    public float ShieldEffectChance => (Data?.Shield?.EffectChance(ShieldLevel) ?? 0) * ShieldEffectChanceMultiplier;
+    public float ShieldSpeedMultiplier => (Data?.Shield?.SpeedMultiplier(ShieldLevel) ?? GameCore.MinShieldSpeedMultiplier) * ShieldSpeedMultiplierMultiplier;
+    public float ShieldEffectChance => (Data?.Shield?.EffectChance(ShieldLevel) ?? GameCore.MinEffectChance) * ShieldEffectChanceMultiplier;
     /// <summary>
     /// Without shield data the first enum member is used.
     /// </summary>
@@ -127,45 +127,45 @@ public class Aircraft : MonoBehaviour
     public bool PrimaryWeaponMustReload => Data?.PrimaryWeapon?.MustReload ?? false;
     public bool PrimaryWeaponFaceNearestEnemy => Data?.PrimaryWeapon?.FaceNearestEnemy ?? false;
     public bool PrimaryWeaponIsMelee => Data?.PrimaryWeapon?.IsMelee ?? false;
-    public float PrimaryWeaponCooldown => (Data?.PrimaryWeapon?.Cooldown(PrimaryWeaponLevel) ?? 0.05f) * WeaponsCooldownMultiplier;
+    public float PrimaryWeaponCooldown => (Data?.PrimaryWeapon?.Cooldown(PrimaryWeaponLevel) ?? GameCore.MinWeaponCooldown) * WeaponsCooldownMultiplier;
     /// <summary>
     /// Reload extra time uses the same multiplier as cooldown, so cooldown bonuses also shorten
     /// reloads.
     /// </summary>
-    public float PrimaryWeaponReloadExtraTime => (Data?.PrimaryWeapon?.ReloadExtraTime(PrimaryWeaponLevel) ?? 0) * WeaponsCooldownMultiplier;
+    public float PrimaryWeaponReloadExtraTime => (Data?.PrimaryWeapon?.ReloadExtraTime(PrimaryWeaponLevel) ?? GameCore.MinWeaponReloadTime) * WeaponsCooldownMultiplier;
     /// <summary>
     /// The fractional bullet count is rounded to the nearest integer: 3 bullets at 1.5 gives 4.5,
     /// which Mathf.RoundToInt rounds to even, 4; at 1.6 it gives 4.8, so 5.
     /// </summary>
-    public int PrimaryWeaponBullets => Mathf.RoundToInt((Data?.PrimaryWeapon?.Bullets(PrimaryWeaponLevel) ?? 1) * WeaponsBulletsMultiplier);
-    public float PrimaryWeaponThreshold => (Data?.PrimaryWeapon?.Threshold(PrimaryWeaponLevel) ?? 0) * WeaponsThresholdMultiplier;
+    public int PrimaryWeaponBullets => Mathf.RoundToInt((Data?.PrimaryWeapon?.Bullets(PrimaryWeaponLevel) ?? GameCore.MinWeaponBullets) * WeaponsBulletsMultiplier);
+    public float PrimaryWeaponThreshold => (Data?.PrimaryWeapon?.Threshold(PrimaryWeaponLevel) ?? GameCore.MinWeaponThreshold) * WeaponsThresholdMultiplier;
     public bool PrimaryWeaponHasFixedThreshold => Data?.PrimaryWeapon?.IsThresholdFixed ?? false;
 
-    public float PrimaryWeaponOffset => Data?.PrimaryWeapon?.Offset(PrimaryWeaponLevel) ?? 0;
+    public float PrimaryWeaponOffset => Data?.PrimaryWeapon?.Offset(PrimaryWeaponLevel) ?? GameCore.MinWeaponOffset;
 
     public ProjectileData SecondaryWeaponProjectile => Data?.SecondaryWeapon?.Projectile;
     public int SecondaryWeaponPoolFillSize => Data?.SecondaryWeapon?.PoolFillSize ?? 1;
     public bool SecondaryWeaponMustReload => Data?.SecondaryWeapon?.MustReload ?? false;
     public bool SecondaryWeaponFaceNearestEnemy => Data?.SecondaryWeapon?.FaceNearestEnemy ?? false;
     public bool SecondaryWeaponIsMelee => Data?.SecondaryWeapon?.IsMelee ?? false;
-    public float SecondaryWeaponCooldown => (Data?.SecondaryWeapon?.Cooldown(SecondaryWeaponLevel) ?? 0.05f) * WeaponsCooldownMultiplier;
-    public float SecondaryWeaponReloadExtraTime => (Data?.SecondaryWeapon?.ReloadExtraTime(SecondaryWeaponLevel) ?? 0) * WeaponsCooldownMultiplier;
-    public int SecondaryWeaponBullets => Mathf.RoundToInt((Data?.SecondaryWeapon?.Bullets(SecondaryWeaponLevel) ?? 1) * WeaponsBulletsMultiplier);
-    public float SecondaryWeaponThreshold => (Data?.SecondaryWeapon?.Threshold(SecondaryWeaponLevel) ?? 0) * WeaponsThresholdMultiplier;
+    public float SecondaryWeaponCooldown => (Data?.SecondaryWeapon?.Cooldown(SecondaryWeaponLevel) ?? GameCore.MinWeaponCooldown) * WeaponsCooldownMultiplier;
+    public float SecondaryWeaponReloadExtraTime => (Data?.SecondaryWeapon?.ReloadExtraTime(SecondaryWeaponLevel) ?? GameCore.MinWeaponReloadTime) * WeaponsCooldownMultiplier;
+    public int SecondaryWeaponBullets => Mathf.RoundToInt((Data?.SecondaryWeapon?.Bullets(SecondaryWeaponLevel) ?? GameCore.MinWeaponBullets) * WeaponsBulletsMultiplier);
+    public float SecondaryWeaponThreshold => (Data?.SecondaryWeapon?.Threshold(SecondaryWeaponLevel) ?? GameCore.MinWeaponThreshold) * WeaponsThresholdMultiplier;
     public bool SecondaryWeaponHasFixedThreshold => Data?.SecondaryWeapon?.IsThresholdFixed ?? false;
 
-    public float SecondaryWeaponOffset => Data?.SecondaryWeapon?.Offset(SecondaryWeaponLevel) ?? 0;
+    public float SecondaryWeaponOffset => Data?.SecondaryWeapon?.Offset(SecondaryWeaponLevel) ?? GameCore.MinWeaponOffset;
 
-    public float SpecialChargeRate => (Data?.SpecialAction?.ChargeRate(SpecialActionLevel) ?? 1.5f) * SpecialChargeRateMultiplier;
+    public float SpecialChargeRate => (Data?.SpecialAction?.ChargeRate(SpecialActionLevel) ?? GameCore.MinSpecialChargeRate) * SpecialChargeRateMultiplier;
 
     /// <summary>
     /// Each special-action stat reads only from its matching data type; for any other action type
     /// it returns the listed fallback.
     /// </summary>
     public List<ProjectileData> SpecialFireProjectiles => (Data?.SpecialAction as SpecialFireFrenzyData)?.Projectiles;
-    public int SpecialFireProjectilesCount => (Data?.SpecialAction as SpecialFireFrenzyData)?.ProjectilesCount(SpecialActionLevel) ?? 10;
-    public float SpecialFireCooldown => (Data?.SpecialAction as SpecialFireFrenzyData)?.FireCooldown(SpecialActionLevel) ?? 0.05f;
-    public int SpecialFireAreaOfEffect => (Data?.SpecialAction as SpecialFireFrenzyData)?.AreaOfEffect(SpecialActionLevel) ?? 0;
+    public int SpecialFireProjectilesCount => (Data?.SpecialAction as SpecialFireFrenzyData)?.ProjectilesCount(SpecialActionLevel) ?? GameCore.MinSpecialFireProjectilesCount;
+    public float SpecialFireCooldown => (Data?.SpecialAction as SpecialFireFrenzyData)?.FireCooldown(SpecialActionLevel) ?? GameCore.MinSpecialFireCooldown;
+    public int SpecialFireAreaOfEffect => (Data?.SpecialAction as SpecialFireFrenzyData)?.AreaOfEffect(SpecialActionLevel) ?? GameCore.MinSpecialFireAreaOfEffect;
 
 
     public BaseEffectData SpecialPowerUpEffect => (Data?.SpecialAction as SpecialPowerUpData)?.Effect;
@@ -174,12 +174,12 @@ public class Aircraft : MonoBehaviour
     public GameObject SpecialSummonSpawnEffect => (Data?.SpecialAction as SpecialSummonData)?.SpawnEffect;
     public float SpecialSummonSpawnDistance => (Data?.SpecialAction as SpecialSummonData)?.SpawnDistance ?? 0;
     public float SpecialSummonScale => (Data?.SpecialAction as SpecialSummonData)?.ScaleMultiplier ?? 1;
-    public float SpecialSummonDuration => (Data?.SpecialAction as SpecialSummonData)?.Duration(SpecialActionLevel) ?? 1f;
-    public int SpecialSummonLevel => (Data?.SpecialAction as SpecialSummonData)?.SupportLevel(SpecialActionLevel) ?? 0;
+    public float SpecialSummonDuration => (Data?.SpecialAction as SpecialSummonData)?.Duration(SpecialActionLevel) ?? GameCore.MinSpecialSummonDuration;
+    public int SpecialSummonLevel => (Data?.SpecialAction as SpecialSummonData)?.SupportLevel(SpecialActionLevel) ?? GameCore.MinSpecialSummonLevel;
 
     public Material SpecialInvincibilityMaterial => (Data?.SpecialAction as SpecialInvincibilityData)?.SpecialMaterial;
-    public float SpecialInvincibilityDuration => (Data?.SpecialAction as SpecialInvincibilityData)?.Duration(SpecialActionLevel) ?? 1f;
-    public int SpecialInvincibilityHealValue => (Data?.SpecialAction as SpecialInvincibilityData)?.HealValue(SpecialActionLevel) ?? 1;
+    public float SpecialInvincibilityDuration => (Data?.SpecialAction as SpecialInvincibilityData)?.Duration(SpecialActionLevel) ?? GameCore.MinSpecialInvincibilityDuration;
+    public int SpecialInvincibilityHealValue => (Data?.SpecialAction as SpecialInvincibilityData)?.HealValue(SpecialActionLevel) ?? GameCore.MinSpecialInvincibilityHealValue;
 
 
     public bool IsEvading { get; set; } = false;
