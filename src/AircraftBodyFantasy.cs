@@ -33,9 +33,9 @@ public class AircraftBodyFantasy : AircraftBody
         do
         {
             t += Time.deltaTime;
-            transform.localScale = Vector3.Lerp(scale, Vector3.zero, t / 0.1f);
+            transform.localScale = Vector3.Lerp(scale, Vector3.zero, t / GameCore.FantasyEvasionAnimationTime);
             yield return null;
-        } while (t < 0.1f);
+        } while (t < GameCore.FantasyEvasionAnimationTime);
 
         // Waits for the base invincibility to end before restoring the scale.
         yield return StartCoroutine(base.EvadeInvincibility());
@@ -44,9 +44,9 @@ public class AircraftBodyFantasy : AircraftBody
         do
         {
             t += Time.deltaTime;
-            transform.localScale = Vector3.Lerp(Vector3.zero, scale, t / 0.1f);
+            transform.localScale = Vector3.Lerp(Vector3.zero, scale, t / GameCore.FantasyEvasionAnimationTime);
             yield return null;
-        } while (t < 0.1f);
+        } while (t < GameCore.FantasyEvasionAnimationTime);
     }
 
     protected override void OnDisable()

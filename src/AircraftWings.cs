@@ -89,7 +89,7 @@ public class AircraftWings : AircraftPart
         // Worked example with base speed 10, aircraft speed 20, inputZ 1: (10 + 20 + 5) * 1 * 0.1
         // = 3.5; with inputZ -1 the middle factor (inputZ + 1) / 2 is 0, so thrust stops when
         // reversing.
-        float finalSpeedFactor = (levelBaseSpeed + (aircraftSpeed * inputZ) + 5) * ((inputZ + 1) / 2) * 0.1f;
+        float finalSpeedFactor = (levelBaseSpeed + (aircraftSpeed * inputZ) + GameCore.PropulsorSpeedBaseValue) * ((inputZ + 1) / 2) * GameCore.PropulsorSpeedMultiplier;
 
         foreach (ParticleSystem propulsor in propulsorsContainer.GetComponentsInChildren<ParticleSystem>())
         {

@@ -87,10 +87,10 @@ public class WeaponContainer : MonoBehaviour
 
         // The rotation is spread over about one second; overlapping view changes run their
         // coroutines at the same time.
-        while(t < 1)
+        while(t < GameCore.WeaponRotationTime)
         {
             t += Time.deltaTime;
-            gameObject.transform.localRotation = Quaternion.Lerp(startRotation, endRotation, t / 1);
+            gameObject.transform.localRotation = Quaternion.Lerp(startRotation, endRotation, t / GameCore.WeaponRotationTime);
             yield return null;
         }
     }

@@ -137,10 +137,10 @@ public class WeaponMuzzle : MonoBehaviour
 
         // Blends over one second; elapsedTime may pass 1 on the last frame, so Lerp clamps it to
         // the end rotation.
-        while (elapsedTime < 1f)
+        while (elapsedTime < GameCore.WeaponRotationTime)
         {
             elapsedTime += Time.deltaTime;
-            transform.localRotation = Quaternion.Lerp(startRotation, endRotation, elapsedTime / 1f);
+            transform.localRotation = Quaternion.Lerp(startRotation, endRotation, elapsedTime / GameCore.WeaponRotationTime);
             // The rest orientation follows the animation so later aiming clamps around the new
             // view pose.
             baseRotation = transform.localRotation;
