@@ -106,7 +106,7 @@ public class Health : MonoBehaviour
     {
         isInvulnerableByRespawn = true;
 
-        yield return new WaitForSeconds(1);
+        yield return new WaitForSeconds(GameCore.RespawnInvulnerabilityTime);
 
         isInvulnerableByRespawn = false;
     }
@@ -136,7 +136,7 @@ public class Health : MonoBehaviour
             Animator shakeAnim = mainTransform.gameObject.GetComponent<AircraftBody>()?.GetComponent<Animator>();
             if (shakeAnim != null)
             {
-                shakeAnim.SetTrigger("ShakeTrigger");
+                shakeAnim.SetTrigger(GameCore.AnimatorShakeTriggerName);
             }
 
             StartCoroutine(FlashingEffect());
@@ -189,7 +189,7 @@ public class Health : MonoBehaviour
         }
 
         // Realtime wait so the flash still ends if time scale is zero.
-        yield return new WaitForSecondsRealtime(0.08f);
+        yield return new WaitForSecondsRealtime(GameCore.HitFlashDuration);
 
         for (int i = 0; i < renderers.Length; i++)
         {
@@ -208,7 +208,7 @@ public class Health : MonoBehaviour
         try
         {
             Time.timeScale = 0f;
-            yield return new WaitForSecondsRealtime(0.04f);
+            yield return new WaitForSecondsRealtime(GameCore.HitStopDuration);
         }
         finally
         {
