@@ -28,7 +28,7 @@ public class AircraftData : EntityDestroyableData
     AircraftBodyData body;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
-    [Range(0, 10)]
+    [Range(0, GameCore.MaxAircraftPartLevel)]
     public int BodyLevel;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
@@ -36,7 +36,7 @@ public class AircraftData : EntityDestroyableData
     AircraftWingsData wings;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
-    [Range(0, 10)]
+    [Range(0, GameCore.MaxAircraftPartLevel)]
     public int WingsLevel;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
@@ -44,7 +44,7 @@ public class AircraftData : EntityDestroyableData
     AircraftWeaponData primaryWeapon;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
-    [Range(0, 10)]
+    [Range(0, GameCore.MaxAircraftPartLevel)]
     public int PrimaryWeaponLevel;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
@@ -52,7 +52,7 @@ public class AircraftData : EntityDestroyableData
     AircraftWeaponData secondaryWeapon;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
-    [Range(0, 10)]
+    [Range(0, GameCore.MaxAircraftPartLevel)]
     public int SecondaryWeaponLevel;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
@@ -60,7 +60,7 @@ public class AircraftData : EntityDestroyableData
     AircraftShieldData shield;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
-    [Range(0, 10)]
+    [Range(0, GameCore.MaxAircraftPartLevel)]
     public int ShieldLevel;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
@@ -68,7 +68,7 @@ public class AircraftData : EntityDestroyableData
     SpecialActionData specialAction;
     [BoxGroup("Parameters")]
     [VerticalGroup("Parameters/H/V/V2")]
-    [Range(0, 10)]
+    [Range(0, GameCore.MaxAircraftPartLevel)]
     public int SpecialActionLevel;
 
     // AI mods
