@@ -346,7 +346,7 @@ public class LevelManager : MonoBehaviour
                 {
                     UIUtilityCanvas.Instance.MessagePanel.Display(
                         GameCore.SorakuAvatar.Icon,
-                        GameCore.SorakuName,
+                        "Soraku",
                         stageEvent.Messages);
                 }
             }
