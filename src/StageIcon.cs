@@ -40,9 +40,8 @@ public class StageIcon : MonoBehaviour
 	{
 		get
 		{
-			StageStatusData stageStatusData = statusData;
 			// False before Start runs or when no status matches.
-			return stageStatusData != null && stageStatusData.Unlocked;
+			return statusData != null && statusData.Unlocked;
 		}
 	}
 
