@@ -64,14 +64,14 @@ public class StageIcon : MonoBehaviour
 			rankCIcon.SetActive(value: false);
 			// Walks rewards from last to first and stops at the first one the best score beats, so
 			// rewards are expected ordered by rising MinimumScore; the highest rank passed wins.
-			for (int num = stage.Rewards.Count - 1; num >= 0; num--)
+			for (int i = stage.Rewards.Count - 1; i >= 0; i--)
 			{
-				StageReward stageReward = stage.Rewards[num];
+				StageReward stageReward = stage.Rewards[i];
 				// Strictly greater: a score equal to MinimumScore does not earn that rank.
 				if (statusData.MaxScore > stageReward.MinimumScore)
 				{
 					// Setting the counter to -1 ends the loop after this reward.
-					num = -1;
+					i = -1;
 					if (stageReward.Rank.Rank == "S")
 					{
 						rankSIcon.SetActive(value: true);
