@@ -35,51 +35,51 @@ public class UIUpgradePanel : ChoicePanelManager
         var shieldAircraftPartData = part as AircraftShieldData;
         var specialActionData = part as SpecialActionData;
 
-        var pbool = bodyPartData is AircraftBodyData;
-        var wbool = wingAircraftPartData is AircraftWingsData;
+        var isBody = bodyPartData is AircraftBodyData;
+        var isWings = wingAircraftPartData is AircraftWingsData;
         // Primary and secondary both cast to AircraftWeaponData, so the Slot value is what tells
         // them apart.
-        var pwbool = primWpnAircraftPartData is AircraftWeaponData && (primWpnAircraftPartData as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Primary;
-        var swbool = secWpnAircraftPartData is AircraftWeaponData && (secWpnAircraftPartData as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Secondary;
-        var sbool = shieldAircraftPartData is AircraftShieldData;
-        var spespecificbool = specialActionData is SpecialActionData;
+        var isPrimWpn = primWpnAircraftPartData is AircraftWeaponData && (primWpnAircraftPartData as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Primary;
+        var isSecWpn = secWpnAircraftPartData is AircraftWeaponData && (secWpnAircraftPartData as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Secondary;
+        var isShield = shieldAircraftPartData is AircraftShieldData;
+        var isSpecial = specialActionData is SpecialActionData;
 
 
         // Assumes part is not null; a null part would fail here.
         PreviewImage.sprite = part.PreviewImage;
 
         // At most one slot is shown, since a part has only one of these types.
-        BodySlot.gameObject.SetActive(pbool);
-        WingsSlot.gameObject.SetActive(wbool);
-        PrimWpnSlot.gameObject.SetActive(pwbool);
-        SecWpnSlot.gameObject.SetActive(swbool);
-        ShieldSlot.gameObject.SetActive(sbool);
-        SpecialSlot.gameObject.SetActive(spespecificbool);
+        BodySlot.gameObject.SetActive(isBody);
+        WingsSlot.gameObject.SetActive(isWings);
+        PrimWpnSlot.gameObject.SetActive(isPrimWpn);
+        SecWpnSlot.gameObject.SetActive(isSecWpn);
+        ShieldSlot.gameObject.SetActive(isShield);
+        SpecialSlot.gameObject.SetActive(isSpecial);
 
 
-        if (pbool)
+        if (isBody)
         {
             // Compares the part at the given level with the same part one level up.
             BodySlot.SetComparisonData(bodyPartData, level, bodyPartData, level + 1);
         }
-        else if (wbool)
+        else if (isWings)
         {
             // Wings take an extra flag that the other slots do not; it is always false here.
             WingsSlot.SetComparisonData(wingAircraftPartData, level, false, wingAircraftPartData, level + 1);
         }
-        else if (pwbool)
+        else if (isPrimWpn)
         {
             PrimWpnSlot.SetComparisonData(primWpnAircraftPartData, level, primWpnAircraftPartData, level + 1);
         }
-        else if (swbool)
+        else if (isSecWpn)
         {
             SecWpnSlot.SetComparisonData(secWpnAircraftPartData, level, secWpnAircraftPartData, level + 1);
         } 
-        else if (sbool)
+        else if (isShield)
         {
             ShieldSlot.SetComparisonData(shieldAircraftPartData, level, shieldAircraftPartData, level + 1);
         }
-        else if (spespecificbool)
+        else if (isSpecial)
         {
             SpecialSlot.SetComparisonData(specialActionData, level, specialActionData, level + 1);
         }
