@@ -39,8 +39,8 @@ public class UIUpgradePanel : ChoicePanelManager
         var isWings = wingAircraftPartData is AircraftWingsData;
         // Primary and secondary both cast to AircraftWeaponData, so the Slot value is what tells
         // them apart.
-        var isPrimWpn = primWpnAircraftPartData is AircraftWeaponData && (primWpnAircraftPartData as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Primary;
-        var isSecWpn = secWpnAircraftPartData is AircraftWeaponData && (secWpnAircraftPartData as AircraftWeaponData).Slot == AircraftWeaponData.WeaponSlot.Secondary;
+        var isPrimWpn = primWpnAircraftPartData is AircraftWeaponData && primWpnAircraftPartData.Slot == AircraftWeaponData.WeaponSlot.Primary;
+        var isSecWpn = secWpnAircraftPartData is AircraftWeaponData && secWpnAircraftPartData.Slot == AircraftWeaponData.WeaponSlot.Secondary;
         var isShield = shieldAircraftPartData is AircraftShieldData;
         var isSpecial = specialActionData is SpecialActionData;
 
