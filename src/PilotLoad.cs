@@ -91,7 +91,7 @@ public class PilotLoad : UIPanel
         // The row is found through the selected object's parent chain, so selecting any child of a
         // row works.
         var uiPilotLoadData = EventSystem.current.currentSelectedGameObject?.GetComponentInParent<UIPilotLoadData>();
-        pilotData = uiPilotLoadData?.RecordData;
+        pilotData = uiPilotLoadData?.PilotData;
         pilotName = pilotData?.Name;
 
         // Returns early when there is no dialog or no row is selected, and in that case focus is

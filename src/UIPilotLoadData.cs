@@ -23,16 +23,16 @@ public class UIPilotLoadData : MonoBehaviour
     /// <summary>
     /// The pilot shown in the row.
     /// </summary>
-    public PilotData RecordData { get; private set; }
+    public PilotData PilotData { get; private set; }
 
     private void Awake()
     {
-        GetComponent<Button>().onClick.AddListener(() => PilotSelected?.Invoke(RecordData));
+        GetComponent<Button>().onClick.AddListener(() => PilotSelected?.Invoke(PilotData));
     }
 
     public void Initialize(PilotData pilotData)
     {
-        RecordData = pilotData;
+        PilotData = pilotData;
 
         // A missing avatar ID leaves the sprite null instead of throwing.
         avatarImage.sprite = AvatarListDB.GetAvatarByID(pilotData.AvatarID)?.Icon;
