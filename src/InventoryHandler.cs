@@ -264,33 +264,33 @@ public class InventoryHandler : MonoBehaviour
         {
             // The preview shows the next level, up to a cap of 10. At level 4 it compares against
             // 5, and at level 10 against 10.
-            BodyUpgradeSlot.SetComparisonData(itemData as AircraftBodyData, inventoryItem.Level, itemData as AircraftBodyData, inventoryItem.Level < 10 ? inventoryItem.Level + 1 : inventoryItem.Level);
+            BodyUpgradeSlot.SetComparisonData(itemData as AircraftBodyData, inventoryItem.Level, itemData as AircraftBodyData, inventoryItem.Level < MaxAircraftPartLevel ? inventoryItem.Level + 1 : inventoryItem.Level);
             // The stored cost is checked in SelectItem, where a cost of 0 rejects the upgrade.
             currentCost = BodyUpgradeSlot.SetUpgradeCost(itemData, inventoryItem.Level);
         }
         else if (isWings)
         {
-            WingsUpgradeSlot.SetComparisonData(itemData as AircraftWingsData, inventoryItem.Level, false, itemData as AircraftWingsData, inventoryItem.Level < 10 ? inventoryItem.Level + 1 : inventoryItem.Level);
+            WingsUpgradeSlot.SetComparisonData(itemData as AircraftWingsData, inventoryItem.Level, false, itemData as AircraftWingsData, inventoryItem.Level < MaxAircraftPartLevel ? inventoryItem.Level + 1 : inventoryItem.Level);
             currentCost = WingsUpgradeSlot.SetUpgradeCost(itemData, inventoryItem.Level);
         }
         else if (isPrimWpn)
         {
-            PrimWpnUpgradeSlot.SetComparisonData(itemData as AircraftWeaponData, inventoryItem.Level, itemData as AircraftWeaponData, inventoryItem.Level < 10 ? inventoryItem.Level + 1 : inventoryItem.Level);
+            PrimWpnUpgradeSlot.SetComparisonData(itemData as AircraftWeaponData, inventoryItem.Level, itemData as AircraftWeaponData, inventoryItem.Level < MaxAircraftPartLevel ? inventoryItem.Level + 1 : inventoryItem.Level);
             currentCost = PrimWpnUpgradeSlot.SetUpgradeCost(itemData, inventoryItem.Level);
         }
         else if (isSecWpn)
         {
-            SecWpnUpgradeSlot.SetComparisonData(itemData as AircraftWeaponData, inventoryItem.Level, itemData as AircraftWeaponData, inventoryItem.Level < 10 ? inventoryItem.Level + 1 : inventoryItem.Level);
+            SecWpnUpgradeSlot.SetComparisonData(itemData as AircraftWeaponData, inventoryItem.Level, itemData as AircraftWeaponData, inventoryItem.Level < MaxAircraftPartLevel ? inventoryItem.Level + 1 : inventoryItem.Level);
             currentCost = SecWpnUpgradeSlot.SetUpgradeCost(itemData, inventoryItem.Level);
         }
         else if (isShield)
         {
-            ShieldUpgradeSlot.SetComparisonData(itemData as AircraftShieldData, inventoryItem.Level, itemData as AircraftShieldData, inventoryItem.Level < 10 ? inventoryItem.Level + 1 : inventoryItem.Level);
+            ShieldUpgradeSlot.SetComparisonData(itemData as AircraftShieldData, inventoryItem.Level, itemData as AircraftShieldData, inventoryItem.Level < MaxAircraftPartLevel ? inventoryItem.Level + 1 : inventoryItem.Level);
             currentCost = ShieldUpgradeSlot.SetUpgradeCost(itemData, inventoryItem.Level);
         }
         else if (isSpecial)
         {
-            SpecialUpgradeSlot.SetComparisonData(itemData as SpecialActionData, inventoryItem.Level, itemData as SpecialActionData, inventoryItem.Level < 10 ? inventoryItem.Level + 1 : inventoryItem.Level);
+            SpecialUpgradeSlot.SetComparisonData(itemData as SpecialActionData, inventoryItem.Level, itemData as SpecialActionData, inventoryItem.Level < MaxAircraftPartLevel ? inventoryItem.Level + 1 : inventoryItem.Level);
             currentCost = SpecialUpgradeSlot.SetUpgradeCost(itemData, inventoryItem.Level);
         }
     }

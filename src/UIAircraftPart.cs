@@ -97,7 +97,7 @@ public abstract class UIAircraftPart : MonoBehaviour
         int cost = 0;
         // Level 10 or more is treated as the top level, where no cost is looked up and 0 is
         // returned.
-        if (level < 10)
+        if (level < GameCore.MaxAircraftPartLevel)
         {
             // Needs a non-null partData; a null part here throws.
             cost = partData.Family.GetLevelUpCostAtLevel(level);

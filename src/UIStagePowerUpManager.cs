@@ -63,7 +63,7 @@ public class UIStagePowerUpManager : MonoBehaviour
         // upgrade; every call adds exactly one item, so there are always six.
         if (aircraftPart != null)
         {
-            if (level < 10)
+            if (level < GameCore.MaxAircraftPartLevel)
             {
                 availableItems.Add(item);
             }
