@@ -190,7 +190,7 @@ public class PilotMenuHandler : MonoBehaviour
     private IEnumerator InstantiatePilotDisplay()
     {
         // Builds 100 pooled rows, one per frame, matching the limit NewPilot enforces.
-        for (int i = 0; i < 100; i++)
+        for (int i = 0; i < GameCore.MaxPilots; i++)
         {
             Instantiate(pilotDisplay.gameObject, pilotDisplayContainer);
             yield return new WaitForEndOfFrame();
@@ -200,7 +200,7 @@ public class PilotMenuHandler : MonoBehaviour
     public void NewPilot()
     {
         // The limit counts the pilots loaded in Start plus or minus later changes.
-        if (currentPilots >= 100) { return; }
+        if (currentPilots >= GameCore.MaxPilots) { return; }
 
         mainMenuNavigator.enabled = false;
 
