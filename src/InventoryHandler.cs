@@ -384,7 +384,7 @@ public class InventoryHandler : MonoBehaviour
         PlayerInput.Menu.Move.performed -= NavigateItems;
         PlayerInput.Menu.Confirm.performed -= SelectItem;
         PlayerInput.Menu.Cancel.performed -= CloseScene;
-        TransitionManager.Instance?.SetNewScene(5);
+        TransitionManager.Instance?.SetNewScene((int)GameCore.Scenes.AdventureMap);
     }
 
     private void BackToNavigation(UnityEngine.InputSystem.InputAction.CallbackContext obj)

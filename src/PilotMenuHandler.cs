@@ -275,7 +275,7 @@ public class PilotMenuHandler : MonoBehaviour
         PilotDataList.Update(GameCore.CurrentPilot);
 
         //Load simulator
-        TransitionManager.Instance?.SetNewScene(1);
+        TransitionManager.Instance?.SetNewScene((int)GameCore.Scenes.MainMenu);
     }
 
     private void DeletePilotData(PilotData pilotData)
