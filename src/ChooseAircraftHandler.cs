@@ -379,7 +379,7 @@ public class ChooseAircraftHandler : AircraftsNavigator
 
         adventureData.Aircrafts = new List<AircraftBuildData>();
         // Reserves one aircraft slot, which slot 0 fills at the end.
-        for (int i = 0; i < 1; i++)
+        for (int i = 0; i < GameCore.AdventureStartingSlots; i++)
             adventureData.Aircrafts.Add(null);
 
         adventureData.InventoryItems = new List<InventoryItemData>();
