@@ -28,8 +28,8 @@ public class UIScore : MonoBehaviour
         {
             // Every half second the multiplier drops by 10, which makes 20 per second, for as long
             // as this component runs.
-            yield return new WaitForSeconds(0.5f);
-            GameCore.CurrentRunData.AlterMultiplier(-10.0f);
+            yield return new WaitForSeconds(GameCore.MultiplierDropTime);
+            GameCore.CurrentRunData.AlterMultiplier(GameCore.MultiplierDropRate);
         }
     }
 }
