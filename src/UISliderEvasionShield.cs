@@ -117,7 +117,7 @@ public class UISliderEvasionShield : MonoBehaviour
             {
                 AudioManager.Instance?.PlaySFX(AudioManager.Instance.ShieldConsumedSFX, 1.0f);
             }
-            else if (lastValue > (slider.maxValue * 0.3f) && slider.value <= (slider.maxValue * 0.3f))
+            else if (lastValue > (slider.maxValue * GameCore.ShieldWarningPercentage) && slider.value <= (slider.maxValue * GameCore.ShieldWarningPercentage))
             {
                 AudioManager.Instance?.PlaySFX(AudioManager.Instance.ShieldWarningSFX, 1.0f);
             }
