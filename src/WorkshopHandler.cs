@@ -612,8 +612,6 @@ public class WorkshopHandler : AircraftsNavigator
 
     private void EquipmentUpgradeRequest(EquipmentSlot slot, AircraftPartMenuItem part)
     {
-        AircraftData ad = currentAircraft.Data;
-
         upgradingItem = part;
         upgradingSlot = slot;
 
