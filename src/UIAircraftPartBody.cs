@@ -67,10 +67,10 @@ public class UIAircraftPartBody : UIAircraftPart
 
             // Each branch fills the slot with the stat name, its value and two further numbers
             // that differ per stat; indices past the last stat hide their slot.
-            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, bodyData_1.TotalHealth(level_1), 1, 5000);
+            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, bodyData_1.TotalHealth(level_1), GameCore.MinTotalHealth, GameCore.MaxTotalHealth);
             else if (index == 1) slot.Fill(GameCore.StatsDictionary.StatDamageReduction, bodyData_1.DamageReduction(level_1) * 100f, 0, 50);
-            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatPrimaryWeaponAmount, bodyData_1.PrimWpnAmount(level_1), 1, 4);
-            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatSecondaryWeaponAmount, bodyData_1.SecWpnAmount(level_1), 1, 4);
+            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatPrimaryWeaponAmount, bodyData_1.PrimWpnAmount(level_1), GameCore.MinWeaponAmount, GameCore.MaxWeaponAmount);
+            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatSecondaryWeaponAmount, bodyData_1.SecWpnAmount(level_1), GameCore.MinWeaponAmount, GameCore.MaxWeaponAmount);
             else slot.Hide();
 
             index++;
@@ -91,10 +91,10 @@ public class UIAircraftPartBody : UIAircraftPart
         for (int i = 0; i < statSlots.Count; i++)
         {
             UIAircraftStat slot = statSlots[i];
-            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, bodyData_1?.TotalHealth(level_1), bodyData_2?.TotalHealth(level_2), 1, 5000, true);
+            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, bodyData_1?.TotalHealth(level_1), bodyData_2?.TotalHealth(level_2), GameCore.MinTotalHealth, GameCore.MaxTotalHealth, true);
             else if (index == 1) slot.Fill(GameCore.StatsDictionary.StatDamageReduction, bodyData_1?.DamageReduction(level_1) * 100f, bodyData_2?.DamageReduction(level_2) * 100f, 0, 50, true);
-            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatPrimaryWeaponAmount, bodyData_1?.PrimWpnAmount(level_1), bodyData_2?.PrimWpnAmount(level_2), 1, 4, true);
-            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatSecondaryWeaponAmount, bodyData_1?.SecWpnAmount(level_1), bodyData_2?.SecWpnAmount(level_2), 1, 4, true);
+            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatPrimaryWeaponAmount, bodyData_1?.PrimWpnAmount(level_1), bodyData_2?.PrimWpnAmount(level_2), GameCore.MinWeaponAmount, GameCore.MaxWeaponAmount, true);
+            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatSecondaryWeaponAmount, bodyData_1?.SecWpnAmount(level_1), bodyData_2?.SecWpnAmount(level_2), GameCore.MinWeaponAmount, GameCore.MaxWeaponAmount, true);
             else slot.Hide();
 
             index++;
