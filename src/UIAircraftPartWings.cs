@@ -91,17 +91,17 @@ public class UIAircraftPartWings : UIAircraftPart
                 // Movement speed uses a bar that starts at 20, so values at or below 20 show an
                 // empty bar.
                 statSlot.Fill(StatsDictionary.StatMovementSpeed,
-                              wingsData_1.MovementSpeed(level_1), 20, 65, true);
+                              wingsData_1.MovementSpeed(level_1), MinMovementSpeed, MaxMovementSpeed, true);
             }
             else if (statToDisplay == 1)
             {
                 statSlot.Fill(StatsDictionary.StatEvasionCooldown,
-                              wingsData_1.EvasionCooldown(level_1), 1, 2, !hasShield);
+                              wingsData_1.EvasionCooldown(level_1), MinEvasionCooldown, MaxEvasionCooldown, !hasShield);
             }
             else if (statToDisplay == 2)
             {
                 statSlot.Fill(StatsDictionary.StatEvasionInvincibility,
-                              wingsData_1.EvasionInvincibilityTime(level_1), 0.5f, 1, !hasShield);
+                              wingsData_1.EvasionInvincibilityTime(level_1), MinEvasionInvincibility, MaxEvasionInvincibility, !hasShield);
             }
             else if (statToDisplay == 3)
             {
@@ -135,20 +135,20 @@ public class UIAircraftPartWings : UIAircraftPart
             {
                 statSlot.Fill(StatsDictionary.StatMovementSpeed,
                               wingsData_1?.MovementSpeed(level_1),
-                              wingsData_2?.MovementSpeed(level_2), 20, 65, true);
+                              wingsData_2?.MovementSpeed(level_2), MinMovementSpeed, MaxMovementSpeed, true);
             }
             else if (statToDisplay == 1)
             {
                 // Evasion cooldown is "lower is better".
                 statSlot.Fill(StatsDictionary.StatEvasionCooldown,
                               wingsData_1?.EvasionCooldown(level_1),
-                              wingsData_2?.EvasionCooldown(level_2), 1, 2, false);
+                              wingsData_2?.EvasionCooldown(level_2), MinEvasionCooldown, MaxEvasionCooldown, false);
             }
             else if (statToDisplay == 2)
             {
                 statSlot.Fill(StatsDictionary.StatEvasionInvincibility,
                               wingsData_1?.EvasionInvincibilityTime(level_1),
-                              wingsData_2?.EvasionInvincibilityTime(level_2), 0.5f, 1, true);
+                              wingsData_2?.EvasionInvincibilityTime(level_2), MinEvasionInvincibility, MaxEvasionInvincibility, true);
             }
             else if (statToDisplay == 3)
             {
