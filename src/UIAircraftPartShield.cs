@@ -72,8 +72,8 @@ public class UIAircraftPartShield : UIAircraftPart
             if (index == 0) slot.Fill(GameCore.StatsDictionary.StatShieldSize, shieldData_1.Size(level_1)*100, 20, 300);
             else if (index == 1) slot.Fill(GameCore.StatsDictionary.StatShieldChargeRate, 100 / shieldData_1.ChargeRate(level_1), float.PositiveInfinity, 0.25f, shieldData_1.ChargeRate(level_1) > 0);
             else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatShieldConsumeRate, 100 / shieldData_1.ConsumeRate(level_1), float.PositiveInfinity, 0.25f, shieldData_1.ConsumeRate(level_1) > 0);
-            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, shieldData_1.Health(level_1), 1000, 10000, shieldData_1.Health(level_1) > 0);
-            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatShieldCooldown, shieldData_1.Cooldown(level_1), 0f, 3f, shieldData_1.Cooldown(level_1) > 0);
+            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, shieldData_1.Health(level_1), GameCore.MinShieldHealth, GameCore.MaxShieldHealth, shieldData_1.Health(level_1) > 0);
+            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatShieldCooldown, shieldData_1.Cooldown(level_1), GameCore.MinShieldCooldown, GameCore.MaxShieldCooldown, shieldData_1.Cooldown(level_1) > 0);
             else if (index == 5) slot.Fill(GameCore.StatsDictionary.StatShieldSpeedMultiplier, shieldData_1.SpeedMultiplier(level_1) * 100, 0, 300f, shieldData_1.SpeedMultiplier(level_1) > 0);
             else if (index == 6) slot.Fill(GameCore.StatsDictionary.StatSelfEffect, shieldData_1.Effect?.EffectName ?? GameCore.StatsDictionary.Empty, shieldData_1.Effect != null);
             else if (index == 7) slot.Fill(GameCore.StatsDictionary.StatSelfEffectChance, shieldData_1.EffectChance(level_1) * 100, 0, 100f, shieldData_1.Effect != null);
@@ -99,8 +99,8 @@ public class UIAircraftPartShield : UIAircraftPart
             if (index == 0) slot.Fill(GameCore.StatsDictionary.StatShieldSize, shieldData_1?.Size(level_1)*100, shieldData_2?.Size(level_2)*100, 20, 300, true);
             else if (index == 1) slot.Fill(GameCore.StatsDictionary.StatShieldChargeRate, 100 / shieldData_1?.ChargeRate(level_1), 100 / shieldData_2?.ChargeRate(level_2), float.PositiveInfinity, 0.25f, false);
             else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatShieldConsumeRate, 100 / shieldData_1?.ConsumeRate(level_1), 100 / shieldData_2?.ConsumeRate(level_2), float.PositiveInfinity, 0.25f, true);
-            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, shieldData_1?.Health(level_1), shieldData_2?.Health(level_2), 1000, 10000, true);
-            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatShieldCooldown, shieldData_1?.Cooldown(level_1), shieldData_2?.Cooldown(level_2), 0f, 3f, false);
+            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatTotalHealth, shieldData_1?.Health(level_1), shieldData_2?.Health(level_2), GameCore.MinShieldHealth, GameCore.MaxShieldHealth, true);
+            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatShieldCooldown, shieldData_1?.Cooldown(level_1), shieldData_2?.Cooldown(level_2), GameCore.MinShieldCooldown, GameCore.MaxShieldCooldown, false);
             else if (index == 5) slot.Fill(GameCore.StatsDictionary.StatShieldSpeedMultiplier, shieldData_1?.SpeedMultiplier(level_1) * 100f, shieldData_2?.SpeedMultiplier(level_2) * 100f, 0, 300f, true);
             else if (index == 6) slot.Fill(GameCore.StatsDictionary.StatSelfEffect, shieldData_1?.Effect?.EffectName ?? GameCore.StatsDictionary.Empty, shieldData_2?.Effect?.EffectName ?? GameCore.StatsDictionary.Empty);
             else if (index == 7) slot.Fill(GameCore.StatsDictionary.StatSelfEffectChance, shieldData_1?.EffectChance(level_1) * 100f, shieldData_2?.EffectChance(level_2) * 100f, 0, 100f, true);
