@@ -75,20 +75,20 @@ public class UIAircraftPartSpecial : UIAircraftPart
 
             // Charge rate is shown as 100 / rate; the two further numbers are 100 / 1.5 and 100 /
             // 6.6, in the same inverted form.
-            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatSpecialChargeRate, 100 / specialData_1.ChargeRate(level_1), 100 / 1.5f, 100 / 6.6f);
+            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatSpecialChargeRate, 100 / specialData_1.ChargeRate(level_1), 100 / GameCore.MinSpecialChargeRate, 100 / GameCore.MaxSpecialChargeRate);
             else if (index == 1)
             {
                 // Invincibility, summon and power-up all report their duration under the same
                 // invincibility duration label; other kinds hide the slot.
-                if (invincibilityData != null) slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, invincibilityData.Duration(level_1), 1, 5);
-                else if (summonData != null) slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, summonData.Duration(level_1), 1, 6);
-                else if(powerUpData != null) slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, powerUpData.Effect.Duration(level_1), 1, 5);
+                if (invincibilityData != null) slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, invincibilityData.Duration(level_1), GameCore.MinSpecialInvincibilityDuration, GameCore.MaxSpecialInvincibilityDuration);
+                else if (summonData != null) slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, summonData.Duration(level_1), GameCore.MinSpecialSummonDuration, GameCore.MaxSpecialSummonDuration);
+                else if(powerUpData != null) slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, powerUpData.Effect.Duration(level_1), GameCore.MinSpecialPowerUpDuration, GameCore.MaxSpecialPowerUpDuration);
                 else slot.Hide();
             }
-            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyProjectileAmount, fireFrenzyData?.ProjectilesCount(level_1) ?? 0, 10, 60, fireFrenzyData != null);
-            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyAreaOfEffect, fireFrenzyData?.AreaOfEffect(level_1) ?? 0, 0, 360, fireFrenzyData != null);
-            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatInvincibilityHealValue, invincibilityData?.HealValue(level_1) ?? 0, 1, 5000, invincibilityData != null);
-            else if (index == 5) slot.Fill(GameCore.StatsDictionary.StatSummonLevel, summonData?.SupportLevel(level_1) ?? 0, 0, 5f, summonData != null);
+            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyProjectileAmount, fireFrenzyData?.ProjectilesCount(level_1) ?? 0, GameCore.MinSpecialFireProjectilesCount, GameCore.MaxSpecialFireProjectilesCount, fireFrenzyData != null);
+            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyAreaOfEffect, fireFrenzyData?.AreaOfEffect(level_1) ?? 0, GameCore.MinSpecialFireAreaOfEffect, GameCore.MaxSpecialFireAreaOfEffect, fireFrenzyData != null);
+            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatInvincibilityHealValue, invincibilityData?.HealValue(level_1) ?? 0, GameCore.MinSpecialInvincibilityHealValue, GameCore.MaxSpecialInvincibilityHealValue, invincibilityData != null);
+            else if (index == 5) slot.Fill(GameCore.StatsDictionary.StatSummonLevel, summonData?.SupportLevel(level_1) ?? 0, GameCore.MinSpecialSummonLevel, GameCore.MaxSpecialSummonLevel, summonData != null);
             else if (index == 6) slot.Fill(GameCore.StatsDictionary.StatSelfEffect, powerUpData?.Effect?.EffectName ?? GameCore.StatsDictionary.Empty, powerUpData != null);
             else slot.Hide();
 
@@ -118,7 +118,7 @@ public class UIAircraftPartSpecial : UIAircraftPart
         for (int i = 0; i < statSlots.Count; i++)
         {
             UIAircraftStat slot = statSlots[i];
-            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatSpecialChargeRate, 100 / specialData_1?.ChargeRate(level_1), 100 / specialData_2?.ChargeRate(level_2), 100 / 1.5f, 100 / 6.6f, false);
+            if (index == 0) slot.Fill(GameCore.StatsDictionary.StatSpecialChargeRate, 100 / specialData_1?.ChargeRate(level_1), 100 / specialData_2?.ChargeRate(level_2), 100 / GameCore.MinSpecialChargeRate, 100 / GameCore.MaxSpecialChargeRate, false);
             else if (index == 1)
             {
                 // Null stays when a side has none of the three kinds, so the slot receives a
@@ -137,12 +137,12 @@ public class UIAircraftPartSpecial : UIAircraftPart
 
                 // The 1 to 6 range covers the widest single-mode range, which is the summon
                 // duration.
-                slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, duration_1, duration_2, 1f, 6f, true);
+                slot.Fill(GameCore.StatsDictionary.StatInvincibilityDuration, duration_1, duration_2, GameCore.MinSpecialSummonDuration, GameCore.MaxSpecialSummonDuration, true);
             }
-            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyProjectileAmount, fireFrenzyData_1?.ProjectilesCount(level_1), fireFrenzyData_2?.ProjectilesCount(level_2), 10f, 60f, true);
-            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyAreaOfEffect, fireFrenzyData_1?.AreaOfEffect(level_1), fireFrenzyData_2?.AreaOfEffect(level_2), 0f, 360f, true);
-            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatInvincibilityHealValue, invincibilityData_1?.HealValue(level_1), invincibilityData_2?.HealValue(level_2), 1f, 5000f, true);
-            else if (index == 5) slot.Fill(GameCore.StatsDictionary.StatSummonLevel, summonData_1?.SupportLevel(level_1), summonData_2?.SupportLevel(level_2), 0f, 5f,true);
+            else if (index == 2) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyProjectileAmount, fireFrenzyData_1?.ProjectilesCount(level_1), fireFrenzyData_2?.ProjectilesCount(level_2), GameCore.MinSpecialFireProjectilesCount, GameCore.MaxSpecialFireProjectilesCount, true);
+            else if (index == 3) slot.Fill(GameCore.StatsDictionary.StatFireFrenzyAreaOfEffect, fireFrenzyData_1?.AreaOfEffect(level_1), fireFrenzyData_2?.AreaOfEffect(level_2), GameCore.MinSpecialFireAreaOfEffect, GameCore.MaxSpecialFireAreaOfEffect, true);
+            else if (index == 4) slot.Fill(GameCore.StatsDictionary.StatInvincibilityHealValue, invincibilityData_1?.HealValue(level_1), invincibilityData_2?.HealValue(level_2), GameCore.MinSpecialInvincibilityHealValue, GameCore.MaxSpecialInvincibilityHealValue, true);
+            else if (index == 5) slot.Fill(GameCore.StatsDictionary.StatSummonLevel, summonData_1?.SupportLevel(level_1), summonData_2?.SupportLevel(level_2), GameCore.MinSpecialSummonLevel, GameCore.MaxSpecialSummonLevel,true);
             else if (index == 6) slot.Fill(GameCore.StatsDictionary.StatSelfEffect, powerUpData_1?.Effect?.EffectName, powerUpData_2?.Effect?.EffectName);
             else slot.Hide();
 
