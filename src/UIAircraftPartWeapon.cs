@@ -110,7 +110,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 // Only these numeric rows pass explicit bar ranges; rows built from a parameter
                 // object take their range from that parameter.
                 statSlot.Fill(StatsDictionary.StatProjectileDamage,
-                              weaponData_1.Projectile.Damage(level_1), 0, 1000, true);
+                              weaponData_1.Projectile.Damage(level_1), MinProjectileDamage, MaxProjectileDamage, true);
             }
             else if (statToDisplay == 1)
             {
@@ -120,7 +120,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
             else if (statToDisplay == 2)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileSpeed,
-                              weaponData_1.Projectile.Speed(level_1), 0, 120, true);
+                              weaponData_1.Projectile.Speed(level_1), MinProjectileSpeed, MaxProjectileSpeed, true);
             }
             else if (statToDisplay == 3)
             {
@@ -134,13 +134,13 @@ public class UIAircraftPartWeapon : UIAircraftPart
             {
                 // A zero range greys the row out instead of showing a value of 0.
                 statSlot.Fill(StatsDictionary.StatProjectileRange,
-                              weaponData_1.Projectile.Range(level_1), 0, 200,
+                              weaponData_1.Projectile.Range(level_1), MinProjectileRange, MaxProjectileRange,
                               weaponData_1.Projectile.Range(level_1) > 0);
             }
             else if (statToDisplay == 5)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileDuration,
-                              weaponData_1.Projectile.Duration(level_1), 0, 10,
+                              weaponData_1.Projectile.Duration(level_1), MinProjectileDuration, MaxProjectileDuration,
                               weaponData_1.Projectile.Duration(level_1) > 0);
             }
             else if (statToDisplay == 6)
@@ -148,7 +148,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 // Bullets and reload time only apply to weapons that must reload. Otherwise the
                 // row is drawn greyed out.
                 statSlot.Fill(StatsDictionary.StatWeaponBullets,
-                              weaponData_1.Bullets(level_1), 1, 100,
+                              weaponData_1.Bullets(level_1), MinWeaponBullets, MaxWeaponBullets,
                               weaponData_1.MustReload);
             }
             else if (statToDisplay == 7)
@@ -160,7 +160,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
             else if (statToDisplay == 8)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileExplosionTime,
-                              weaponData_1.Projectile.ExplosionTime(level_1), 0, 3,
+                              weaponData_1.Projectile.ExplosionTime(level_1), MinProjectileExplosionTime, MaxProjectileExplosionTime,
                               weaponData_1.Projectile.ExplosionTime(level_1) > 0);
             }
             else if (statToDisplay == 9)
@@ -174,7 +174,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
             else if (statToDisplay == 10)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileFindRange,
-                              weaponData_1.Projectile.FindRange(level_1), 0, 50,
+                              weaponData_1.Projectile.FindRange(level_1), MinProjectileFindRange, MaxProjectileFindRange,
                               weaponData_1.Projectile.FindRange(level_1) > 0);
             }
             else if (statToDisplay == 11)
@@ -183,7 +183,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 // meaning find range is above 0.
                 statSlot.Fill(StatsDictionary.StatProjectileRotationSpeed,
                               weaponData_1.Projectile.RotationSpeed(level_1),
-                              0, 30, weaponData_1.Projectile.FindRange(level_1) > 0);
+                              MinProjectileRotationSpeed, MaxProjectileRotationSpeed, weaponData_1.Projectile.FindRange(level_1) > 0);
             }
             else if (statToDisplay == 12)
             {
@@ -241,7 +241,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 statSlot.Fill(StatsDictionary.StatProjectileDamage,
                               weaponData_1?.Projectile.Damage(level_1),
                               weaponData_2?.Projectile.Damage(level_2),
-                              0, 1000, true);
+                              MinProjectileDamage, MaxProjectileDamage, true);
             }
             else if (statToDisplay == 1)
             {
@@ -250,13 +250,13 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 statSlot.Fill(StatsDictionary.StatWeaponFireCooldown,
                               weaponData_1?.Cooldown(level_1),
                               weaponData_2?.Cooldown(level_2),
-                              0.05f, 3, false);
+                              MinWeaponCooldown, MaxWeaponCooldown, false);
             }
             else if (statToDisplay == 2)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileSpeed,
                               weaponData_1?.Projectile.Speed(level_1),
-                              weaponData_2?.Projectile.Speed(level_2), 0, 120, true);
+                              weaponData_2?.Projectile.Speed(level_2), MinProjectileSpeed, MaxProjectileSpeed, true);
             }
             else if (statToDisplay == 3)
             {
@@ -269,13 +269,13 @@ public class UIAircraftPartWeapon : UIAircraftPart
             {
                 statSlot.Fill(StatsDictionary.StatProjectileRange,
                               weaponData_1?.Projectile.Range(level_1),
-                              weaponData_2?.Projectile.Range(level_2), 0, 200, true);
+                              weaponData_2?.Projectile.Range(level_2), MinProjectileRange, MaxProjectileRange, true);
             }
             else if (statToDisplay == 5)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileDuration,
                               weaponData_1?.Projectile.Duration(level_1),
-                              weaponData_2?.Projectile.Duration(level_2), 0, 10, true);
+                              weaponData_2?.Projectile.Duration(level_2), MinProjectileDuration, MaxProjectileDuration, true);
             }
             else if (statToDisplay == 6)
             {
@@ -283,7 +283,7 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 statSlot.Fill(StatsDictionary.StatWeaponBullets,
                               reloads_1? weaponData_1.Bullets(level_1) : 0,
                               reloads_2? weaponData_2?.Bullets(level_2) : 0,
-                              1, 100);
+                              MinWeaponBullets, MaxWeaponBullets);
             }
             else if (statToDisplay == 7)
             {
@@ -291,14 +291,14 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 statSlot.Fill(StatsDictionary.StatWeaponReloadTime,
                               reloads_1? weaponData_1.ReloadExtraTime(level_1) : 0,
                               reloads_2? weaponData_2?.ReloadExtraTime(level_2) : 0,
-                              0, 3, false);
+                              MinWeaponReloadTime, MaxWeaponReloadTime, false);
             }
             else if (statToDisplay == 8)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileExplosionTime,
                               weaponData_1?.Projectile.ExplosionTime(level_1),
                               weaponData_2?.Projectile.ExplosionTime(level_2),
-                              0, 3, true);
+                              MinProjectileExplosionTime, MaxProjectileExplosionTime, true);
             }
             else if (statToDisplay == 9)
             {
@@ -312,14 +312,14 @@ public class UIAircraftPartWeapon : UIAircraftPart
                 statSlot.Fill(StatsDictionary.StatProjectileFindRange,
                               weaponData_1?.Projectile.FindRange(level_1),
                               weaponData_2?.Projectile.FindRange(level_2),
-                              0, 50, true);
+                              MinProjectileFindRange, MaxProjectileFindRange, true);
             }
             else if (statToDisplay == 11)
             {
                 statSlot.Fill(StatsDictionary.StatProjectileRotationSpeed,
                               weaponData_1?.Projectile.RotationSpeed(level_1),
                               weaponData_2?.Projectile.RotationSpeed(level_2),
-                              0, 30, true);
+                              MinProjectileRotationSpeed, MaxProjectileRotationSpeed, true);
             }
             else if (statToDisplay == 12)
             {
