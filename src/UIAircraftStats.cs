@@ -81,18 +81,18 @@ public class UIAircraftStats : MonoBehaviour
         greaterIsBetter = true;
         switch (index)
         {
-            case 0: name = s.StatTotalHealth; min = 1; max = 5000; break;
-            case 1: name = s.StatResistance; min = 1; max = 10000; break;
+            case 0: name = s.StatTotalHealth; min = GameCore.MinTotalHealth; max = GameCore.MaxTotalHealth; break;
+            case 1: name = s.StatResistance; min = GameCore.MinResistance; max = GameCore.MaxResistance; break;
             case 2: name = s.StatArmament; min = 2; max = 8; break;
-            case 3: name = s.StatMovementSpeed; min = 20; max = 65; break;
+            case 3: name = s.StatMovementSpeed; min = GameCore.MinMovementSpeed; max = GameCore.MaxMovementSpeed; break;
             case 4: name = s.StatEvasion; min = -1.3f; max = 4.2f; decimals = 2; break;
-            case 5: name = s.StatFirePower; min = 0; max = 2000; break;
+            case 5: name = s.StatFirePower; min = GameCore.MinPower; max = GameCore.MaxPower; break;
             case 6: name = s.StatReach; min = GameCore.MinReach; max = GameCore.MaxReach; break;
-            case 7: name = s.StatExtras; min = 0; max = 6; decimals = 2; break;
-            case 8: name = s.StatProtection; min = 0; max = 4; decimals = 2; break;
+            case 7: name = s.StatExtras; min = GameCore.MinExtras; max = GameCore.MaxExtras; decimals = 2; break;
+            case 8: name = s.StatProtection; min = GameCore.MinShieldProtection; max = GameCore.MaxShieldProtection; decimals = 2; break;
             case 9: name = s.StatEfficiency; min = -2; max = 1; decimals = 2; break;
             // Charge time (100 / rate) on an inverted bar, as the special-action panel shows it.
-            default: name = s.StatSpecialChargeRate; min = 100 / 1.5f; max = 100 / 6.6f; greaterIsBetter = false; break;
+            default: name = s.StatSpecialChargeRate; min = 100 / GameCore.MinSpecialChargeRate; max = 100 / GameCore.MaxSpecialChargeRate; greaterIsBetter = false; break;
         }
     }
 
